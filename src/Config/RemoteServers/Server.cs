@@ -1,0 +1,14 @@
+using Newtonsoft.Json;
+using UnityEngine;
+
+namespace Config.RemoteServers
+{
+    public enum Server
+    {
+        Local,
+        Dev,
+        Alpha,
+        Prod,
+        NewDev,
+    }
+}

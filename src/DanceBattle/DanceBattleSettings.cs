@@ -1,0 +1,9 @@
+namespace DanceBattle
+{
+    public class DanceBattleSettings
+    {
+        public int StartPeriod;
+        public int EndPeriod;
+        public int BeforeRoundPause;
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace DanceBattle.DanceMachine
+{
+    public interface IDanceMachine
+    {
+        event Action<PointHitData> PointHitEvent;
+    }
+}

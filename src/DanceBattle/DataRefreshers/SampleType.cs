@@ -1,0 +1,11 @@
+namespace DanceBattle.DataRefreshers
+{
+    public enum SampleType
+    {
+        A,
+        B,
+        C,
+        D,
+        E
+    }
+}

@@ -1,0 +1,9 @@
+using Utils;
+
+namespace DanceBattle.Score.Ui
+{
+    public interface IScoreViewModel
+    {
+        ObservedValue<int> Score { get; }
+    }
+}

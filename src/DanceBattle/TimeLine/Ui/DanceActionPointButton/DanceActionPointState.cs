@@ -1,0 +1,9 @@
+namespace DanceBattle.TimeLine.Ui.DanceActionPointButton
+{
+    public enum DanceActionPointState
+    {
+        Default,
+        Succeeded,
+        Failed
+    }
+}

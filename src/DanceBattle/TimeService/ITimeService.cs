@@ -1,0 +1,9 @@
+using DanceBattle.DataRefreshers.Networking;
+
+namespace DanceBattle.TimeService
+{
+    public interface ITimeService
+    {
+        int CurrentTime { get; }
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace DataGetters
+{
+    public interface IDataGetter<T>
+    {
+        event Action<T> Data;
+    }
+}

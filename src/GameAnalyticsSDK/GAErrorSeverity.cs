@@ -1,0 +1,12 @@
+namespace GameAnalyticsSDK
+{
+	public enum GAErrorSeverity
+	{
+		Undefined=0,
+		Debug,
+		Info,
+		Warning,
+		Error,
+		Critical
+	}
+}

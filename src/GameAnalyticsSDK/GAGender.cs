@@ -1,0 +1,9 @@
+namespace GameAnalyticsSDK
+{
+	public enum GAGender
+	{
+		Undefined = 0,
+		male,
+		female
+	}
+}

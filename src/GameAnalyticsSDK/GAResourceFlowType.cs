@@ -1,0 +1,9 @@
+namespace GameAnalyticsSDK
+{
+	public enum GAResourceFlowType
+	{
+		Undefined=0,
+		Source,
+		Sink,
+	}
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public interface IInitCompleteHandler
+{
+	void HandleInitComplete();
+}

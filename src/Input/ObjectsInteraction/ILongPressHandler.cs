@@ -1,0 +1,10 @@
+using DG.Tweening;
+using UnityEngine.EventSystems;
+
+namespace Input.ObjectsInteraction
+{
+    public interface ILongPressHandler
+    {
+        void OnLongPress(PointerEventData eventData);
+    }
+}

@@ -1,0 +1,7 @@
+namespace Mellemex.EventLog.Events
+{
+    public interface IEventPack
+    {
+        string GetContent();
+    }
+}

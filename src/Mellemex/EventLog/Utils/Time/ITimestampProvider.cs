@@ -1,0 +1,7 @@
+namespace Mellemex.EventLog.Utils.Time
+{
+    public interface ITimestampProvider
+    {
+        int Get();
+    }
+}

@@ -1,0 +1,16 @@
+using Ui.Customization;
+
+public class NameContainsFilter : AFilter
+{
+	/// <summary>
+	/// Lets every item through.
+	/// </summary>
+	public override bool Satisfies(IItem item)
+	{
+		return true;
+	}
+
+	public void SetFilter(string value)
+	{
+	}
+}

@@ -1,0 +1,9 @@
+public enum RewardType
+{
+    LevelUp,
+    EventEnd,
+    OfficeTask,
+    Department,
+    Quest,
+    DanceBattleEnd
+}

@@ -1,0 +1,8 @@
+namespace Services.Animations
+{
+    public enum AnimationDirection
+    {
+        Left,
+        Right
+    }
+}

@@ -1,0 +1,11 @@
+namespace Services.CollectionsService
+{
+    public enum CollectionItemType
+    {
+        Subject,
+        Object,
+        BodyPart,
+        Interaction,
+        Collection
+    }
+}

@@ -1,0 +1,9 @@
+namespace Services.CollectionsService
+{
+    public enum CollectionStatus
+    {
+        InProgress,
+        Full,
+        Completed
+    }
+}

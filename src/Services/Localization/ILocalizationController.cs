@@ -1,0 +1,10 @@
+using System.Collections.Generic;
+
+namespace Services.Localization
+{
+    public interface ILocalizationController
+    {
+        void SetLocale(string code);
+        IEnumerable<string> SupportedLocales { get; }
+    }
+}

@@ -1,0 +1,11 @@
+namespace Services.StuffObtainigService
+{
+  /// <summary>
+  /// Where an item sprite is taken from.
+  /// </summary>
+  public enum SpriteSource
+  {
+    Bundle,
+    Interaction
+  }
+}

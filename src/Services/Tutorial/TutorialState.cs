@@ -1,0 +1,11 @@
+namespace Services.Tutorial
+{
+  /// <summary>
+  /// Tutorial progress.
+  /// </summary>
+  public enum TutorialState
+  {
+    Started,
+    Finished
+  }
+}

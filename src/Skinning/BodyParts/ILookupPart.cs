@@ -1,0 +1,8 @@
+namespace Skinning.BodyParts
+{
+  public interface ILookupPart
+  {
+    string Pattern { get; }
+    ISkinPartDefinition Definition { get; }
+  }
+}

@@ -1,0 +1,6 @@
+namespace Ui.CharacterNotificators
+{
+    public class DummyCharacterNotificatorViewModel: Ui.Notificators.ACharacterNotificatorViewModel
+    {
+    }
+}

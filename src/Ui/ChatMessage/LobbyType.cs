@@ -1,0 +1,13 @@
+namespace Ui.ChatMessage
+{
+  /// <summary>
+  /// Which lobby to join.
+  /// </summary>
+  public enum LobbyType
+  {
+    DefaultLobby,
+    CurrentLobby,
+    LobbyWithFriend,
+    LobbyWithEvent
+  }
+}

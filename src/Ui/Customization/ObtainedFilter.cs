@@ -1,0 +1,15 @@
+using Services.CategoriesService;
+
+namespace Ui.Customization
+{
+	/// <summary>
+	/// Keeps only items with at least one owned colour pattern.
+	/// </summary>
+	public class ObtainedFilter : AFilter
+	{
+		public override bool Satisfies(IItem item)
+		{
+			return item.ObtainedPatternsCount.Value > 0;
+		}
+	}
+}

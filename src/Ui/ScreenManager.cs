@@ -1,0 +1,12 @@
+using UnityEngine;
+
+namespace Ui
+{
+    /// <summary>
+    /// Holds no members.
+    /// </summary>
+    class ScreenManager
+    {
+    }
+
+}

@@ -1,0 +1,14 @@
+using Messenger;
+
+namespace Ui.Settings
+{
+    /// <summary>
+    /// General has ordinal zero, so an unset field selects it.
+    /// </summary>
+    public enum SettingsType
+    {
+        General,
+        Game,
+        Notifications
+    }
+}

@@ -1,0 +1,11 @@
+namespace UiParticles
+{
+    /// <summary>
+    /// Billboard has ordinal zero, so it is the default mode.
+    /// </summary>
+    public enum UiParticleRenderMode
+    {
+        Billboard,
+        StreachedBillboard
+    }
+}

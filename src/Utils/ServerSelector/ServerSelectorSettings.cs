@@ -1,0 +1,10 @@
+using Config.RemoteServers;
+using UnityEngine;
+
+namespace Utils.ServerSelector
+{
+    public class ServerSelectorSettings : ScriptableObject
+    {
+        public Server SelectedServer;
+    }
+}

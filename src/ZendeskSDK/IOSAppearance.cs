@@ -1,0 +1,7 @@
+namespace ZendeskSDK {
+    public class IOSAppearance {
+
+		public IOSAppearance() {
+		}
+	}
+}
