@@ -78,6 +78,9 @@ def main():
     write(ex)
     while True:
         errs, out = build()
+        stubs = [p for p in errs if p.startswith("..")]
+        if stubs:
+            print(out[-3000:]); sys.exit("errors in the stand-ins: " + ", ".join(stubs))
         new = {p: e for p, e in errs.items() if p not in ex}
         if not errs:
             break

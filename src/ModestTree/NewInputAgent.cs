@@ -1,10 +1,11 @@
 using DanceBattle.InputSource;
 using UnityEngine;
 using Zenject;
-using Input = UnityEngine.Input;
 
 namespace ModestTree
 {
+    using Input = UnityEngine.Input;
+
     /// <summary>
     /// Turns the first touch into a tap or a swipe event, with its hold time in milliseconds.
     /// </summary>

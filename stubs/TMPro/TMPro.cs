@@ -1,0 +1,59 @@
+// Stand-in for TextMeshPro's components (TMPro): texts, input fields and dropdowns as state,
+// drawing nothing.
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.UI;
+
+namespace TMPro
+{
+    public class TMP_ColorGradient : ScriptableObject
+    {
+    }
+
+    public abstract class TMP_Text : MaskableGraphic
+    {
+        [SerializeField] private string m_text = "";
+
+        public virtual string text { get => m_text; set => m_text = value ?? ""; }
+        public float fontSize { get; set; } = 36f;
+        public TMP_ColorGradient colorGradientPreset { get; set; }
+
+        public float alpha
+        {
+            get => color.a;
+            set { var c = color; c.a = value; color = c; }
+        }
+
+        /// <summary>No font is measured: half the font size a character.</summary>
+        public float preferredWidth => text.Length * fontSize * 0.5f;
+    }
+
+    public class TextMeshProUGUI : TMP_Text
+    {
+    }
+
+    public class TextMeshPro : TMP_Text
+    {
+    }
+
+    public class TMP_InputField : Selectable
+    {
+        [Serializable]
+        public class SubmitEvent : UnityEvent<string> { }
+
+        private string _text = "";
+
+        public SubmitEvent onEndEdit { get; set; } = new SubmitEvent();
+        public string text { get => _text; set => _text = value ?? ""; }
+    }
+
+    public class TMP_Dropdown : Selectable
+    {
+        public List<string> Options { get; } = new List<string>();
+        public int value { get; set; }
+        public void AddOptions(List<string> options) => Options.AddRange(options);
+        public void ClearOptions() => Options.Clear();
+    }
+}
