@@ -292,7 +292,7 @@ public sealed class MainInstaller : MonoInstaller
         Container.BindFactory<ClickCircleView, ClickCircleView.ClickCircleViewFactory>()
             .FromComponentInNewPrefab(resourceProvider.ClickCircleView);
 
-        Container.BindFactory<MenuButtonViewModel, MenuButtonView, MenuButtonView.Factory>()
+        Container.BindFactory<MenuButtonViewModel, Ui.CharacterMenu.MenuButtonView, Ui.CharacterMenu.MenuButtonView.Factory>()
             .FromComponentInNewPrefab(resourceProvider.MenuButtonView);
 
         Container.BindFactory<DepartmentCardViewModel, DepartmentCardView, DepartmentCardView.Factory>()

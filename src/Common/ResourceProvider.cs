@@ -9,7 +9,6 @@ using System.Collections.Generic;
 using Services.StuffObtainigService;
 using Ui.MetaMap.Bubble;
 using Utils.Serialization;
-using Ui.Osm;
 using Ui.Department;
 using Ui.Common;
 using Ui.Customization;

@@ -1,4 +1,4 @@
-using ClickCircleView;
+using static ClickCircleView;
 using Utils.Task;
 using Zenject;
 

@@ -2,7 +2,7 @@ using Newtonsoft.Json;
 using Services;
 using Services.Definitions;
 using Services.Inventory;
-using Services.Inventory.InteriorItem;
+using static Services.Inventory.InteriorItem;
 using Services.Network;
 using Services.Network.Responses;
 using Utils.Network;

@@ -17,7 +17,6 @@ using Map.Objects.Static.Definitions;
 using Static =  Map.Objects.Static.Definitions;
 using Gifts;
 using Gifts.Defs;
-using Gifts.Service;
 
 namespace Initialization
 {
@@ -40,7 +39,7 @@ namespace Initialization
         List<Npc.NpcDefinition> _npcDefinitionsData;
         GiftDefinitionsResponse.GiftDefinitions _giftDefinitionsData;
         GetInteractionsDefinitionsResponse.GetInteractionsDefinitionsResponseData _interactionsDefinitionsData;
-        List<CollectionsService.CollectionDefinition> _collectionDefinitionsData;
+        List<Services.CollectionsService.CollectionDefinition> _collectionDefinitionsData;
         GetDanceBattleActionDefinitionsResponse.GetDanceBattleActionDefinitionsResponseData _danceBattleActionsDefinitionsData;
 
         /// <summary>
@@ -52,7 +51,7 @@ namespace Initialization
             new DataGetter<string, GetCollectionDefinitionsResponse>(_network.GetCollectionDefinitions,
                 (x) =>
                 {
-                    Completer(ref _collectionDefinitionsData, JsonConvert.DeserializeObject<List<CollectionsService.CollectionDefinition>>(x));
+                    Completer(ref _collectionDefinitionsData, JsonConvert.DeserializeObject<List<Services.CollectionsService.CollectionDefinition>>(x));
                 },
                 OnFailed
                 );

@@ -14,7 +14,7 @@ namespace Installers
         /// Every public instance field is collected by reflection, so a new binder only needs a
         /// public field here.
         /// </summary>
-        public TutorialDataGetter.TutorialConfigGetterBinder TutorialConfigGetterBinder;
+        public DanceBattle.DataRefreshers.Networking.DataGetters.TutorialDataGetter.TutorialConfigGetterBinder TutorialConfigGetterBinder;
 
         public override void InstallBindings()
         {

@@ -1,12 +1,8 @@
 using System;
-using Base.Core;
-using Base.Core.ErrorChecking;
 using GameAnalyticsSDK;
 using Initialization;
-using Initialization.MultiplayerLogic;
 using Initialization.Network;
 using Services;
-using Stores.User.Local;
 using Utils;
 using Utils.Task;
 using Zenject;
@@ -30,7 +26,7 @@ namespace Installers
         /// even if setup throws.
         /// </summary>
         public void Run() {
-            GameAnalytics.NewDesignEvent($"{Stats.Process.ZeroInit.GetStringValue()}:start");
+            GameAnalytics.NewDesignEvent($"{Services.Stats.Process.ZeroInit.GetStringValue()}:start");
             AddTasks();
             // Handlers are attached before Start so that a task finishing at once still reaches
             // them.
@@ -58,7 +54,7 @@ namespace Installers
         /// Unlike the failure handlers, this stays subscribed.
         /// </summary>
         private void DependencyQueueOnQueueCompleted(DependencyQueue<InitializeErrorInfo> obj) {
-            GameAnalytics.NewDesignEvent($"{Stats.Process.ZeroInit.GetStringValue()}:complete");
+            GameAnalytics.NewDesignEvent($"{Services.Stats.Process.ZeroInit.GetStringValue()}:complete");
             QueueCompleted?.Invoke();
         }
 

@@ -1,5 +1,5 @@
 using Network.Responses;
-using Services.Network.ItemReceivedResponse;
+using static Services.Network.ItemReceivedResponse;
 
 namespace Installers
 {

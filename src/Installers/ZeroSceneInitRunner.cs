@@ -1,4 +1,3 @@
-using Base.Core.ErrorChecking;
 using Fabric.Runtime;
 using GameAnalyticsSDK;
 using Mellemex.EventLog;

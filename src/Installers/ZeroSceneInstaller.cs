@@ -1,5 +1,5 @@
 using DanceBattle.Character;
-using Services.Network.ItemReceivedResponse;
+using static Services.Network.ItemReceivedResponse;
 using Services.UiModificationService;
 using Ui.LoadingUI_Welcome;
 using Ui.YesNoDialog;

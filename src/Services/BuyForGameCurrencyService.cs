@@ -1,13 +1,10 @@
 using System;
-using Modules.Business.Stores.States;
 using UnityEngine;
 using Zenject;
 using Ui;
 using Ui.Shop;
 using Ui.YesNoDialog;
 using Ui.Base;
-using Ui.DailyPresent;
-using Ui.Task.Bonus;
 
 using Common;
 using ModestTree.Util;

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Map.Objects.Characters;
-using Network.Enums;
 using Services;
 using Services.Network;
 using UnityEngine;

@@ -1,4 +1,3 @@
-using Services.Analytics;
 using Services.UserOptionsService;
 using Zenject;
 

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using Assets.SimpleAndroidNotifications;
-using User;
 using Utils;
 using Zenject;
 using Random = UnityEngine.Random;

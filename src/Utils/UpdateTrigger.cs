@@ -1,5 +1,4 @@
 using System;
-using Services.Network.Requests;
 using Services.Network.Responses;
 using UnityEngine;
 using Utils.Network;

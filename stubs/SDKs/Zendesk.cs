@@ -16,8 +16,8 @@ namespace ZendeskSDK
 
     public abstract class ZDKBaseComponent
     {
-        protected abstract string GetAndroidClass();
-        protected abstract string GetIOsMethodPrefix();
+        protected virtual string GetAndroidClass() => null;
+        protected virtual string GetIOsMethodPrefix() => null;
 
         protected T Get<T>(string method, params object[] args) => default;
 

@@ -257,3 +257,11 @@ namespace ModestTree.Util
         }
     }
 }
+
+namespace Zenject.Internal
+{
+    /// <summary>Only imported by the game; nothing in this namespace is called.</summary>
+    internal static class ImportedOnly
+    {
+    }
+}

@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Api.Script.Game.DanceBattle.Provider;
-using Api.Script.Game.DanceBattle.Provider.Data.DanceFight;
 
 namespace DanceBattle.Animations
 {

@@ -19,10 +19,10 @@ namespace DanceBattle.Character
         {
             switch (itemId.ItemType)
             {
-                case StuffObtainigService.ItemType.Bodypart:
+                case global::Services.StuffObtainigService.ItemType.Bodypart:
                     Definition = definitionService.GetBodyPart(itemId.ItemDefId);
                     break;
-                case StuffObtainigService.ItemType.Subject:
+                case global::Services.StuffObtainigService.ItemType.Subject:
                     Definition = definitionService.GetCloth(itemId.ItemDefId);
                     break;
                 default:

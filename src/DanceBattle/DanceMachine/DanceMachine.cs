@@ -6,10 +6,7 @@ using DanceBattle.InputSource;
 using DanceBattle.Signals;
 using DanceBattle.TimeLine.DataModel;
 using DanceBattle.TimeService;
-using Services.Accuracy;
-using Services.Bootstrap;
 using Services.Definitions;
-using Services.Time;
 using UnityEngine.Assertions.Must;
 using Zenject;
 

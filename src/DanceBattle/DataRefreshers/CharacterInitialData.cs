@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using DanceBattle.DataRefreshers.Networking.Data.CharacterData;
 using Newtonsoft.Json;
-using Services.Network.ItemReceivedResponse;
+using static Services.Network.ItemReceivedResponse;
 using Map.Objects.Characters;
 using Npc;
 using UnityEngine;

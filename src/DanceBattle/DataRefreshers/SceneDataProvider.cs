@@ -15,7 +15,7 @@ using DanceBattle.Tmp;
 using DataGetters.LastRoundDataGetter;
 using Newtonsoft.Json;
 using Services;
-using Services.Network.ItemReceivedResponse;
+using static Services.Network.ItemReceivedResponse;
 using Services.Sound;
 using Ui.LoadingScreen;
 using UnityEngine;
@@ -144,8 +144,8 @@ namespace DanceBattle.DataRefreshers
             // Body parts come first, then clothes, each keeping its own item type and pattern.
             IEnumerable<ItemId> GetItemIds(CharacterData x)
             {
-                return x.Body.Select(it => new ItemId(StuffObtainigService.ItemType.Bodypart, it.ItemId, it.Pattern)).
-                    Concat(x.Clothes.Select(it => new ItemId(StuffObtainigService.ItemType.Subject, it.ItemId, it.Pattern)));
+                return x.Body.Select(it => new ItemId(global::Services.StuffObtainigService.ItemType.Bodypart, it.ItemId, it.Pattern)).
+                    Concat(x.Clothes.Select(it => new ItemId(global::Services.StuffObtainigService.ItemType.Subject, it.ItemId, it.Pattern)));
             }
             
             _playerCharacterInitialData = new CharacterInitialData(

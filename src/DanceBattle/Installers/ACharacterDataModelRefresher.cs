@@ -2,7 +2,6 @@ using DanceBattle.Animations;
 using DanceBattle.Character;
 using DanceBattle.DataRefreshers;
 using DanceBattle.Score;
-using DanceBattle.Tmp;
 using DanceBattle.TimeLine.DataModel;
 using UnityEngine;
 using Zenject;

@@ -35,7 +35,7 @@ namespace DanceBattle.Installers
             // Stops sounds still playing from before the scene.
             _soundManager.StopAll();
             // Single touch only, so one finger gives one input.
-            Input.multiTouchEnabled = false;
+            UnityEngine.Input.multiTouchEnabled = false;
 
             if (Application.isEditor)
             {

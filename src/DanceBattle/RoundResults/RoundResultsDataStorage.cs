@@ -1,5 +1,5 @@
 using System.Linq;
-using Boo.Lang;
+using System.Collections.Generic;
 using Utils;
 
 namespace DanceBattle.RoundResults

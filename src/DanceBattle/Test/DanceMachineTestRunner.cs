@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using DanceBattle.DataRefreshers.Networking.Data;
 using DanceBattle.InputSource;
-using DanceBattle.StateMachine;
-using DanceBattle.Utils;
 using Newtonsoft.Json;
 using UnityEngine;
 using Zenject;

@@ -1,5 +1,5 @@
 using System;
-using DanceBattle.RoundResults.RoundResultData;
+using static DanceBattle.RoundResults.RoundResultData;
 using Services.Network.Responses.MultiplayerService;
 
 namespace DanceBattle.Views

@@ -1,5 +1,4 @@
 using System;
-using LogicMap;
 using UnityEngine;
 
 namespace Map.Objects

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Modules.Command;
-using Modules.Server;
 using ModestTree;
 using Services.Resource;
 using Utils;

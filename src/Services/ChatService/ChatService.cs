@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Services.Network.Responses;
-using Services.Reinitable;
 using Zenject;
 
 namespace Services.ChatService

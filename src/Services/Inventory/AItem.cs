@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 
-using Global.Signals;
 
 using Map.Objects.Static.Definitions;
 

@@ -7,7 +7,7 @@ namespace Services.Inventory
     /// </summary>
     public sealed class ClothBlueprint
     {
-        public ClothBlueprint(Skinning.Clothes.ClothDefinition definition)
+        public ClothBlueprint(global::Skinning.Clothes.ClothDefinition definition)
         {
             if (definition == null)
                 throw new ArgumentNullException(nameof(definition));
@@ -15,6 +15,6 @@ namespace Services.Inventory
             Definition = definition;
         }
 
-        public Skinning.Clothes.ClothDefinition Definition { get; private set; }
+        public global::Skinning.Clothes.ClothDefinition Definition { get; private set; }
     }
 }

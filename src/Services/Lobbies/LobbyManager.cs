@@ -10,7 +10,7 @@ using Services.Network.Responses;
 using UnityEngine;
 using Ui;
 using Ui.Events;
-using Ui.EventCreate.EventViewModel;
+using static Ui.EventCreate.EventViewModel;
 using Utils.Network;
 using Zenject;
 

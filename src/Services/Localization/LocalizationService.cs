@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Assets.NGSharedUI.Scripts;
-using Lean.Localization;
 using Newtonsoft.Json;
 using UnityEngine;
 using Object = UnityEngine.Object;

@@ -7,7 +7,6 @@ using Map;
 using Map.Obstacles;
 using Map.Objects.Characters;
 using Map.Objects.Static;
-using Map.Objects.Static.Composite;
 using Services.Network;
 using Services.Network.Responses;
 using Services.Resource;

@@ -9,7 +9,7 @@ using Services.Network.Responses.MultiplayerService;
 using Services.Stats;
 using UnityEngine;
 using Ui;
-using Ui.EventCreate.EventViewModel;
+using static Ui.EventCreate.EventViewModel;
 using Ui.Events;
 using Ui.Mainscreen;
 using Ui.YesNoDialog;

@@ -2,25 +2,17 @@ using System.Collections.Generic;
 using DanceBattle.DataRefreshers.Networking.DataGetters;
 using Map.Objects.Characters;
 using Map.Objects.Static;
-using Marketplace.Requests;
 using Network;
 using Network.Responses;
 using Npc;
-using Quests.Requests;
-using Quests.Responses;
-using Services.Assets;
 using Services.Dialogs;
 using Services.Location;
-using Services.Network.Requests;
 using Services.Network.Responses;
 using Services.StuffObtainigService;
 using Skinning.BodyParts;
 using Skinning.Clothes;
 using UnityEngine;
 using Ui.Chat;
-using Ui.Customization.Wardrobe.HeaderTabs;
-using Ui.LeaderBoard;
-using Ui.Lobby;
 using UnityEngine.Serialization;
 using Utils.Network;
 using Vector2 = UnityEngine.Vector2;
@@ -86,8 +78,8 @@ namespace Services.Network
 		/// <summary>
 		/// Clothes are saved together with the preset they belong to.
 		/// </summary>
-		UrlLoader<OkResponse> SaveCharacterClothes(IEnumerable<Skinning.Clothes.ClothModel> clothes, int presetId);
-		UrlLoader<OkResponse> SaveCharacterBody(IEnumerable<Skinning.BodyParts.BodyPartModel> clothes);
+		UrlLoader<OkResponse> SaveCharacterClothes(IEnumerable<global::Skinning.Clothes.ClothModel> clothes, int presetId);
+		UrlLoader<OkResponse> SaveCharacterBody(IEnumerable<global::Skinning.BodyParts.BodyPartModel> clothes);
 
 		UrlLoader<GetCharacterInventoryResponse> GetCharacterInventory();
 		UrlLoader<GetOwnedStaticObjectsResponse> GetOwnedStaticObjects();
@@ -252,7 +244,7 @@ namespace Services.Network
 		UrlLoader<OkResponse> SetRoundResult(string serializedInput);
 		UrlLoader<DanceBattleResetResponse> ResetDanceBattle();
 		
-		UrlLoader<TutorialDataGetter.GetTutorialConfigResponse> GetTutorialConfig();
+		UrlLoader<DanceBattle.DataRefreshers.Networking.DataGetters.TutorialDataGetter.GetTutorialConfigResponse> GetTutorialConfig();
 		
 		UrlLoader<GetLeaderBoardResponse> GetGroupLeaderBoard();
 		UrlLoader<GetLeaderBoardResponse> GetGlobalLeaderBoard();

@@ -1,4 +1,3 @@
-using Assets.Dance_Battle.Scripts.Networking.Response;
 using Assets.Scripts.Services.Quests.SocketEventsData;
 using DanceBattle.DataRefreshers.Networking.Data.CharacterData;
 using DanceBattle.DataRefreshers.Networking.Data.RoundData;
@@ -14,7 +13,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using Services.Common;
 using UnityEngine;
 using Utils;
 

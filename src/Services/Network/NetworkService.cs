@@ -16,14 +16,12 @@ using Services.Network.Responses;
 using Services.StuffObtainigService;
 using Skinning.BodyParts;
 using Skinning.Clothes;
-using UI.Character;
 using Ui.Chat;
 using UnityEngine;
 using Utils;
 using Utils.Network;
 using Zenject;
 using CharacterGender = Map.Objects.Characters.CharacterGender;
-using ZeroSceneWindowShower = UI.StartScene.ZeroSceneWindowShower;
 
 namespace Services.Network
 {

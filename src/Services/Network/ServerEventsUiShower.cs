@@ -1,6 +1,5 @@
 namespace Services.Network {
 	using Events;
-	using Map.Events;
 	using Network.Responses.MultiplayerService;
 	using UnityEngine;
 	using System;

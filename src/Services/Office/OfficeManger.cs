@@ -4,7 +4,6 @@ using System.Linq;
 using Assets.Scripts.Services;
 using Common;
 using Initialization;
-using NGTools;
 using Services.Localization;
 using Services.Network.Responses;
 using Services.Notifications;

@@ -4,7 +4,6 @@ namespace Services.Quests
     using System.Collections.Generic;
     using System.Linq;
     using DG.Tweening;
-    using Extensions.Unity;
     using Initialization;
     using Network;
     using Services.Quests.Data;

@@ -127,28 +127,4 @@ namespace Services.Skinning
             return newMeshAttachment;
         }
     }
-
-    public readonly struct AttachmentKey
-    {
-        public readonly string SlotName;
-        public readonly string PlaceholderName;
-
-        public AttachmentKey(string slotName, string placeholderName)
-        {
-            this.SlotName = slotName;
-            this.PlaceholderName = placeholderName;
-        }
-    }
-
-    public readonly struct SkinAssetKey
-    {
-        public readonly string BundlePath;
-        public readonly string ResourceName;
-
-        public SkinAssetKey(string bundlePath, string resourceName)
-        {
-            this.BundlePath = bundlePath;
-            this.ResourceName = resourceName;
-        }
-    }
 }

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Ui.Base;
 using Ui.Chat;
-using Ui.FavouritesShops;
 using Ui.Shop;
 using Zenject;
 

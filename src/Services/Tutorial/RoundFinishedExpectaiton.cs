@@ -1,4 +1,3 @@
-using Controllers.RoundResult;
 using DanceBattle;
 using DanceBattle.Signals;
 using Utils.Attributes;

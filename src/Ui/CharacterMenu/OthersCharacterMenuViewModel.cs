@@ -31,7 +31,7 @@ namespace Ui.CharacterMenu
 		[Inject] private ContextMessageManager _messages = null;
 		[Inject] private ILocalizationService _localization = null;
 		[Inject] private CharacterStatsService _stats = null;
-		[Inject] private Utils.DefaultMonoBehaviour _defaultMonoBehaviour = null;
+		[Inject] private global::Utils.DefaultMonoBehaviour _defaultMonoBehaviour = null;
         [Inject] private ChatService _chatService = null;
 		[Inject] private CharacterStatsService _characterStatsService = null;
 

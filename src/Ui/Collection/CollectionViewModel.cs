@@ -378,7 +378,7 @@ namespace Ui.Collection
 
 
             _previewCharacterViewGameObject = _characterViewFactory.CreateView(characterViewModel);
-            characterViewModel.Direction = Directions.CharacterDirection.S;
+            characterViewModel.Direction = Map.Objects.Characters.Directions.CharacterDirection.S;
 
             // The position component is removed so map positioning does not move the preview off
             // its fixed offscreen point.

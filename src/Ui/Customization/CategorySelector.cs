@@ -1,4 +1,4 @@
-using Services.CategoriesService;
+using static Services.CategoriesService;
 using Ui.Utils.ASelector;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,4 +1,4 @@
-using Services.CategoriesService;
+using static Services.CategoriesService;
 
 namespace Ui.Customization
 {

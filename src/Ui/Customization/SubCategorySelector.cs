@@ -1,4 +1,4 @@
-using Services.CategoriesService;
+using static Services.CategoriesService;
 using Services.Inventory;
 using Ui.Utils.ASelector;
 using UnityEngine;

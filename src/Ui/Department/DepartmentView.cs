@@ -2,7 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using Assets.Scripts.Ui;
-using Common.ResourceProvider;
+using static Common.ResourceProvider;
 using Services;
 using Services.Network.Responses.Base;
 using Services.Office;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Services.Localization;
-using Store;
 using UnityEngine;
 using UnityEngine.UI;
 using Ui.ActionMenu;

@@ -4,7 +4,6 @@ using System.Linq;
 using Assets.Scripts.Services;
 using Services;
 using Services.Events;
-using Services.Flow.Scene;
 using Services.Localization;
 using Services.Location;
 using Services.Network.Responses;

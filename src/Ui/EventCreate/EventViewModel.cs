@@ -4,7 +4,6 @@ using Services;
 using Services.Events;
 using Services.Localization;
 using Services.Network.Responses;
-using Services.Network.Responses.SocialAppResponses;
 using Ui.Base;
 using Ui.Item;
 using Ui.Mainscreen;

@@ -1,22 +1,17 @@
 using System.Collections;
 using System.Collections.Generic;
-using Common.ResourceProvider;
+using static Common.ResourceProvider;
 using Ui.ChatMessage;
 using Services;
-using Services.Factories;
 using Ui.Base;
 using Ui.EventCreate;
-using Ui.EventInfo;
 using Ui.EventParticipants;
 using Ui.Mainscreen;
-using Ui.ServerBrowser;
 using System.Linq;
-using Assets.Scripts.Tutorial.Service;
 using Tutorial;
 using UnityEngine;
 using UnityEngine.UI;
 using Zenject;
-using Tooltip = Ui.Base.Tooltip;
 
 namespace Ui.Events
 {

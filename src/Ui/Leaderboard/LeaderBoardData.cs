@@ -3,7 +3,7 @@ namespace Ui.Leaderboard {
     using System.Collections.Generic;
     using Newtonsoft.Json;
     using Services.Network.Responses.Base;
-    using Utils.Serialization;
+    using global::Utils.Serialization;
 
     /// <summary>
     /// One leaderboard snapshot as deserialised from JSON; private setters are filled by Newtonsoft

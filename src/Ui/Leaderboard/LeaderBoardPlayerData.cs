@@ -3,7 +3,6 @@ namespace Ui.Leaderboard {
     using Newtonsoft.Json;
     using Npc;
     using Services.Network.Responses.Base;
-    using Utils.Serialization;
 
     /// <summary>
     /// One row of a leaderboard; Cid is compared against the current character id to find the

@@ -2,7 +2,6 @@ namespace Ui.Leaderboard {
     using System;
     using System.Linq;
     using Assets.Scripts.Ui;
-    using Services.CharacterStats;
     using Services.Localization;
     using UnityEngine;
     using UnityEngine.UI;

@@ -1,5 +1,4 @@
 using Ui.Utils.ASelector;
-using Ui.Utils.ASelector.Translators;
 using UnityEngine;
 using UnityEngine.UI;
 using Map.Objects.Characters;

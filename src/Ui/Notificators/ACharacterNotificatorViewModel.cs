@@ -31,7 +31,7 @@ namespace Ui.Notificators
         [Inject]
         private Services.CharacterMenuClosedSignal _characterMenuClosedSignal;
 
-        private ChatMessage _chatMessage;
+        private Services.ChatService.ChatMessage _chatMessage;
 
         public PlayerCharacterViewModel TargetedPlayerCharacterViewModelForCharacterMenu;
 
@@ -65,7 +65,7 @@ namespace Ui.Notificators
             _characterMenuClosedSignal += CharacterMenuClosedSignal;
         }
 
-        private void LocalOnMessageAdded(ChatMessage chatMessage)
+        private void LocalOnMessageAdded(Services.ChatService.ChatMessage chatMessage)
         {
             // Stored for every message, including ones from other characters, so a long press
             // opens chat at the latest local message seen.

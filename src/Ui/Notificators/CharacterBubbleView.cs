@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using Assets.Scripts.Components;
 using Assets.Scripts.Ui;
 using DG.Tweening;
 using UnityEngine;
@@ -75,12 +74,12 @@ namespace Ui.Notificators
 
 			// Uses the bubble's own screen depth so the cursor-to-bubble offset stays constant
 			// during the drag.
-			_offset = gameObject.transform.position - Camera.main.ScreenToWorldPoint( new Vector3( Input.mousePosition.x, Input.mousePosition.y, _initialScreenPosition.z ) );
+			_offset = gameObject.transform.position - Camera.main.ScreenToWorldPoint( new Vector3( UnityEngine.Input.mousePosition.x, UnityEngine.Input.mousePosition.y, _initialScreenPosition.z ) );
 		}
 
 		public void OnDrag( PointerEventData eventData )
 		{
-			Vector3 currentScreenSpace = new Vector3( Input.mousePosition.x, Input.mousePosition.y, _initialScreenPosition.z );
+			Vector3 currentScreenSpace = new Vector3( UnityEngine.Input.mousePosition.x, UnityEngine.Input.mousePosition.y, _initialScreenPosition.z );
 			Vector3 currentPosition = Camera.main.ScreenToWorldPoint( currentScreenSpace ) + _offset;
 
 			// Only x follows the pointer; this is a horizontal swipe.

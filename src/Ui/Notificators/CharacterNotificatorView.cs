@@ -1,4 +1,3 @@
-using Assets.Scripts.Components;
 using Assets.Scripts.Ui;
 using DG.Tweening;
 using UnityEngine;

@@ -1,5 +1,4 @@
 using System;
-using Messenger;
 using UnityEngine.EventSystems;
 using Utils;
 

@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Services.Network.Api.Department.Responses;
 using Services.Office;
-using Services.Resources;
 using Ui.Base;
 using Ui.Department;
 using Ui.Mainscreen;

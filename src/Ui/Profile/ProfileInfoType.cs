@@ -1,6 +1,3 @@
-using GameServices.ProfileService.API;
-using GameServices.ProfileService.API.Data;
-using Messenger;
 
 namespace Ui.Profile
 {

@@ -4,6 +4,7 @@ using System.Linq;
 using Assets.Scripts.Services;
 using Services.Network.Responses.Base;
 using Assets.Scripts.Ui;
+using Map.Objects.Characters;
 using ModestTree;
 using Services;
 using Services.Events;

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using Assets.OnlyLegends.Scripts.Utils;
 using Services;
 using Services.Events;
 using Services.Localization;

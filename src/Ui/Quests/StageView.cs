@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Mopsicus.Base;
 using Services;
 using Services.Location;
 using Services.Localization;

@@ -1,4 +1,4 @@
-using Common.ResourceProvider;
+using static Common.ResourceProvider;
 
 namespace Ui.Quotes
 {

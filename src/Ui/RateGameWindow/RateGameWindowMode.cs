@@ -1,4 +1,3 @@
-using Messenger;
 using Ui.Utils;
 
 namespace Ui.RateGameWindow

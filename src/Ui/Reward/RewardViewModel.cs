@@ -1,11 +1,8 @@
 using System;
 using Ui.Base;
-using Ui.Currency;
-using Ui.CurrencyExchange;
 using Ui.Item;
 using Zenject;
 using Services;
-using Services.Analytics;
 using Services.Localization;
 using Services.Network.Responses.MultiplayerService;
 using UnityEngine;

@@ -2,7 +2,6 @@ using Services.Network.Responses.MultiplayerService;
 using Ui.Base;
 using Services.Network.Responses.Base;
 using Services.Network;
-using Services.Questing.QuestRewardParameters;
 
 namespace Ui.Reward
 {

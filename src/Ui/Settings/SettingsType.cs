@@ -1,4 +1,3 @@
-using Messenger;
 
 namespace Ui.Settings
 {

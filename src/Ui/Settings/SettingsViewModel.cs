@@ -1,11 +1,8 @@
 using System;
 using System.Collections.Generic;
 using Facebook.Unity;
-using Fabric;
 using Ui.ActionMenu;
-using Ui.Analytics;
 using Ui.Base;
-using Ui.Dancer;
 using Ui.Language;
 using UnityEngine;
 using Zenject;
@@ -15,8 +12,6 @@ using Services.Social.Facebook;
 using Services.Sound;
 using Services.UserOptionsService;
 using Ui.FAQ;
-using Ui.TermsOfUse;
-using Ui.PrivacyPolicy;
 
 namespace Ui.Settings
 {

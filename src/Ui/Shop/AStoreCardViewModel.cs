@@ -3,7 +3,7 @@ using Services;
 using Services.Dialogs;
 using Services.Localization;
 using Services.Network.Responses;
-using Services.Network.Responses.GetStoreResponse;
+using static Services.Network.Responses.GetStoreResponse;
 using Services.Store;
 using Ui.Base;
 using Ui.Mainscreen;

@@ -1,6 +1,3 @@
-using GameServices.ProductsService.API;
-using GameServices.ReferralService.API;
-using Messenger;
 using Utils;
 
 namespace Ui.Shop

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using Assets.Scripts.Services.Network;
 using Common;
 using Ui.ActionMenu;
 using ModestTree;

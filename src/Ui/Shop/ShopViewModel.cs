@@ -4,7 +4,6 @@ using System.Linq;
 using Services;
 using Services.Network;
 using Services.Network.Responses;
-using Services.Shop;
 using Services.Social.Facebook;
 using UnityEngine;
 using Ui.Base;

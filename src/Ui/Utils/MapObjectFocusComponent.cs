@@ -1,4 +1,3 @@
-using API.Responses.BuildingInfoModels;
 using Isometric;
 using Services;
 using UnityEngine;

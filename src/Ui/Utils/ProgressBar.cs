@@ -1,4 +1,3 @@
-using Ui.MenuWindows.CharacterMenu;
 using UnityEngine;
 
 namespace Ui.Utils

@@ -1,7 +1,7 @@
 using System.Linq;
 using Map;
 using Map.Objects.Characters;
-using Services.Location.LocationContentFuture;
+using static Services.Location.LocationContentFuture;
 using Services.Skinning;
 
 namespace Utils.Monitoring

@@ -1,4 +1,4 @@
-using Services.Location.LocationContentFuture;
+using static Services.Location.LocationContentFuture;
 
 namespace Utils.Monitoring
 {

@@ -1,7 +1,7 @@
 using System.Linq;
 using Map;
 using Map.Objects.Static;
-using Services.Location.LocationContentFuture;
+using static Services.Location.LocationContentFuture;
 
 namespace Utils.Monitoring
 // ReSharper disable once CheckNamespace

@@ -1,6 +1,5 @@
 using Isometric;
 using Map;
-using Map.Events;
 using Map.Objects.Characters;
 using Services;
 using Zenject;

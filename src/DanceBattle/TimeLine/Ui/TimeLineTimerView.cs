@@ -2,7 +2,6 @@ using System.Collections;
 using DanceBattle.Signals;
 using DanceBattle.TimeLine.DataModel;
 using DanceBattle.TimeService;
-using NGUtils;
 using TMPro;
 using UnityEngine;
 using Zenject;

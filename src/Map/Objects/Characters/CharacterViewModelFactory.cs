@@ -1,9 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
-using Scripts.Map.Objects;
 using Services.Definitions;
 using Services.Inventory;
-using Services.Network.Parsers;
 using Services.Network.Responses;
 using Skinning.BodyParts;
 using Skinning.Clothes;

@@ -4,7 +4,6 @@ using Input.ObjectsInteraction;
 using Isometric;
 using UnityEngine;
 using UnityEngine.EventSystems;
-using Utils.Extensions;
 using Zenject;
 
 namespace Map.Objects.Static

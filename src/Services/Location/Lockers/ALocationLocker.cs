@@ -1,6 +1,6 @@
 using System;
 using Assets.Scripts.Services;
-using Common.ResourceProvider;
+using static Common.ResourceProvider;
 using Newtonsoft.Json;
 using UnityEngine;
 using Zenject;

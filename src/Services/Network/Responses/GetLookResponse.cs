@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using System.Collections.Generic;
-using Skinning.Interfaces;
 using Map.Objects.Characters;
 
 namespace Services.Network.Responses

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
- using Services.Objects.Models;
 
  namespace Services.Network.Responses
 {

@@ -1,5 +1,4 @@
 using Services.Quests.Data;
-using Ui.Home;
 using Ui.Mainscreen;
 using Zenject;
 

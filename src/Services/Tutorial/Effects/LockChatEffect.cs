@@ -1,6 +1,5 @@
 using Input;
 using Newtonsoft.Json;
-using UI.Chat;
 using Ui;
 using Utils.Locker;
 using Zenject;

@@ -16,7 +16,6 @@ using Map.Objects.Characters;
 using Ui.Menu;
 using Ui.Chat;
 using Ui.Profile;
-using Map.Objects.Objects;
 using Services.Location;
 using Ui.Base;
 

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Core.Base;
 using Services;
 using Services.ChatService;
 using Services.Localization;
@@ -19,7 +18,6 @@ using Ui.Chat;
 using Services.Location;
 using System;
 using static Ui.Menu.ListMenuViewOptions;
-using Ui.Custom.Visual_Commands;
 using static Services.Location.LocationService;
 
 namespace Ui.Chat.ChatPanel

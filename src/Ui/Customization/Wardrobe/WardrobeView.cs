@@ -1,6 +1,5 @@
-using Services.CategoriesService;
+using static Services.CategoriesService;
 using Ui.Base;
-using Ui.Customization.Appearance;
 using Ui.Utils;
 
 namespace Ui.Customization.Wardrobe

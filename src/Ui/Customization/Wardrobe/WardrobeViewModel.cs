@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using Map.Objects.Characters;
-using Services.CategoriesService;
+using static Services.CategoriesService;
 using Services.Inventory;
 using Services.Network;
 using Services.Network.Responses;

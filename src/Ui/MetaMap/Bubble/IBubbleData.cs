@@ -1,5 +1,5 @@
 using System;
-using Common.ResourceProvider;
+using static Common.ResourceProvider;
 using UnityEngine;
 
 namespace Ui.MetaMap.Bubble

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using DG.Tweening;
 using Network.Responses;
-using Network.Responses.BundleOpeningResponse;
+using static Network.Responses.BundleOpeningResponse;
 using Services;
 using Services.CharactersInteractions;
 using Services.Definitions;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Assets.Scripts.Services;
-using Assets.Scripts.Services.Network;
 using Network.Responses;
 using Services;
 using Services.Network;

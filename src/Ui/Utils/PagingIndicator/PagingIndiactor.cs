@@ -1,5 +1,4 @@
 using DG.Tweening;
-using Ui.AssetHandlers;
 using Ui.Utils.FutureHandlers;
 using UnityEngine;
 using UnityEngine.UI;

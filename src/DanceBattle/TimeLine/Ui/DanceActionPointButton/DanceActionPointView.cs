@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using DanceBattle.TimeLine.Ui.TimeLine;
 using EnhancedUI.EnhancedScroller;
-using EnhancedUI.EnhancedScroller.EnhancedUiExtension;
-using Localization;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

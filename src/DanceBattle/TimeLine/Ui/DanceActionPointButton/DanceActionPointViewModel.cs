@@ -1,6 +1,5 @@
 using DanceBattle.Signals;
 using DanceBattle.TimeLine.DataModel;
-using Localization;
 using UnityEngine;
 using Utils;
 

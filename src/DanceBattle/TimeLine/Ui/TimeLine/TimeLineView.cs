@@ -1,8 +1,6 @@
 using DanceBattle.Signals;
 using DanceBattle.TimeLine.Ui.DanceActionPointButton;
 using DanceBattle.TimeLine.Ui;
-using DanceBattle.WalletPopup.Ui;
-using NGUtils;
 using Services.Definitions;
 using UnityEngine;
 using UnityEngine.Assertions;
