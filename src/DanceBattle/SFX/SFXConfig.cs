@@ -1,4 +1,4 @@
-using DanceBattle.Utils.Serialization;
+using Utils.Serialization;
 using System.Collections.Generic;
 using Newtonsoft.Json;
 

@@ -61,7 +61,7 @@ namespace Services.Dialogs
             _dialogs = dialogs;
             foreach (var quest in _questsManager.Quests)
             {
-                if (quest.QuestData.Status == ItemQuestStatus.Inited)
+                if (quest.QuestData.Status == Services.Quests.SocketEventsData.Status.Active)
                 {
                     OnQuestAdded(quest);
                 }
@@ -86,7 +86,7 @@ namespace Services.Dialogs
         private void OnQuestOnDataChanged(Quest quest)
         {
             // A finish dialog is only offered once the quest has left the Inited status.
-            if (quest.QuestData.Status == ItemQuestStatus.Inited || string.IsNullOrEmpty(quest.QuestData.Def.FinishDialogGraph)) return;
+            if (quest.QuestData.Status == Services.Quests.SocketEventsData.Status.Active || string.IsNullOrEmpty(quest.QuestData.Def.FinishDialogGraph)) return;
             TryShowGraph(_dialogGraphFactory.Create(_dialogs[quest.QuestData.Def.FinishDialogGraph], quest.QuestData.Def.FinishDialogGraph), quest);
         }
         
@@ -160,7 +160,7 @@ namespace Services.Dialogs
         public void ShowDialogForNpc(string npcBaseId)
         {
             Stage stage = null;
-            if (!_questsManager.Quests.Any(i => i.QuestData.Status == ItemQuestStatus.Inited && (stage = i.Stages.FirstOrDefault(j => QuestDialogStage(j, npcBaseId))) != null))
+            if (!_questsManager.Quests.Any(i => i.QuestData.Status == Services.Quests.SocketEventsData.Status.Active && (stage = i.Stages.FirstOrDefault(j => QuestDialogStage(j, npcBaseId))) != null))
                 throw new ArgumentNullException("There is no active quest with this char");
             
             _npcId = npcBaseId;
@@ -170,7 +170,7 @@ namespace Services.Dialogs
 
         public bool HavingNpcDialog(string npcBaseId)
         {
-            return _questsManager.Quests.Any(i => i.QuestData.Status == ItemQuestStatus.Inited
+            return _questsManager.Quests.Any(i => i.QuestData.Status == Services.Quests.SocketEventsData.Status.Active
                                                   && i.Stages.Any(j => QuestDialogStage(j, npcBaseId)));
         }
 
@@ -180,7 +180,7 @@ namespace Services.Dialogs
         /// </summary>
         private static bool QuestDialogStage(Stage stage, string npcBaseId)
         {
-            return stage.StageData.Status == ItemQuestStatus.Inited &&
+            return stage.StageData.Status == Services.Quests.SocketEventsData.Status.Active &&
                          stage.StageData.Def.ActionType == ActionType.TYPE_INTERACT_NPC &&
                          stage.StageData.Def.ActionTarget.Any(k =>k == npcBaseId );
         }

@@ -76,7 +76,7 @@ namespace Services.Location
 					state2.wear_items,
 					state2.body_items,
 					new Vector2Int((int) state1.coords.x, (int) state1.coords.y),
-					state2.sex == 0 ? CharacterGender.F : CharacterGender.M), state2.cid, null, null);
+					state2.sex == 0 ? CharacterGender.Female : CharacterGender.Male), state2.cid, null, null);
 				characters.Add(vm);
 
 				// Runs once per character, after its view model is added.

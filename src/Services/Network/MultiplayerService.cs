@@ -8,6 +8,7 @@ using Services.Network.Messages;
 using Services.Network.Responses;
 using Services.Network.Responses.MultiplayerService;
 using Services.Quests.SocketEventsData;
+using Network.Responses;
 using SocketIO;
 using System;
 using System.Collections;

@@ -4,6 +4,7 @@ using Newtonsoft.Json;
 using Services.Network.Responses;
 using Services.Quests.Data;
 using Utils.Serialization;
+using MultiplayerService = Services.Network.Responses.MultiplayerService;
 
 namespace Services.Quests
 {

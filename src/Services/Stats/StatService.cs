@@ -8,6 +8,7 @@ using UnityEngine.Purchasing;
 using Utils;
 using Zenject;
 using Newtonsoft.Json;
+using SocketEventsData = Services.Quests.SocketEventsData;
 
 namespace Services.Stats
 {

@@ -5,7 +5,7 @@ namespace Ui.CollectionsList
     using TMPro;
     using UnityEngine;
     using UnityEngine.UI;
-    using Utils;
+    using global::Utils;
     
     /// <summary>
     /// One card in a four-card row; shows a collection's name, preview sprite, and either a

@@ -5,7 +5,7 @@ namespace Ui.CollectionsList
     using Services.CollectionsService;
     using Services.Resource;
     using UnityEngine;
-    using Utils;
+    using global::Utils;
     
     /// <summary>
     /// Per-collection data shared by every rebuilt list, so the preview load and click handler

@@ -3,7 +3,7 @@ namespace Ui.Leaderboard {
     using System.Collections;
     using Services.Localization;
     using UnityEngine;
-    using Utils;
+    using global::Utils;
 
     public class GenericTimerComponent : MonoBehaviour {
         [SerializeField] TMPro.TextMeshProUGUI _timerView;

@@ -10,6 +10,7 @@ using Services.Quests.Data;
 using Ui.Base;
 using UnityEngine;
 using Zenject;
+using SocketEventsData = Services.Quests.SocketEventsData;
 
 namespace Ui.Quests {
     /// <summary>

@@ -10,6 +10,7 @@ using UnityEngine.UI;
 using Ui.Department;
 using Ui.Utils;
 using Zenject;
+using SocketEventsData = Services.Quests.SocketEventsData;
 
 namespace Ui.Quests
 {

@@ -2,6 +2,7 @@ using System.Linq;
 using Services.Network.Responses;
 using UnityEngine;
 using Zenject;
+using MultiplayerService = Services.Network.Responses.MultiplayerService;
 
 namespace Map.Objects.Characters
 {

@@ -4,6 +4,7 @@ using Services.Stats;
 using UnityEngine;
 using Zenject;
 using DanceBattle.Services;
+using MultiplayerService = Services.Network.Responses.MultiplayerService;
 
 namespace Map.Objects.Characters
 {

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using Newtonsoft.Json;
 using Services.Network.Responses;
 using Utils.Serialization;
+using MultiplayerService = Services.Network.Responses.MultiplayerService;
 
 namespace Services.Quests.Data
 {
