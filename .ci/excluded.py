@@ -69,6 +69,9 @@ def reason(errs):
         return f"needs {n}, " + ("declared in an excluded file" if n in DECLARED else "a missing project type or namespace")
     return f"{code}: {msg}"[:160]
 
+FIRST = set(p[len("src/"):] for p in subprocess.run(["git", "ls-tree", "-r", "--name-only", subprocess.run(
+    ["git", "rev-list", "--max-parents=0", "HEAD"], capture_output=True, text=True).stdout.split()[0], "src/"], capture_output=True, text=True).stdout.split())
+
 def main():
     before = read()
     ex = {} if "--all" not in sys.argv else {}
@@ -87,7 +90,7 @@ def main():
         if not new:
             print(out[-3000:]); sys.exit("errors in excluded files?")
         for p, e in new.items():
-            ex[p] = reason(e)
+            ex[p] = reason(e) if p in FIRST else "added file; " + reason(e)
         write(ex)
         print(f"excluded {len(ex)}", flush=True)
     regress = [p for p in ex if p not in before and before]

@@ -39,4 +39,34 @@ public static class TransformExtensions
             Object.Destroy(child.gameObject);
         }
     }
+
+    public static float GetWidth(this RectTransform rectTransform)
+    {
+        return rectTransform.rect.width;
+    }
+
+    public static float GetHeight(this RectTransform rectTransform)
+    {
+        return rectTransform.rect.height;
+    }
+
+    /// <summary>
+    /// Sets the width the rect shows, whatever its anchors.
+    /// </summary>
+    public static void SetWidth(this RectTransform rectTransform, float width)
+    {
+        rectTransform.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, width);
+    }
+
+    /// <summary>
+    /// Puts the pivot and both anchors at the same normalized point, keeping the rect's size.
+    /// </summary>
+    public static void SetPivotAndAnchors(this RectTransform rectTransform, Vector2 point)
+    {
+        var size = rectTransform.rect.size;
+        rectTransform.pivot = point;
+        rectTransform.anchorMin = point;
+        rectTransform.anchorMax = point;
+        rectTransform.sizeDelta = size;
+    }
 }

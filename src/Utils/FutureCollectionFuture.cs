@@ -57,5 +57,35 @@ namespace Utils
             IsCancelled = true;
             Cancelled(this);
         }
+
+        public FutureCollectionFuture(IEnumerable<IFuture<T>> futures)
+        {
+            _futures = new HashSet<IFuture<T>>(futures);
+            foreach (var future in _futures)
+            {
+                future.Completed += OnFutureCompleted;
+                future.Cancelled += OnFutureCancelled;
+            }
+
+            // Futures that settled before this one was made raise nothing more, so their state is
+            // checked now; an empty set completes at once.
+            if (_futures.Any(x => x.IsCancelled))
+            {
+                Unsubscribe();
+                DoCancel();
+                return;
+            }
+
+            TryComplete();
+        }
+
+        private void Unsubscribe()
+        {
+            foreach (var future in _futures)
+            {
+                future.Completed -= OnFutureCompleted;
+                future.Cancelled -= OnFutureCancelled;
+            }
+        }
     }
 }

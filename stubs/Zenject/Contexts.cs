@@ -265,3 +265,17 @@ namespace Zenject.Internal
     {
     }
 }
+
+namespace ModestTree
+{
+    public static class LinqExtensions
+    {
+        public static void ForEach<T>(this IEnumerable<T> source, Action<T> action)
+        {
+            foreach (var item in source)
+            {
+                action(item);
+            }
+        }
+    }
+}

@@ -34,6 +34,21 @@ namespace Assets.Scripts
         }
 
         /// <summary>
+        /// Runs the next interruptor, which calls Continue again when it is done; with none left,
+        /// runs the action.
+        /// </summary>
+        public void Continue()
+        {
+            if (_interruptorsQueue.Count > 0)
+            {
+                _interruptorsQueue.Dequeue()();
+                return;
+            }
+
+            _action();
+        }
+
+        /// <summary>
         /// Interrupt drops all pending interruptors but does not cancel the action.
         /// </summary>
         public void Interrupt()

@@ -84,7 +84,7 @@ namespace Services.Network
             CharacterLookupChangedMapper = GenerateMapper(ref LookupUpdated, data => data.cid);
             PrivateChatMessageEventMapper = GenerateMapper(ref PrivateChatMessageReceived, data => data.sender_id);
 
-            ItemReceivedEventMapper = GenerateMapper(ref ItemReceived, data => data.ItemReceivedData);
+            ItemReceivedEventMapper = GenerateMapper<ItemReceivedResponse, ItemReceivedResponse.ItemId>(ref ItemReceived, data => data.ItemReceivedData);
 
             // Each lambda reads the event field only when a message arrives, so handlers added
             // after construction are still invoked. Keys must match the server's event names

@@ -7,8 +7,8 @@ namespace Services.Notifications {
 	using UnityEngine.EventSystems;
 	using UnityEngine.UI;
 
-	[ViewDefinition(path: "Ui/Notifications/Notification",
-	                name: "notification")]
+	[ViewDefinition(prefabPath: "Ui/Notifications/Notification",
+	                id: "notification")]
 	public class NotificationView : AView<NotificationViewModel>, IDragHandler, IBeginDragHandler, IEndDragHandler {
 		[SerializeField] private Image _avatarBackgroundImage;
 		[SerializeField] private Material _avatarMaterial;

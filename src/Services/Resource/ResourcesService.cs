@@ -191,5 +191,25 @@ namespace Services.Resource
                 _assets[bundleName][keypair.Key] = keypair.Value;
             }
         }
+
+        private void OnFutureCompleted<T>(IFuture<IEnumerable<KeyValuePair<string, T>>> future) where T : Object
+        {
+            future.Completed -= OnFutureCompleted;
+            future.Cancelled -= OnFutureCancelled;
+            var query = _loading.First(pair => pair.Value == future).Key;
+            _loading.Remove(query);
+            _loaded[query] = future;
+            CacheAssets(query.BundleName, future.Result);
+        }
+
+        private void OnFutureCancelled<T>(IFuture<IEnumerable<KeyValuePair<string, T>>> future) where T : Object
+        {
+            future.Completed -= OnFutureCompleted;
+            future.Cancelled -= OnFutureCancelled;
+            var query = _loading.First(pair => pair.Value == future).Key;
+            // Not kept, so the same query is tried again next time.
+            _loading.Remove(query);
+            UnityEngine.Debug.LogError(string.Format("[ResourcesService] Failed to load: {0}", query));
+        }
     }
 }

@@ -42,5 +42,22 @@ namespace Services.Resource
         public event Action<Utils.IFuture<T>> Completed = delegate { };
 
         public event Action<Utils.IFuture<T>> Cancelled = delegate { };
+
+        private void OnFutureCompleted(Utils.IFuture<System.Collections.Generic.IEnumerable<System.Collections.Generic.KeyValuePair<string, T>>> future)
+        {
+            future.Completed -= OnFutureCompleted;
+            future.Cancelled -= OnFutureCancelled;
+            Result = future.Result.First().Value;
+            IsCompleted = true;
+            Completed(this);
+        }
+
+        private void OnFutureCancelled(Utils.IFuture<System.Collections.Generic.IEnumerable<System.Collections.Generic.KeyValuePair<string, T>>> future)
+        {
+            future.Completed -= OnFutureCompleted;
+            future.Cancelled -= OnFutureCancelled;
+            IsCancelled = true;
+            Cancelled(this);
+        }
     }
 }

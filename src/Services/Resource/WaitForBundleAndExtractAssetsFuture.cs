@@ -93,5 +93,22 @@ namespace Services.Resource
             IsCancelled = true;
             Cancelled(this);
         }
+
+        private void OnAssetsCompleted(IFuture<IEnumerable<KeyValuePair<string, T>>> assetsFuture)
+        {
+            assetsFuture.Completed -= OnAssetsCompleted;
+            assetsFuture.Cancelled -= OnAssetsCancelled;
+            Result = assetsFuture.Result;
+            IsCompleted = true;
+            Completed(this);
+        }
+
+        private void OnAssetsCancelled(IFuture<IEnumerable<KeyValuePair<string, T>>> assetsFuture)
+        {
+            assetsFuture.Completed -= OnAssetsCompleted;
+            assetsFuture.Cancelled -= OnAssetsCancelled;
+            IsCancelled = true;
+            Cancelled(this);
+        }
     }
 }

@@ -10,5 +10,6 @@ namespace Ui.Base
   {
     event Action<IView> Closed;
     GameObject gameObject { get; }
+    void Close();
   }
 }

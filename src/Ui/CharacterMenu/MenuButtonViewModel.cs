@@ -20,7 +20,7 @@ namespace Ui.CharacterMenu
 		/// With no strategy the button counts as active, so callers pass a false dummy to grey a
 		/// button out.
 		/// </summary>
-		public MenuButtonViewModel(string nameKey, string spriteName, Action activeHandler, Action inactiveHandler, AValueStrategy<bool> activeStrategy, string id = "")
+		public MenuButtonViewModel(string nameKey, string spriteName, Action activeHandler, Action inactiveHandler, AValueStrategy<bool> activeStrategy, string id)
 		{
 			Id = id;
 			if (activeStrategy == null)

@@ -8,7 +8,7 @@ namespace Ui.StartDanceBattle
 {
 	[ViewDefinition(
 		prefabPath: "Ui/Windows/StartDanceBattle",
-		windowGroupType: "games")]
+		id: "games")]
 	public class StartDanceBattleView : AView<StartDanceBattleViewModel>, IClosable
 	{
 		[SerializeField]

@@ -285,5 +285,23 @@ namespace Ui.Utils.ASelector
             Value.Value = Buttons[currentIndex - 1].Value;
             
         }
+
+        /// <summary>
+        /// The up and down arrows show only while the container holds more buttons than fit.
+        /// </summary>
+        private void OnButtonsContainerSiblingsCountChanged()
+        {
+            var container = (_placeholder != null) ? _placeholder : transform;
+            var scrollable = container.childCount > AcceptableButtonsCount;
+            if (_buttonUp != null)
+            {
+                _buttonUp.gameObject.SetActive(scrollable);
+            }
+
+            if (_buttonDown != null)
+            {
+                _buttonDown.gameObject.SetActive(scrollable);
+            }
+        }
     }
 }
