@@ -110,6 +110,17 @@ namespace Services.ChatService
         /// The event covers every interlocutor, so only changes for this conversation trigger a
         /// recount.
         /// </summary>
+        /// <summary>
+        /// A private message from this interlocutor: it is added, counts as unviewed, and the
+        /// conversation is shown again.
+        /// </summary>
+        private void MultiplayerServiceOnChatMessageReceived(GetChatMessagesResponse.ChatMessage message)
+        {
+            AddMessage(ToChatMessage(message));
+            UnviewedChatMessagesCount.Value++;
+            InvokeRefreshSignal();
+        }
+
         private void ViewedPrivateChatMessagesServiceOnLastViewDateTimeChanged(
             System.Collections.Generic.KeyValuePair<int, DateTime> keyValuePair)
         {

@@ -8,7 +8,7 @@ using Map.Objects.Characters;
 using Services;
 using Services.CharactersInteractions;
 using Services.ChatService;
-using Services.ChatService.Interlocutor;
+using static Services.ChatService.Interlocutor;
 using Services.Definitions;
 using Services.Localization;
 using Services.Notifications;
