@@ -69,7 +69,7 @@ namespace Installers
         private void ZeroSceneInitQueueControllerOnTaskFailed(IInitializeTask<InitializeErrorInfo> initializeTask) {
             var yesNoViewOptions = new YesNoDialogViewOptions(initializeTask.ErrorInfo.ErrorHeaderText, initializeTask.ErrorInfo.ErrorMessageText,
                                                               initializeTask.ErrorInfo.ErrorButtonText, initializeTask.ErrorInfo.ButtonPressed,
-                                                              ButtonColor: ButtonColor.Green, StopActionButtonColor: ButtonColor.Red);
+                                                              yesButtonColor: ButtonColor.Green, noButtonColor: ButtonColor.Red);
 
             // Requires an object named "OverLoadingConvas" in the scene; Find returns null without
             // it, and .transform then throws.

@@ -320,9 +320,9 @@ namespace Services
         {
             _uiManager.ShowWindow<ShopView>(
                 new ShopViewOptions(
-                    type: ShopType.Shop, 
-                    initialOfferType: OfferType.Bucks, 
-                    onExitCalled : () => {
+                    shopType: ShopType.Shop, 
+                    offerType: OfferType.Bucks, 
+                    closeAction : () => {
                         if (_characterStateService.CharacterStatsModel.Bucks >= amount) {
                             buyAction ();
                         } else {

@@ -169,10 +169,10 @@ namespace Services
             // Only Yes is offered; accepting opens the gift shop, closing or rejecting just
             // forgets the guid.
             var guid = _notifications.ShowNotification(new NotificationShowOptions(NotificationType.Yes,
-                Color.gray, onRejected: null, header: headerKey, message: message,
-                icon: _images.GetSprite(ImageManager.SpriteType.InteractionMenu, "icon_gift_bundle"),
-                customIconMode: NotificationShowOptions.IconModeEnum.Icon,
-                colorSet: _resourceProvider.GiftNotificationButtonSpriteSet));
+                Color.gray, headerLocalizationKey: headerKey, message: message,
+                titleImageSprite: _images.GetSprite(ImageManager.SpriteType.InteractionMenu, "icon_gift_bundle"),
+                iconMode: NotificationShowOptions.IconModeEnum.Icon,
+                yesButtonSpriteSet: _resourceProvider.GiftNotificationButtonSpriteSet));
 
             _ourNotifications.Add(guid);
         }

@@ -25,7 +25,8 @@ namespace Network.Responses
             [EnumMember(Value = "bodyPart")] Object,
             [EnumMember(Value = "object")] Subject,
             [EnumMember(Value = "currency")] Currency,
-            [EnumMember(Value = "interaction")] Interaction
+            [EnumMember(Value = "interaction")] Interaction,
+            [EnumMember(Value = "card")] Card
         }
 
         public class ConvertedItemData

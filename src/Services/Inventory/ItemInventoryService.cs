@@ -6,6 +6,7 @@ using Map.Objects.Static;
 using Map.Objects.Static.Definitions;
 using Newtonsoft.Json;
 using Services.Definitions;
+using Services.Network.Responses;
 using Services.StuffObtainigService;
 using Skinning.BodyParts;
 using Skinning.Clothes;
@@ -43,6 +44,25 @@ namespace Services.Inventory
 
         public ItemInventoryService()
         {
+        }
+
+        /// <summary>
+        /// Builds every item from the definitions and the owned tickets, then gives each interior
+        /// item the home's usage counts.
+        /// </summary>
+        public void Init(GetCharacterInventoryResponse.InventoryData inventoryData, InteriorItem.LocationData locationData)
+        {
+            _clothes = MakeItems(inventoryData.Clothes, _definitionService.ClothesDefinitions, ref _clothesDictionary, it => _clothesFactory.Create(it)).Cast<ClothItem>().ToList();
+            _bodyParts = MakeItems(inventoryData.Bodyparts, _definitionService.BodyPartDefinitions, ref _bodyPartsDictionary, it => _bodypartsFactory.Create(it)).Cast<BodypartItem>().ToList();
+            _interiorItems = MakeItems(inventoryData.Objects, _definitionService.Staticobjects, ref _objectsDictionary, it => _interiorFactory.Create(it)).Cast<InteriorItem>().ToList();
+            _interiorItems.ForEach(it => it.InitLocationData(locationData));
+
+            _itemTypeMapping = new Dictionary<ItemType, Dictionary<KeyValuePair<string, string>, Ui.Customization.IItem>>
+            {
+                { ItemType.Subject, _clothesDictionary },
+                { ItemType.Bodypart, _bodyPartsDictionary },
+                { ItemType.Object, _objectsDictionary }
+            };
         }
 
         /// <summary>

@@ -36,6 +36,32 @@ namespace Services.Location
 		/// Unsubscribes first so a loader that reports more than once cannot complete or cancel
 		/// this future twice.
 		/// </summary>
+		/// <summary>
+		/// Loads the full state of the characters in the location; with none there, it completes at
+		/// once.
+		/// </summary>
+		public CharacterModelsFuture(IEnumerable<VisitLocationResponse.CharacterState> characters,
+			Func<IEnumerable<int>, UrlLoader<GetCharacterStateResponse>> provider,
+			CharacterViewModelFactory viewModelViewModelFactory,
+			Action<GetCharacterStateResponse.CharacterState> statsHack)
+		{
+			_provider = provider;
+			_viewModelViewModelFactory = viewModelViewModelFactory;
+			_statsHack = statsHack;
+			_states1 = characters.ToDictionary(x => x.id, x => x);
+
+			if (_states1.Count == 0)
+			{
+				_states2 = new Dictionary<int, GetCharacterStateResponse.CharacterState>();
+				DoComplete();
+				return;
+			}
+
+			var loader = _provider(_states1.Keys);
+			loader.Completed += OnLoaderCompleted;
+			loader.Failed += OnLoaderFailed;
+		}
+
 		private void OnLoaderCompleted(UrlLoader<GetCharacterStateResponse> loader)
 		{
 			loader.Completed -= OnLoaderCompleted;

@@ -23,7 +23,7 @@ namespace Services.Notifications {
 		                               string headerLocalizationKey,
 		                               string message,
 		                               Sprite titleImageSprite,
-		                               IconModeEnum iconMode,
+		                               IconModeEnum iconMode = IconModeEnum.Avatar,
 		                               ButtonSpritesSet yesButtonSpriteSet = null,
 		                               ButtonSpritesSet noButtonSpriteSet = null) {
 			IconMode = iconMode;

@@ -23,6 +23,11 @@ namespace Services.StuffObtainigService
         Bodypart,
         
         [EnumMember(Value = "object"), StringValue("object")]
-        Object
+        Object,
+
+        [EnumMember(Value = "location"), StringValue("location")]
+        Location,
+
+        Unknown
     }
 }

@@ -1,6 +1,9 @@
+using System;
+using System.Collections.Generic;
 using Map.Objects;
 using UnityEngine;
 using Ui.Base;
+using Ui.CharacterMenu;
 
 namespace Ui.ActionMenu
 {
@@ -17,5 +20,10 @@ namespace Ui.ActionMenu
 
         public IMapObjectModel MapObjectViewModel { get; private set; }
         public Vector3 Offset { get; private set; }
+
+        /// <summary>
+        /// Asks the open menu to show these buttons instead of its own.
+        /// </summary>
+        public event Action<IEnumerable<MenuButtonViewModel>> OnRedraw = buttons => { };
     }
 }

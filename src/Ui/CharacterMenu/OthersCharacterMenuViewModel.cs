@@ -182,7 +182,7 @@ namespace Ui.CharacterMenu
 				() => _messages.ShowNeutral( "notice_gift_on_cooldown" ),
 				new ActiveStrategy( _defaultMonoBehaviour, def.Id, _cooldowns ),
                 0,
-				valueStrategy: new FreeTextStrategy( _defaultMonoBehaviour, def.Id, _cooldowns, _localization ) );
+				freeText: new FreeTextStrategy( _defaultMonoBehaviour, def.Id, _cooldowns, _localization ) );
 		}
 
 		/// <summary>
@@ -196,8 +196,8 @@ namespace Ui.CharacterMenu
 				"icon_gift_bundle",
 				AppendClose( () => _gifts.SendPaid( _targetId, def.Id, GenerateSendSuccessHandler( _targetId ), OnSendError ) ),
 				active: new DummyStrategy<bool>( true ),
-				softGoods: def.Price.Soft == 0 ? ( int? )null : def.Price.Soft,
-				hardGoods: def.Price.Hard == 0 ? ( int? )null : def.Price.Hard);
+				softPrice: def.Price.Soft == 0 ? ( int? )null : def.Price.Soft,
+				hardPrice: def.Price.Hard == 0 ? ( int? )null : def.Price.Hard);
 		}
 
 		/// <summary>

@@ -11,8 +11,9 @@ namespace Ui.Department
         public event Action TimeIsOver = delegate { };
 
         public TimeBarViewModel(DateTime startDateTime, TimeSpan duration, bool reversed = false,
-            bool withDelayedStart = false)
+            bool withDelayedStart = false, bool restartTimerWhenReachedLimit = false)
         {
+            RestartTimerWhenReachedLimit = restartTimerWhenReachedLimit;
             StartDateTime = startDateTime;
             Duration = duration;
             Reversed = reversed;
@@ -33,6 +34,12 @@ namespace Ui.Department
             set
             {
                 _timeLeft = value;
+                // A restarting timer starts over with the whole duration once it runs out.
+                if (RestartTimerWhenReachedLimit && _timeLeft.TotalSeconds <= 0)
+                {
+                    _timeLeft = Duration;
+                }
+
                 // Fires on every negative set, not just once, unless the handler unsubscribes.
                 if (_timeLeft.TotalSeconds < 0)
                 {
@@ -44,5 +51,7 @@ namespace Ui.Department
         public bool Reversed { get; private set; }
 
         public bool WithDelayedStart { get; private set; }
+
+        public bool RestartTimerWhenReachedLimit { get; private set; }
     }
 }

@@ -1,7 +1,7 @@
 namespace Ui.Item {
     using UnityEngine;
     using UnityEngine.UI;
-    using Utils;
+    using global::Utils;
 
     public class NamedItemView : ItemView {
         [SerializeField] Text _nameText;

@@ -73,7 +73,7 @@ namespace Ui.LoadingUI_Welcome
 
         public void GetPresetsDefinitions()
         {
-            _grafanaService.LogTutorStepStart("welcome_npcdialog_city_mayor", -1, -1, "main");
+            _grafanaService.LogTutorStepStart("welcome_npcdialog_city_mayor", -1, -1, "main", -1);
 
             UrlLoader<GetPresetsDefinitionsResponse> loader = _networkService.GetPresetsDefinitions();
             loader.Completed += OnPresetsDefinitionsLoaderCompleted;
@@ -119,7 +119,7 @@ namespace Ui.LoadingUI_Welcome
         /// </summary>
         public void StartGame()
         {
-            _grafanaService.LogTutorStepComplete("welcome_npcdialog_city_mayor", -1, -1, "main");
+            _grafanaService.LogTutorStepComplete("welcome_npcdialog_city_mayor", -1, -1, "main", -1);
             _splashScreenService.ShowSplash();
             _characterInitialDataReadySignal.Fire(new CharacterInitialData(GenderSelected, PresetSelected.PresetId));
         }

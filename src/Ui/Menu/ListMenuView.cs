@@ -24,7 +24,7 @@ namespace Ui.Menu
 
         protected override void OnViewModelReady()
         {
-            ViewModel.SetViewOptions(ViewOptions);
+            ViewModel.SetViewOptions((ListMenuViewOptions)ViewOptions);
             _buttons = new List<MenuButtonView>();
             ViewModel.ClosingRequired += Close;
 

@@ -166,7 +166,7 @@ namespace Ui.MetaMap
         public bool Locked => _locker != null;
         
         public bool Opened { get; private set; }
-        public bool IsQuestTarget => _questsManager.Quests.Any(i => i.Stages.Any(j => j.StageData.Status == Services.Quests.StageData.StatusType.Active && j.LocationTarget != null && j.LocationTarget.Type == _locationType));
+        public bool IsQuestTarget => _questsManager.Quests.Any(i => i.Stages.Any(j => j.StageData.Status == Services.Quests.SocketEventsData.Status.Active && j.LocationTarget != null && j.LocationTarget.Type == _locationType));
         
         public System.Action NeedRedraw = () => { };
 

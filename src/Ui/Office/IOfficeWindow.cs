@@ -8,7 +8,8 @@ namespace Ui.Office
     {
         ReadyToStart,
         InProgress,
-        ReadyForCollection
+        ReadyForCollection,
+        Base
     }
 
     /// <summary>

@@ -93,7 +93,7 @@ namespace Ui.Settings
             {
                 _userOptionsService.SoundVolume = value;
                 // A test sound is played so the player hears the new level.
-                _soundManager.Play(SoundType.Ui, "test");
+                _soundManager.Play(SoundType.Ui, "test", "Ui");
             }
 
         }

@@ -16,7 +16,8 @@ namespace Ui.Shop
     public enum ShopType
     {
         Shop,
-        Gifts
+        Gifts,
+        Currency
     }
     
     public enum OfferType

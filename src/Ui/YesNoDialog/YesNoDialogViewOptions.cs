@@ -60,8 +60,8 @@ namespace Ui.YesNoDialog
 			ButtonPressedDelegate buttonPressed = null,
 			string noButtonKey = null, object[] mainTextObjects = null, object[] yesButtonObjects = null,
 			object[] noButtonObjects = null, ButtonColor yesButtonColor = ButtonColor.Green,
-			ButtonColor noButtonColor = ButtonColor.Red, Sprite underMainTextSprite = null,
-			Sprite yesButtonIconSprite = null, Sprite noButtonIconSprite = null, WindowMode mode = WindowMode.Auto)
+			ButtonColor noButtonColor = ButtonColor.Red, Sprite iconSprite = null,
+			Sprite iconSpriteYes = null, Sprite noButtonIconSprite = null, WindowMode mode = WindowMode.Auto)
 		{
 			TitleKey = titleKey;
 			MainTextKey = mainTextKey;
@@ -74,10 +74,22 @@ namespace Ui.YesNoDialog
 			ButtonPressed = buttonPressed;
 			YesButtonColor = yesButtonColor;
 			NoButtonColor = noButtonColor;
-			UnderMainTextSprite = underMainTextSprite;
+			UnderMainTextSprite = iconSprite;
 			Mode = mode;
-			YesButtonIconSprite = yesButtonIconSprite;
+			YesButtonIconSprite = iconSpriteYes;
 			NoButtonIconSprite = noButtonIconSprite;
+		}
+
+		/// <summary>
+		/// The same, with the four texts given as one key set.
+		/// </summary>
+		public YesNoDialogViewOptions(KeySet keySet, ButtonPressedDelegate buttonPressed = null,
+			object[] mainTextObjects = null, object[] yesButtonObjects = null, object[] noButtonObjects = null,
+			ButtonColor yesButtonColor = ButtonColor.Green, ButtonColor noButtonColor = ButtonColor.Red,
+			Sprite iconSprite = null, Sprite iconSpriteYes = null, Sprite noButtonIconSprite = null, WindowMode mode = WindowMode.Auto)
+			: this(keySet.TitleKey, keySet.MainTextKey, keySet.YesButtonKey, buttonPressed, keySet.NoButtonKey, mainTextObjects,
+				yesButtonObjects, noButtonObjects, yesButtonColor, noButtonColor, iconSprite, iconSpriteYes, noButtonIconSprite, mode)
+		{
 		}
 
 		public object[] NoButtonObjects { get; set; }

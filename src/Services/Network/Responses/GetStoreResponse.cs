@@ -41,7 +41,8 @@ namespace Services.Network.Responses
             {
                 [Utils.StringValue("real")] Real,
                 [Utils.StringValue("hard_currency")] HardCurrency,
-                [Utils.StringValue("soft_currency")] SoftCurrency
+                [Utils.StringValue("soft_currency")] SoftCurrency,
+                Unknown
             }
             
             public int product_type;

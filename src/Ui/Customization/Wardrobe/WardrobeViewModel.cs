@@ -53,7 +53,7 @@ namespace Ui.Customization.Wardrobe
         }
 
         public override UrlLoader<OkResponse> SaveUrlLoader =>
-                _networkService.SaveCharacterClothes(DummyClothesViewModel.GetAll());
+                _networkService.SaveCharacterClothes(DummyClothesViewModel.GetAll(), 0);
 
         public override IEnumerable<ClothModel> CurrentModelParts =>
                 DummyCharacterViewModel.Clothes.GetAll();
