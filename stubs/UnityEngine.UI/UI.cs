@@ -69,7 +69,7 @@ namespace UnityEngine.UI
         private bool _interactable = true;
 
         public Graphic targetGraphic { get => m_TargetGraphic != null ? m_TargetGraphic : GetComponent<Graphic>(); set => m_TargetGraphic = value; }
-        public Image image { get => targetGraphic as Image; set => targetGraphic = value; }
+        public Image image { get => targetGraphic as Image ?? GetComponent<Image>(); set => targetGraphic = value; }
         public bool interactable { get => _interactable; set => _interactable = value; }
 
         /// <summary>Whether a touch reaches it: interactable and active.</summary>

@@ -108,7 +108,7 @@ namespace UnityEngine
         {
             if (type <= WriteLevel || type == LogType.Exception)
             {
-                lock (Output) Output.WriteLine($"[{type}] {message}");
+                lock (Output) Output.WriteLine($"[{type}] {message}" + (type == LogType.Exception && stackTrace.Length > 0 ? "\n" + stackTrace : ""));
             }
             Application.RaiseLog(message, stackTrace, type);
         }

@@ -39,12 +39,18 @@ namespace UnityEngine
             while (MainThreadQueue.TryDequeue(out var action)) Guard(action);
             SceneManager.ProcessPendingLoads();
 
-            foreach (var b in Snapshot())
+            // Behaviours added by a Start get theirs before this frame's Update too.
+            for (var starting = true; starting;)
             {
-                if (Runs(b) && !b._started)
+                starting = false;
+                foreach (var b in Snapshot())
                 {
-                    b._started = true;
-                    SendMessage(b, "Start");
+                    if (Runs(b) && !b._started)
+                    {
+                        b._started = true;
+                        starting = true;
+                        SendMessage(b, "Start");
+                    }
                 }
             }
             foreach (var b in Snapshot()) if (Runs(b) && b._started) SendMessage(b, "FixedUpdate");

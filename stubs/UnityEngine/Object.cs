@@ -158,6 +158,7 @@ namespace UnityEngine
             component._gameObject = this;
             Serializer.InitializeFields(component, _placeholder ? Serializer.PlaceholderDepth : 0);
             _components.Add(component);
+            if (_placeholder) Serializer.WireHandlers(component);
             foreach (RequireComponent require in componentType.GetCustomAttributes(typeof(RequireComponent), true))
             {
                 foreach (var required in new[] { require.m_Type0, require.m_Type1, require.m_Type2 })

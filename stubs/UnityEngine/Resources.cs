@@ -39,6 +39,12 @@ namespace UnityEngine
 
         public static Object Load(string path, Type systemTypeInstance)
         {
+            // A prefab is one asset whatever type it is asked for by.
+            if ((systemTypeInstance == typeof(Object) || typeof(Component).IsAssignableFrom(systemTypeInstance)) && FindFile(path) == null)
+            {
+                var prefab = (GameObject)Load(path, typeof(GameObject));
+                return systemTypeInstance == typeof(Object) ? prefab : prefab.GetComponent(systemTypeInstance);
+            }
             var key = (path, systemTypeInstance);
             if (Cache.TryGetValue(key, out var cached) && cached != null) return cached;
             var loaded = LoadUncached(path, systemTypeInstance);
@@ -128,19 +134,24 @@ namespace UnityEngine
 
         public static AssetBundle LoadFromMemory(byte[] binary) => new AssetBundle(binary);
 
-        /// <summary>A bundle's content is not art here: when it is a JSON list of asset names, those
-        /// are its names; every asset loads as a blank placeholder.</summary>
-        public string[] GetAllAssetNames()
+        /// <summary>A bundle's content is not art here: it is a JSON object from asset names to the text
+        /// of the text assets (null for any other asset), and every other asset loads as a blank placeholder.</summary>
+        private Dictionary<string, string> Contents
         {
-            try
+            get
             {
-                return JsonConvert.DeserializeObject<string[]>(Encoding.UTF8.GetString(_bytes)) ?? new string[0];
-            }
-            catch (JsonException)
-            {
-                return new string[0];
+                try
+                {
+                    return JsonConvert.DeserializeObject<Dictionary<string, string>>(Encoding.UTF8.GetString(_bytes)) ?? new Dictionary<string, string>();
+                }
+                catch (JsonException)
+                {
+                    return new Dictionary<string, string>();
+                }
             }
         }
+
+        public string[] GetAllAssetNames() => Contents.Keys.ToArray();
 
         public T LoadAsset<T>(string assetName) where T : Object => (T)LoadAsset(assetName, typeof(T));
 
@@ -148,7 +159,9 @@ namespace UnityEngine
         {
             if (!_loaded.TryGetValue((assetName, type), out var asset))
             {
-                asset = Assets.Blank(type, Path.GetFileNameWithoutExtension(assetName), null);
+                asset = type == typeof(TextAsset) && Contents.TryGetValue(assetName, out var text) && text != null
+                    ? new TextAsset(text) { name = Path.GetFileNameWithoutExtension(assetName) }
+                    : Assets.Blank(type, Path.GetFileNameWithoutExtension(assetName), null);
                 _loaded[(assetName, type)] = asset;
             }
             return asset;

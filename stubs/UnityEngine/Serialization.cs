@@ -82,8 +82,12 @@ namespace UnityEngine
         {
             if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
             {
-                if (type.IsAbstract) return null;
+                // A field of an abstract component type held some concrete one: the first by name stands in.
+                if (type.IsAbstract) type = type.Assembly.GetTypes().Where(t => type.IsAssignableFrom(t) && !t.IsAbstract && !t.ContainsGenericParameters).OrderBy(t => t.FullName).FirstOrDefault();
+                if (type == null) return null;
                 var child = new GameObject(name) { _placeholder = true };
+                // A prefab reference is an asset, not a part of the scene: its stand-in stays inactive.
+                if (name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0) child._activeSelf = false;
                 if (owner != null) AttachQuietly(child, owner);
                 else { child._scene?.RemoveRoot(child); child._scene = null; }
                 if (type == typeof(GameObject)) return child;
@@ -115,6 +119,25 @@ namespace UnityEngine
             child.transform._parent = owner.transform;
             owner.transform._children.Add(child.transform);
             child.transform.SetScene(owner._scene);
+        }
+
+        /// <summary>A view added to a blank placeholder prefab gets what the prefab's inspector wiring
+        /// gave it: a button, named after each public handler (On...Click, Clicked, Pressed), that calls it.</summary>
+        internal static void WireHandlers(Component component)
+        {
+            if (!(component is MonoBehaviour)) return;
+            foreach (var method in component.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public))
+            {
+                if (method.GetParameters().Length != 0 || method.IsSpecialName || method.ReturnType != typeof(void) || !method.Name.StartsWith("On")) continue;
+                if (!method.Name.EndsWith("Click") && !method.Name.EndsWith("Clicked") && !method.Name.EndsWith("Pressed")) continue;
+                if (component.transform.Find(method.Name) != null) continue;
+                var child = new GameObject(method.Name) { _placeholder = true };
+                AttachQuietly(child, component.gameObject);
+                child.AddComponent<UI.Button>();
+                var call = child.AddComponent<InspectorCall>();
+                call._target = component;
+                call._method = method.Name;
+            }
         }
 
         /// <summary>Newtonsoft settings that read and write the fields Unity serializes.</summary>
@@ -257,6 +280,19 @@ namespace UnityEngine
                 return copy;
             }
             return value;
+        }
+    }
+
+    /// <summary>A button's call set in the inspector: on Awake it adds a listener that calls the
+    /// target's method by name, so a copy of the prefab calls its own copy of the target.</summary>
+    internal sealed class InspectorCall : MonoBehaviour
+    {
+        [SerializeField] internal Component _target;
+        [SerializeField] internal string _method;
+
+        private void Awake()
+        {
+            GetComponent<UI.Button>().onClick.AddListener(() => _target.GetType().GetMethod(_method, Type.EmptyTypes).Invoke(_target, null));
         }
     }
 }

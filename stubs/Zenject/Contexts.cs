@@ -98,11 +98,11 @@ namespace Zenject
         /// <summary>Injects the MonoBehaviours under the root that no nested context owns, before their Awake.</summary>
         private void InjectOwned(GameObject root)
         {
-            foreach (var component in root.GetComponentsInChildren<MonoBehaviour>(true))
+            foreach (var component in DiContainer.BottomUp(root))
             {
                 if (component is MonoInstallerBase || component == this) continue;
                 if (!Owns(component is GameObjectContext ? component.transform.parent : component.transform)) continue;
-                Container.Inject(component);
+                Container.InjectOnce(component);
             }
         }
 
@@ -110,7 +110,7 @@ namespace Zenject
         {
             for (var t = start; t != null; t = t.parent)
             {
-                var context = t.GetComponent<GameObjectContext>();
+                var context = t.GetComponents<GameObjectContext>().FirstOrDefault();
                 if (context != null) return context == this;
             }
             return true;

@@ -197,7 +197,12 @@ namespace Zenject
                 binding.Building = true;
                 try
                 {
-                    var made = Create(binding, concrete);
+                    // Kept as soon as it is constructed, so members injected later may point back at it.
+                    var made = Create(binding, concrete, early =>
+                    {
+                        binding.Single = early;
+                        if (binding.From == null) _singlesByConcrete[concrete] = early;
+                    });
                     binding.Single = made;
                     if (binding.From == null) _singlesByConcrete[concrete] = made;
                     return made;
@@ -210,9 +215,9 @@ namespace Zenject
             return Create(binding, concrete);
         }
 
-        private object Create(Binding binding, Type concrete)
+        private object Create(Binding binding, Type concrete, Action<object> constructed = null)
         {
-            var made = binding.From != null ? binding.From(this, concrete) : Instantiate(concrete, new object[0], binding.TransformGroup);
+            var made = binding.From != null ? binding.From(this, concrete) : Instantiate(concrete, new object[0], binding.TransformGroup, constructed);
             Track(made);
             return made;
         }
@@ -232,7 +237,7 @@ namespace Zenject
 
         public object Instantiate(Type concrete, IEnumerable<object> extraArgs) => Instantiate(concrete, extraArgs, null);
 
-        private object Instantiate(Type concrete, IEnumerable<object> extraArgs, string transformGroup)
+        private object Instantiate(Type concrete, IEnumerable<object> extraArgs, string transformGroup, Action<object> constructed = null)
         {
             var args = extraArgs.ToList();
             if (typeof(Component).IsAssignableFrom(concrete))
@@ -241,6 +246,7 @@ namespace Zenject
                 go.SetActive(false);
                 go.transform.SetParent(GroupTransform(transformGroup), false);
                 var component = go.AddComponent(concrete);
+                constructed?.Invoke(component);
                 InjectMembers(component, args);
                 go.SetActive(true);
                 return component;
@@ -271,13 +277,14 @@ namespace Zenject
                 }
                 catch (TargetInvocationException e)
                 {
-                    throw e.InnerException ?? e;
+                    System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException ?? e).Throw(); throw;
                 }
             }
             finally
             {
                 _building.Pop();
             }
+            constructed?.Invoke(instance);
             InjectMembers(instance, args);
             return instance;
         }
@@ -313,7 +320,7 @@ namespace Zenject
 
         public void Inject(object injectable, IEnumerable<object> extraArgs) => InjectMembers(injectable, extraArgs.ToList());
 
-        private void InjectOnce(object instance)
+        internal void InjectOnce(object instance)
         {
             if (instance == null || instance is DiContainer) return;
             lock (Injected)
@@ -361,7 +368,7 @@ namespace Zenject
                     }
                     catch (TargetInvocationException e)
                     {
-                        throw e.InnerException ?? e;
+                        System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException ?? e).Throw(); throw;
                     }
                 }
             }
@@ -369,7 +376,18 @@ namespace Zenject
 
         public void InjectGameObject(GameObject gameObject)
         {
-            foreach (var component in gameObject.GetComponentsInChildren<MonoBehaviour>(true)) InjectOnce(component);
+            foreach (var component in BottomUp(gameObject)) InjectOnce(component);
+        }
+
+        /// <summary>The behaviours under an object, children before their parents, as Zenject injects
+        /// them so that a parent's inject method finds its children ready.</summary>
+        internal static IEnumerable<MonoBehaviour> BottomUp(GameObject gameObject)
+        {
+            foreach (Transform child in gameObject.transform)
+            {
+                foreach (var component in BottomUp(child.gameObject)) yield return component;
+            }
+            foreach (var component in gameObject.GetComponents<MonoBehaviour>()) yield return component;
         }
 
         public GameObject InstantiatePrefab(Object prefab) => InstantiatePrefab(prefab, null, new object[0]);
@@ -378,11 +396,14 @@ namespace Zenject
 
         public GameObject InstantiatePrefabResource(string resourcePath) => InstantiatePrefab(Resources.Load(resourcePath));
 
-        public T InstantiatePrefabForComponent<T>(Object prefab) => ComponentOf<T>(InstantiatePrefab(prefab));
+        public T InstantiatePrefabForComponent<T>(Object prefab) => ComponentOf<T>(InstantiatePrefab(prefab, null, new object[0], MainComponent<T>()));
 
-        public T InstantiatePrefabForComponent<T>(Object prefab, Transform parent) => ComponentOf<T>(InstantiatePrefab(prefab, parent));
+        public T InstantiatePrefabForComponent<T>(Object prefab, Transform parent) => ComponentOf<T>(InstantiatePrefab(prefab, parent, new object[0], MainComponent<T>()));
 
-        public T InstantiatePrefabResourceForComponent<T>(string resourcePath) => ComponentOf<T>(InstantiatePrefabResource(resourcePath));
+        public T InstantiatePrefabResourceForComponent<T>(string resourcePath) => ComponentOf<T>(InstantiatePrefab(Resources.Load(resourcePath), null, new object[0], MainComponent<T>()));
+
+        /// <summary>The component a blank placeholder prefab is given when the code asks for it.</summary>
+        private static Type MainComponent<T>() => typeof(Component).IsAssignableFrom(typeof(T)) && !typeof(T).IsAbstract ? typeof(T) : null;
 
         private static T ComponentOf<T>(GameObject go)
         {
@@ -398,6 +419,11 @@ namespace Zenject
         {
             var source = prefab as GameObject ?? (prefab as Component)?.gameObject;
             if (source == null) throw new ZenjectException("Prefab is null.");
+            // A blank placeholder prefab is given the component asked for, so every copy carries it.
+            if (mainComponent != null && source.GetComponentsInChildren<Component>(true).All(c => !mainComponent.IsInstanceOfType(c)))
+            {
+                source.GetComponent(mainComponent);
+            }
             var wasActive = source.activeSelf;
             source._activeSelf = false;
             GameObject copy;
@@ -415,7 +441,7 @@ namespace Zenject
             {
                 copy.GetComponent(mainComponent);
             }
-            foreach (var component in copy.GetComponentsInChildren<MonoBehaviour>(true))
+            foreach (var component in BottomUp(copy))
             {
                 InjectMembers(component, mainComponent != null && mainComponent.IsInstanceOfType(component) ? argList : new List<object>());
             }

@@ -1,0 +1,110 @@
+// The screen: finds objects by their path and prints what the active UI shows.
+using System;
+using System.Linq;
+using System.Text;
+using TMPro;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+
+namespace Player
+{
+    public static class Display
+    {
+        /// <summary>The active object at a path of names from a scene root, such as "UiRoot/Screen Canvas/HudDefault".</summary>
+        public static GameObject Find(string path)
+        {
+            var names = path.Split('/', 2);
+            foreach (var root in Roots().Where(r => r.name == names[0] && r.activeInHierarchy))
+            {
+                var found = names.Length == 1 ? root.transform : root.transform.Find(names[1]);
+                if (found != null && found.gameObject.activeInHierarchy) return found.gameObject;
+            }
+            throw new ArgumentException("nothing active at " + path);
+        }
+
+        /// <summary>Types text into the input field at the path, then ends the edit as the keyboard's done key does.</summary>
+        public static void Type(string pathAndText)
+        {
+            var split = pathAndText.Split(' ');
+            for (var i = split.Length - 1; i > 0; i--)
+            {
+                var path = string.Join(" ", split, 0, i);
+                var text = string.Join(" ", split, i, split.Length - i);
+                GameObject target;
+                try
+                {
+                    target = Find(path);
+                }
+                catch (ArgumentException)
+                {
+                    continue;
+                }
+                var input = Get<InputField>(target.transform);
+                if (input != null)
+                {
+                    input.text = text;
+                    input.onValueChanged.Invoke(text);
+                    input.onEndEdit.Invoke(text);
+                    return;
+                }
+                var tmpInput = Get<TMP_InputField>(target.transform);
+                if (tmpInput != null)
+                {
+                    tmpInput.text = text;
+                    tmpInput.onEndEdit.Invoke(text);
+                    return;
+                }
+            }
+            throw new ArgumentException("no input field at " + pathAndText);
+        }
+
+        /// <summary>Every active object under a canvas that shows text, an image or takes a touch, by path.</summary>
+        public static string Describe()
+        {
+            var output = new StringBuilder();
+            foreach (var root in Roots().Where(r => r.activeInHierarchy))
+            {
+                Describe(root.transform, root.name, Has<Canvas>(root.transform), output);
+            }
+            return output.ToString();
+        }
+
+        private static void Describe(Transform node, string path, bool underCanvas, StringBuilder output)
+        {
+            if (!node.gameObject.activeInHierarchy) return;
+            underCanvas |= Has<Canvas>(node);
+            if (underCanvas)
+            {
+                var shown = new StringBuilder();
+                var text = Get<Text>(node);
+                if (text != null && !string.IsNullOrEmpty(text.text)) shown.Append(" text=\"").Append(text.text).Append('"');
+                var tmp = Get<TMP_Text>(node);
+                if (tmp != null && !string.IsNullOrEmpty(tmp.text)) shown.Append(" text=\"").Append(tmp.text).Append('"');
+                var image = Get<Image>(node);
+                if (image != null && image.sprite != null && !string.IsNullOrEmpty(image.sprite.name)) shown.Append(" image=").Append(image.sprite.name);
+                var button = Get<Button>(node);
+                if (button != null) shown.Append(button.interactable ? " [button]" : " [button, disabled]");
+                if (Has<InputField>(node) || Has<TMP_InputField>(node)) shown.Append(" [input]");
+                if (shown.Length > 0) output.Append(path).Append(shown).Append('\n');
+            }
+            for (var i = 0; i < node.childCount; i++)
+            {
+                var child = node.GetChild(i);
+                Describe(child, path + "/" + child.name, underCanvas, output);
+            }
+        }
+
+        // GetComponent on a blank placeholder adds the component, so the screen only looks at what is there.
+        private static T Get<T>(Transform node) where T : Component => node.GetComponents<T>().FirstOrDefault();
+
+        private static bool Has<T>(Transform node) where T : Component => Get<T>(node) != null;
+
+        private static GameObject[] Roots()
+        {
+            return Enumerable.Range(0, SceneManager.sceneCount)
+                .SelectMany(i => SceneManager.GetSceneAt(i).GetRootGameObjects())
+                .ToArray();
+        }
+    }
+}

@@ -1,0 +1,121 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using Player;
+using Services.Network;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using Utils.Network;
+using Xunit;
+using Zenject;
+
+namespace Game.Tests
+{
+    /// <summary>Starts the server stand-in when nothing answers, as .ci/run and the README do.</summary>
+    public static class GameServer
+    {
+        public static void Ensure()
+        {
+            var root = AppContext.BaseDirectory;
+            while (!File.Exists(Path.Combine(root, "Game.sln"))) root = Path.GetDirectoryName(root);
+            using var process = Process.Start(new ProcessStartInfo("bash", Path.Combine(root, "stubs", "GameServer", "ensure.sh")) { UseShellExecute = false });
+            process.WaitForExit();
+            if (process.ExitCode != 0) throw new InvalidOperationException("the game server stand-in did not start");
+        }
+    }
+
+    /// <summary>One first start of the game, as the player runs it: the Zero scene, the welcome
+    /// screen's start button, then the Main scene up to the HUD.</summary>
+    public sealed class FirstStart
+    {
+        public const string SoftCurrency = "UiRoot/Screen Canvas/HudDefault/_softCurrencyTextMeshProText";
+        public const string HardCurrency = "UiRoot/Screen Canvas/HudDefault/_hardCurrencyTextMeshProText";
+        public readonly List<string> Exceptions = new List<string>();
+        public readonly bool Welcomed;
+        public readonly bool ReachedHud;
+        public readonly string SoftAtHud;
+        public readonly string HardAtHud;
+
+        public FirstStart()
+        {
+            GameServer.Ensure();
+            EngineLoop.Reset();
+            EngineLoop.FixedStep = null;
+            Application.logMessageReceived += (message, stack, type) =>
+            {
+                if (type == LogType.Exception) Exceptions.Add(message + "\n" + stack);
+            };
+            Program.Start(Path.Combine(Path.GetTempPath(), "game-start-" + Guid.NewGuid().ToString("N")), "Zero");
+            const string start = "Canvas/Welcome/OnStartGameButtonClicked";
+            // The welcome screen blocks input until the presets arrive.
+            Welcomed = EngineLoop.RunUntil(() => Text(start) != null && Text("Canvas/Welcome/_inputBlocker") == null, 60);
+            if (Welcomed) TouchScreen.Tap(Display.Find(start));
+            ReachedHud = EngineLoop.RunUntil(() => Text(SoftCurrency) != null, 90);
+            SoftAtHud = Text(SoftCurrency);
+            HardAtHud = Text(HardCurrency);
+        }
+
+        /// <summary>The text shown at the path, "" for an object with none, null when nothing is active there.</summary>
+        public static string Text(string path)
+        {
+            try
+            {
+                var text = Display.Find(path).GetComponents<TMPro.TMP_Text>();
+                return text.Length > 0 ? text[0].text : "";
+            }
+            catch (ArgumentException)
+            {
+                return null;
+            }
+        }
+    }
+
+    public class StartTests : IClassFixture<FirstStart>
+    {
+        private readonly FirstStart _start;
+
+        public StartTests(FirstStart start)
+        {
+            _start = start;
+        }
+
+        [Fact]
+        public void FirstStartCreatesTheCharacterAndReachesTheHud()
+        {
+            Assert.True(_start.Welcomed, "the welcome screen did not show");
+            Assert.True(_start.ReachedHud, "the HUD did not show");
+            Assert.Equal("500", _start.SoftAtHud);
+            Assert.Equal("20", _start.HardAtHud);
+            Assert.Empty(_start.Exceptions);
+        }
+
+        [Fact]
+        public void PricedCallsChargeOrRefuseThroughTheGamesNetworkService()
+        {
+            Assert.True(_start.ReachedHud);
+            var network = ProjectContext.Instance.Container.Resolve<INetworkService>();
+            var soft = int.Parse(FirstStart.Text(FirstStart.SoftCurrency)) + 250;
+            var hard = int.Parse(FirstStart.Text(FirstStart.HardCurrency)) - 3;
+
+            var price = Wait(network.GetSoftCurrencyPrice(250));
+            Assert.False(price.HasError);
+            Assert.Equal(3, price.result.amount);
+
+            var refused = Wait(network.BuySoftCurrency(1000000));
+            Assert.True(refused.HasError);
+            Assert.Equal(402, refused.error.code);
+
+            var bought = Wait(network.BuySoftCurrency(250));
+            Assert.False(bought.HasError);
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(FirstStart.SoftCurrency) == soft.ToString(), 10), "the HUD did not show the new soft currency");
+            Assert.Equal(hard.ToString(), FirstStart.Text(FirstStart.HardCurrency));
+        }
+
+        private static T Wait<T>(UrlLoader<T> loader) where T : class
+        {
+            Assert.True(EngineLoop.RunUntil(() => loader.Response != null, 10), "no answer from the server");
+            return loader.Response;
+        }
+    }
+}
