@@ -96,9 +96,15 @@ namespace Player
                         return true;
                 }
             }
-            catch (ArgumentException e)
+            catch (ArgumentException e) when (e.TargetSite?.DeclaringType?.Namespace == typeof(Program).Namespace)
             {
                 Console.Out.WriteLine(e.Message);
+                return true;
+            }
+            catch (Exception e)
+            {
+                // As in the engine, an exception in a touch's handler is logged and the game goes on.
+                Debug.LogException(e);
                 return true;
             }
         }
