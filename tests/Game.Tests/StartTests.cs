@@ -61,8 +61,10 @@ namespace Game.Tests
         {
             try
             {
-                var text = Display.Find(path).GetComponents<TMPro.TMP_Text>();
-                return text.Length > 0 ? text[0].text : "";
+                var found = Display.Find(path);
+                var text = found.GetComponents<TMPro.TMP_Text>();
+                var uiText = found.GetComponents<UnityEngine.UI.Text>();
+                return text.Length > 0 ? text[0].text : uiText.Length > 0 ? uiText[0].text : "";
             }
             catch (ArgumentException)
             {
@@ -88,6 +90,12 @@ namespace Game.Tests
             Assert.Equal("500", _start.SoftAtHud);
             Assert.Equal("20", _start.HardAtHud);
             Assert.Empty(_start.Exceptions);
+
+            // The name the start gave the character shows in the profile the HUD opens.
+            TouchScreen.Tap(Display.Find("UiRoot/Screen Canvas/HudDefault/Profile"));
+            const string name = "UiRoot/Popup Canvas/Profile/_nameText";
+            Assert.True(EngineLoop.RunUntil(() => !string.IsNullOrEmpty(FirstStart.Text(name)), 10), "the profile did not show the name");
+            TouchScreen.Tap(Display.Find("UiRoot/Popup Canvas/Profile/OnCloseButtonClick"));
         }
 
         [Fact]
@@ -97,6 +105,9 @@ namespace Game.Tests
             var network = ProjectContext.Instance.Container.Resolve<INetworkService>();
             var soft = int.Parse(FirstStart.Text(FirstStart.SoftCurrency)) + 250;
             var hard = int.Parse(FirstStart.Text(FirstStart.HardCurrency)) - 3;
+
+            var version = Wait(network.CheckVersion("1.0.0"));
+            Assert.True(version.result.Ok);
 
             var price = Wait(network.GetSoftCurrencyPrice(250));
             Assert.False(price.HasError);

@@ -1,0 +1,106 @@
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading.Tasks;
+using Map.Objects.Characters;
+using Scripts.Ui;
+using Services.Network;
+using Services.Network.Responses;
+using Ui.LoadingUI_Welcome;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using Utils.Network;
+using Xunit;
+using Zenject;
+
+namespace Game.Tests
+{
+    public class StandInTests
+    {
+        public StandInTests()
+        {
+            EngineLoop.Reset();
+            EngineLoop.FixedStep = null;
+        }
+
+        [Fact]
+        public void UrlLoaderPostsTheFormAndReadsTheEnvelope()
+        {
+            var port = FreePort();
+            using var listener = new HttpListener();
+            listener.Prefixes.Add($"http://127.0.0.1:{port}/");
+            listener.Start();
+            var served = Task.Run(() =>
+            {
+                var context = listener.GetContext();
+                var body = new StreamReader(context.Request.InputStream).ReadToEnd();
+                var answer = Encoding.UTF8.GetBytes("{\"error\":null,\"result\":{\"ok\":true}}");
+                context.Response.OutputStream.Write(answer, 0, answer.Length);
+                context.Response.Close();
+                return context.Request.HttpMethod + " " + body;
+            });
+
+            var request = new UrlRequest($"http://127.0.0.1:{port}/api/character/name", UrlRequestMethod.POST);
+            request.AddField("name", "Anna Lee");
+            var loader = new UrlLoader<OkResponse>();
+            var completed = false;
+            loader.Completed += _ => completed = true;
+            loader.Load(request);
+
+            Assert.True(EngineLoop.RunUntil(() => completed, 10));
+            Assert.False(loader.Response.HasError);
+            Assert.True(loader.Response.result.Ok);
+            Assert.Equal("POST name=Anna+Lee", served.Result);
+        }
+
+        [Fact]
+        public void TwoTapsWithinTheIntervalAreADoubleTapAndSlowTapsAreSingles()
+        {
+            var trigger = new GameObject("avatar").AddComponent<DoubleTapEventTrigger>();
+            int singles = 0, doubles = 0;
+            trigger.SingleTap.AddListener(() => singles++);
+            trigger.DoubleTap.AddListener(() => doubles++);
+            EngineLoop.RunFrame();
+
+            TouchScreen.Tap(trigger.gameObject);
+            TouchScreen.Tap(trigger.gameObject);
+            Assert.Equal((1, 1), (singles, doubles));
+
+            TouchScreen.Tap(trigger.gameObject);
+            EngineLoop.RunFor(trigger.TimeInterval + 0.2f);
+            TouchScreen.Tap(trigger.gameObject);
+            Assert.Equal((3, 1), (singles, doubles));
+        }
+
+        [Fact]
+        public void GameSignalReachesItsListenerUntilItIsRemoved()
+        {
+            var signal = new CharacterInitialDataReadySignal();
+            var received = 0;
+            System.Action<CharacterInitialData> listener = _ => received++;
+            signal += listener;
+            signal.Fire(new CharacterInitialData(CharacterGender.Female, "casual_f"));
+            signal -= listener;
+            signal.Fire(new CharacterInitialData(CharacterGender.Male, "casual_m"));
+            Assert.Equal(1, received);
+        }
+
+        [Fact]
+        public void MissingBindingFailsWithItsName()
+        {
+            var container = new DiContainer();
+            var error = Assert.Throws<ZenjectException>(() => container.Resolve<INetworkService>());
+            Assert.Contains(nameof(INetworkService), error.Message);
+        }
+
+        private static int FreePort()
+        {
+            var socket = new TcpListener(IPAddress.Loopback, 0);
+            socket.Start();
+            var port = ((IPEndPoint)socket.LocalEndpoint).Port;
+            socket.Stop();
+            return port;
+        }
+    }
+}
