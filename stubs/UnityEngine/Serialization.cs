@@ -96,6 +96,7 @@ namespace UnityEngine
                 component._gameObject = child;
                 child._components.Add(component);
                 Initialize(component, depth, child, 0);
+                WireHandlers(component);
                 return component;
             }
             if (typeof(ScriptableObject).IsAssignableFrom(type))

@@ -123,6 +123,20 @@ namespace Game.Tests
             Assert.Equal(hard.ToString(), FirstStart.Text(FirstStart.HardCurrency));
         }
 
+        [Fact]
+        public void GlobalChatMessageGoesToTheServerAndComesBackIntoTheFlow()
+        {
+            Assert.True(_start.ReachedHud);
+            var chat = GameObject.Find("SceneContext").GetComponent<SceneContext>().Container.Resolve<Services.ChatService.ChatService>();
+            var received = new List<string>();
+            chat.Global.MessageAdded += message => received.Add(message.Text);
+
+            chat.Global.WriteMessage("Hello everyone");
+
+            Assert.True(EngineLoop.RunUntil(() => received.Contains("Hello everyone"), 10), "the message did not come back");
+            Assert.Contains(chat.Global.Messages, message => message.Text == "Hello everyone");
+        }
+
         private static T Wait<T>(UrlLoader<T> loader) where T : class
         {
             Assert.True(EngineLoop.RunUntil(() => loader.Response != null, 10), "no answer from the server");
