@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using Player;
 using Services.Network;
 using UnityEngine;
@@ -135,6 +136,40 @@ namespace Game.Tests
 
             Assert.True(EngineLoop.RunUntil(() => received.Contains("Hello everyone"), 10), "the message did not come back");
             Assert.Contains(chat.Global.Messages, message => message.Text == "Hello everyone");
+        }
+
+        [Fact]
+        public void HomeObjectsBlockTheirCellsAndPathsGoAroundThem()
+        {
+            Assert.True(_start.ReachedHud);
+            var container = GameObject.Find("SceneContext").GetComponent<SceneContext>().Container;
+            var obstacles = container.Resolve<Map.Obstacles.IObstacleMapModel>();
+            var map = container.Resolve<Map.MapModel>();
+            var walk = Map.Obstacles.ObstacleMask.AwatarPath;
+
+            // The server's home has a 2x1 sofa at (2, 2).
+            var sofa = Assert.Single(map.GetAllObjects(), o => o.Definition.Id == "sofa");
+            Assert.False(obstacles.IsCellFree(2, 2, walk));
+            Assert.False(obstacles.IsCellFree(3, 2, walk));
+            Assert.True(obstacles.IsCellFree(4, 2, walk));
+
+            var path = obstacles.FindPath(1, 2, 5, 2);
+            Assert.Equal((5, 2), (path.Last().X, path.Last().Y));
+            Assert.DoesNotContain(path, p => p.Y == 2 && (p.X == 2 || p.X == 3));
+
+            var removed = new List<int>();
+            map.ObjectRemoved += o => removed.Add(o.Id);
+            map.RemoveObject(sofa);
+            Assert.Equal(new[] { sofa.Id }, removed);
+            Assert.True(obstacles.IsCellFree(2, 2, walk));
+            map.AddObject(sofa);
+            Assert.False(obstacles.IsCellFree(2, 2, walk));
+
+            var projector = container.Resolve<Isometric.IsometricProjector>();
+            var world = projector.IsoToUnity(new Vector3(3, 4, 0));
+            projector.ScreenToIso(world.x, world.y, out var isoX, out var isoY);
+            Assert.Equal(3f, isoX, 3);
+            Assert.Equal(4f, isoY, 3);
         }
 
         private static T Wait<T>(UrlLoader<T> loader) where T : class
