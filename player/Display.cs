@@ -23,6 +23,20 @@ namespace Player
             throw new ArgumentException("nothing active at " + path);
         }
 
+        public static bool TryFind(string path, out GameObject found)
+        {
+            try
+            {
+                found = Find(path);
+                return true;
+            }
+            catch (ArgumentException)
+            {
+                found = null;
+                return false;
+            }
+        }
+
         /// <summary>Types text into the input field at the path, then ends the edit as the keyboard's done key does.</summary>
         public static void Type(string pathAndText)
         {

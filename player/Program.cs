@@ -76,6 +76,15 @@ namespace Player
                         Console.Out.Write(Display.Describe());
                         return true;
                     case "tap":
+                        // "tap PATH X Y" touches the object at that screen point (the map takes taps anywhere).
+                        var tapWords = rest.Split(' ');
+                        if (tapWords.Length > 2 && float.TryParse(tapWords[tapWords.Length - 2], NumberStyles.Float, CultureInfo.InvariantCulture, out var x)
+                            && float.TryParse(tapWords[tapWords.Length - 1], NumberStyles.Float, CultureInfo.InvariantCulture, out var y)
+                            && Display.TryFind(string.Join(" ", tapWords, 0, tapWords.Length - 2), out var tapped))
+                        {
+                            TouchScreen.Tap(tapped, new Vector2(x, y));
+                            return true;
+                        }
                         TouchScreen.Tap(Display.Find(rest));
                         return true;
                     case "hold":

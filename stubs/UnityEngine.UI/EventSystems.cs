@@ -132,7 +132,9 @@ namespace UnityEngine.EventSystems
         public static PointerEventData NewPointer(GameObject target, Vector2? position)
         {
             var screen = position ?? ScreenPositionOf(target);
-            var raycast = new RaycastResult { gameObject = target, screenPosition = screen, worldPosition = WorldPositionOf(target, screen) };
+            // The raycaster that would have hit it: its canvas's, or for a world object the camera's.
+            var module = target.GetComponentInParent<BaseRaycaster>() ?? (target.GetComponentInParent<Canvas>() == null ? Object.FindObjectOfType<PhysicsRaycaster>() : null);
+            var raycast = new RaycastResult { gameObject = target, module = module, screenPosition = screen, worldPosition = WorldPositionOf(target, screen) };
             return new PointerEventData(EventSystem.current)
             {
                 position = screen, pressPosition = screen, pointerCurrentRaycast = raycast, pointerPressRaycast = raycast, clickCount = 1, clickTime = Time.unscaledTime
