@@ -498,7 +498,9 @@ const api = {
     },
     'api/payments/submit': (f, a, c) => {
         // Only the billing stand-in's test-set payment produces a receipt; anything else stays unpaid.
-        const [pid, transaction] = String(f.payload || '').split(':');
+        let purchase = '';
+        try { purchase = String(JSON.parse(f.payload).json); } catch (e) { return { ok: false }; }
+        const [pid, transaction] = purchase.split(':');
         if (f.store !== 'StandInStore' || transaction !== f.transaction_id) return { ok: false };
         const item = world.store.money.find(s => s.pid === pid && s.money_type === 'real') || refuse(404, 'no such product');
         c.paid = c.paid || new Set();

@@ -143,7 +143,9 @@ namespace UnityEngine.Purchasing
             product.transactionID = Guid.NewGuid().ToString("N");
             product.receipt = JsonConvert.SerializeObject(new Dictionary<string, string>
             {
-                { "Store", "StandInStore" }, { "TransactionID", product.transactionID }, { "Payload", productId + ":" + product.transactionID }
+                { "Store", "StandInStore" }, { "TransactionID", product.transactionID },
+                // Shaped as a store's payload: the purchase and its (absent) signature.
+                { "Payload", JsonConvert.SerializeObject(new Dictionary<string, string> { { "json", productId + ":" + product.transactionID }, { "signature", "" } }) }
             });
             EngineLoop.Post(() => _listener.ProcessPurchase(new PurchaseEventArgs(product)));
         }

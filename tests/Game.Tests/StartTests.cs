@@ -172,6 +172,26 @@ namespace Game.Tests
             Assert.Equal(4f, isoY, 3);
         }
 
+        [Fact]
+        public void OnlyATestSetPaymentIsSubmittedAndConfirmed()
+        {
+            Assert.True(_start.ReachedHud);
+            var store = GameObject.Find("SceneContext").GetComponent<SceneContext>().Container.Resolve<Services.Store.StoreService>();
+            var controller = (UnityEngine.Purchasing.StandInStoreController)typeof(Services.Store.StoreService)
+                .GetField("_storeController", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(store);
+            var hard = int.Parse(FirstStart.Text(FirstStart.HardCurrency));
+
+            store.Purchase("bucks_small");
+            EngineLoop.RunFor(1);
+            Assert.Empty(controller.ConfirmedTransactions);
+
+            UnityEngine.Purchasing.UnityPurchasing.PayNextPurchaseForTest();
+            store.Purchase("bucks_small");
+            Assert.True(EngineLoop.RunUntil(() => controller.ConfirmedTransactions.Count == 1, 10), "the paid purchase was not confirmed " + string.Join("\n", _start.Exceptions));
+            // The server credits the pack and tells the game over the socket it joined.
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(FirstStart.HardCurrency) == (hard + 10).ToString(), 10));
+        }
+
         private static T Wait<T>(UrlLoader<T> loader) where T : class
         {
             Assert.True(EngineLoop.RunUntil(() => loader.Response != null, 10), "no answer from the server");
