@@ -192,6 +192,28 @@ namespace Game.Tests
             Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(FirstStart.HardCurrency) == (hard + 10).ToString(), 10));
         }
 
+        [Fact]
+        public void GameBindingsAreInjectedAndItsFactoriesAndPoolsWork()
+        {
+            Assert.True(_start.ReachedHud);
+            Assert.Equal("local", ProjectContext.Instance.Container.Resolve<Services.ApplicationConfig>().Servers.Id);
+            var main = GameObject.Find("SceneContext").GetComponent<SceneContext>().Container;
+
+            // The quests of the answer were made through the game's Quest.Factory.
+            Assert.Equal(2, main.Resolve<Services.Quests.QuestsManager>().Quests.Count());
+
+            // The card pool made its 50 cards at install; spawning takes one, despawning gives it back
+            // (the cards' own overrides, not the pool, show and hide them).
+            var pool = main.Resolve<Ui.Customization.ItemCard.LookUpFactory>();
+            var inactive = pool.NumInactive;
+            Assert.True(inactive >= 50);
+            var card = pool.Spawn();
+            Assert.Equal(inactive - 1, pool.NumInactive);
+            pool.Despawn(card);
+            Assert.Equal(inactive, pool.NumInactive);
+            Assert.Same(card, pool.Spawn());
+        }
+
         private static T Wait<T>(UrlLoader<T> loader) where T : class
         {
             Assert.True(EngineLoop.RunUntil(() => loader.Response != null, 10), "no answer from the server");
