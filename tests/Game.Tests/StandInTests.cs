@@ -94,6 +94,21 @@ namespace Game.Tests
             Assert.Contains(nameof(INetworkService), error.Message);
         }
 
+        [Fact]
+        public void NonLazyGameServiceIsBuiltAndInitializedAtInstall()
+        {
+            var data = Path.Combine(Path.GetTempPath(), "game-session-" + System.Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(data);
+            Application.persistentDataPath = data;
+            var container = new DiContainer();
+            container.Bind<Services.Filesystem.FilesystemService>().AsSingle();
+            container.BindInterfacesAndSelfTo<Installers.GameSessionInfo>().AsSingle().NonLazy();
+
+            container.ResolveRoots();
+
+            Assert.Contains("\"session_count\":1", File.ReadAllText(Path.Combine(data, "SessionsData")));
+        }
+
         private static int FreePort()
         {
             var socket = new TcpListener(IPAddress.Loopback, 0);
