@@ -109,6 +109,27 @@ namespace Game.Tests
             Assert.Contains("\"session_count\":1", File.ReadAllText(Path.Combine(data, "SessionsData")));
         }
 
+        [Fact]
+        public void WelcomeDancerQueuesNewAnimationsEachTimeItsQueueCompletes()
+        {
+            var dancer = new GameObject("dancer");
+            dancer.SetActive(false);
+            var skeleton = dancer.AddComponent<Spine.Unity.SkeletonAnimation>();
+            skeleton.skeletonDataAsset = Resources.Load<Spine.Unity.SkeletonDataAsset>("Skeletons/girl_sw/skeleton_woman_SW_SkeletonData");
+            var animations = dancer.AddComponent<CharacterWelcomeAnimationComponent>();
+            typeof(CharacterWelcomeAnimationComponent).GetField("_animationList", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+                .SetValue(animations, new System.Collections.Generic.List<string> { "idle", "wave" });
+            var completed = 0;
+            dancer.SetActive(true);
+            skeleton.state.Complete += _ => completed++;
+
+            // Each animation lasts 1.5 s; without the game's handler the track would be empty after 3 s.
+            EngineLoop.FixedStep = 0.1f;
+            EngineLoop.RunFor(4.5f);
+            Assert.True(completed >= 2);
+            Assert.NotNull(skeleton.state.GetCurrent(0));
+        }
+
         private static int FreePort()
         {
             var socket = new TcpListener(IPAddress.Loopback, 0);

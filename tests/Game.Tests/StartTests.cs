@@ -214,6 +214,21 @@ namespace Game.Tests
             Assert.Same(card, pool.Spawn());
         }
 
+        [Fact]
+        public void TapMarkerTweenFadesOutAndItsCompletionHidesIt()
+        {
+            Assert.True(_start.ReachedHud);
+            var line = UnityEngine.Object.FindObjectOfType<ClickCircleView>().GetComponent<LineRenderer>();
+
+            TouchScreen.Tap(Display.Find("InputHandler"));
+            EngineLoop.RunFrame();
+            Assert.True(line.enabled);
+
+            EngineLoop.RunFor(1);
+            Assert.Equal(0f, line.material.color.a, 3);
+            Assert.False(line.enabled);
+        }
+
         private static T Wait<T>(UrlLoader<T> loader) where T : class
         {
             Assert.True(EngineLoop.RunUntil(() => loader.Response != null, 10), "no answer from the server");
