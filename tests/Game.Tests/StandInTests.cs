@@ -130,6 +130,33 @@ namespace Game.Tests
             Assert.NotNull(skeleton.state.GetCurrent(0));
         }
 
+        [Fact]
+        public void TimelineScrollerShowsTheCellsThatFitAndRecyclesThemOnScroll()
+        {
+            var scrollerObject = new GameObject("TimeLine", typeof(RectTransform));
+            ((RectTransform)scrollerObject.transform).sizeDelta = new Vector2(300, 100);
+            var scroller = scrollerObject.AddComponent<EnhancedUI.EnhancedScroller.EnhancedScroller>();
+            scroller.scrollDirection = EnhancedUI.EnhancedScroller.EnhancedScroller.ScrollDirectionEnum.Horizontal;
+            var timeline = scrollerObject.AddComponent<DanceBattle.TimeLine.Ui.TimeLine.TimeLineBackScrollerDelegate>();
+            timeline.Scroller = scroller;
+            timeline.DanceActionPointSecondView = new GameObject("Second", typeof(RectTransform)).AddComponent<EnhancedUI.EnhancedScroller.EnhancedScrollerCellView>();
+            var items = new System.Collections.Generic.List<DanceBattle.TimeLine.Ui.DanceActionPointButton.ATimeLineItemViewModel>();
+            for (var i = 0; i < 10; i++) items.Add(new DanceBattle.TimeLine.Ui.DanceActionPointButton.EmptySpaceViewModel { Width = 100 });
+            var shown = new System.Collections.Generic.List<int>();
+            var recycled = new System.Collections.Generic.List<int>();
+            EngineLoop.RunFrame();
+
+            timeline.Init(items);
+            scroller.cellViewVisibilityChanged += cell => { if (cell.active) shown.Add(cell.dataIndex); };
+            scroller.cellViewWillRecycle += cell => recycled.Add(cell.dataIndex);
+            timeline.ReloadData(items);
+            Assert.Equal(new[] { 0, 1, 2 }, shown);
+
+            scroller.ScrollPosition = 500;
+            Assert.Equal(new[] { 0, 1, 2 }, recycled);
+            Assert.Contains(5, shown);
+        }
+
         private static int FreePort()
         {
             var socket = new TcpListener(IPAddress.Loopback, 0);
