@@ -203,7 +203,7 @@ namespace Zenject
                 var contracts = _bindType == ZenjectBindType.Self ? new[] { type }
                     : _bindType == ZenjectBindType.AllInterfaces ? type.GetInterfaces()
                     : type.GetInterfaces().Prepend(type).ToArray();
-                container.Bind(contracts).FromInstance(component);
+                container.Bind(contracts).FromSceneObject(component);
             }
         }
     }

@@ -32,6 +32,8 @@ namespace Zenject
         internal bool FromResolve;
         internal object Instance;
         internal bool HasInstance;
+        /// <summary>False for a scene object bound by a ZenjectBinding: its own context injects it.</summary>
+        internal bool InjectInstance = true;
         internal object Single;
         internal bool Building;
     }
@@ -184,7 +186,7 @@ namespace Zenject
         {
             if (binding.HasInstance)
             {
-                InjectOnce(binding.Instance);
+                if (binding.InjectInstance) InjectOnce(binding.Instance);
                 return binding.Instance;
             }
             var concrete = binding.Concrete ?? contract;
@@ -528,6 +530,13 @@ namespace Zenject
         {
             Binding.Instance = instance;
             Binding.HasInstance = true;
+            return this;
+        }
+
+        internal BindingBuilder<TContract> FromSceneObject(TContract instance)
+        {
+            FromInstance(instance);
+            Binding.InjectInstance = false;
             return this;
         }
 
