@@ -229,6 +229,24 @@ namespace Game.Tests
             Assert.False(line.enabled);
         }
 
+        [Fact]
+        public void PrivateMessageOverTheSocketOpensAConversationWithItsSender()
+        {
+            Assert.True(_start.ReachedHud);
+            var main = GameObject.Find("SceneContext").GetComponent<SceneContext>().Container;
+            var me = main.Resolve<Services.CharacterStateService>().CharacterId;
+            var storage = main.Resolve<Services.ChatService.ChatService>().ConversationsStorage;
+            var senders = new List<int>();
+            storage.MessageReceived += senderId => senders.Add(senderId);
+
+            // The stand-in delivers a private message to its addressee; here that is the player.
+            var sent = Wait(ProjectContext.Instance.Container.Resolve<INetworkService>().SendChatMessage(Ui.Chat.ChatType.Private, "note to self", me));
+            Assert.False(sent.HasError);
+
+            Assert.True(EngineLoop.RunUntil(() => senders.Contains(me), 10), "the private message did not arrive");
+            Assert.Contains(storage.Conversations, conversation => conversation.Interlocutor.Id == me);
+        }
+
         private static T Wait<T>(UrlLoader<T> loader) where T : class
         {
             Assert.True(EngineLoop.RunUntil(() => loader.Response != null, 10), "no answer from the server");
