@@ -100,6 +100,9 @@ namespace UnityEngine
         internal SceneData _scene;
         /// <summary>A blank placeholder (an asset with no file): GetComponent adds what is asked for.</summary>
         internal bool _placeholder;
+        /// <summary>A placeholder standing for a prefab that a field references: an asset, not a part of
+        /// the scene, so nothing under it is injected with the scene.</summary>
+        internal bool _prefabReference;
         private Transform _transform;
 
         public GameObject() : this("New Game Object") { }

@@ -87,7 +87,7 @@ namespace UnityEngine
                 if (type == null) return null;
                 var child = new GameObject(name) { _placeholder = true };
                 // A prefab reference is an asset, not a part of the scene: its stand-in stays inactive.
-                if (name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0) child._activeSelf = false;
+                if (name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0) child._activeSelf = !(child._prefabReference = true);
                 if (owner != null) AttachQuietly(child, owner);
                 else { child._scene?.RemoveRoot(child); child._scene = null; }
                 if (type == typeof(GameObject)) return child;
@@ -204,6 +204,7 @@ namespace UnityEngine
             var go = GameObject.CreateAsset(source.name);
             go._activeSelf = source._activeSelf;
             go._placeholder = source._placeholder;
+            go._prefabReference = source._prefabReference;
             go.layer = source.layer;
             go.tag = source.tag;
             map[source] = go;

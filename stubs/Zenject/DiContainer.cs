@@ -387,6 +387,7 @@ namespace Zenject
         {
             foreach (Transform child in gameObject.transform)
             {
+                if (child.gameObject._prefabReference) continue;
                 foreach (var component in BottomUp(child.gameObject)) yield return component;
             }
             foreach (var component in gameObject.GetComponents<MonoBehaviour>()) yield return component;
