@@ -71,6 +71,8 @@ public class LocationEditorInstaller : MonoInstaller
         Container.BindFactory<GetEventsResponse.Event, EventViewModel, EventViewModel.EventViewModelFactory>();
         Container.Bind<ViewedEventsService>().AsSingle();
         Container.DeclareSignalOld<ButtonPressedSignal>();
+        // EventManager, bound below, listens for the main scene going away.
+        Container.DeclareSignalOld<MainSceneIsGoingToDestroySignal>();
         Container.Bind<UiModificationService>().AsSingle();
         // BindInterfacesAndSelfTo exposes the editor network service under every interface it
         // implements as well as its own type.
