@@ -247,6 +247,24 @@ namespace Game.Tests
             Assert.Contains(storage.Conversations, conversation => conversation.Interlocutor.Id == me);
         }
 
+        [Fact]
+        public void ResourceFuturesDeliverTheBundlesTextAndACollectionWaitsForAll()
+        {
+            Assert.True(_start.ReachedHud);
+            var resources = ProjectContext.Instance.Container.Resolve<Services.Resource.ResourcesService>();
+            var cloth = resources.Load<TextAsset>("clothes/jeans_basic", "patterns.json");
+            var sofa = resources.Load<TextAsset>("objects/table", "patterns.json");
+            var both = new Utils.FutureCollectionFuture<TextAsset>(new[] { cloth, sofa });
+            var completions = 0;
+            both.Completed += _ => completions++;
+
+            Assert.True(EngineLoop.RunUntil(() => both.IsCompleted, 10), "the bundles did not load");
+            Assert.True(cloth.IsCompleted && sofa.IsCompleted);
+            Assert.Equal(1, completions);
+            Assert.Contains("\"orientations\"", cloth.Result.text);
+            Assert.Contains("\"rotations\"", sofa.Result.text);
+        }
+
         private static T Wait<T>(UrlLoader<T> loader) where T : class
         {
             Assert.True(EngineLoop.RunUntil(() => loader.Response != null, 10), "no answer from the server");
