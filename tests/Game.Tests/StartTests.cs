@@ -265,6 +265,29 @@ namespace Game.Tests
             Assert.Contains("\"rotations\"", sofa.Result.text);
         }
 
+        [Fact]
+        public void BuyFlowDialogsShowTheirKeysAndAnswerThroughTheCallback()
+        {
+            Assert.True(_start.ReachedHud);
+            var buy = GameObject.Find("SceneContext").GetComponent<SceneContext>().Container.Resolve<Services.BuyForGameCurrencyService>();
+            const string dialog = "UiRoot/Popup Canvas/YesNoDialog";
+            var bought = 0;
+
+            // Too dear: the not-enough dialog, and declining it buys nothing.
+            buy.BuyForHardCurrency(100000, () => bought++);
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(dialog) != null, 5), "no dialog for want of money");
+            Assert.Equal("dialog_title_not_enough_hard", Display.Find(dialog + "/_titleText").GetComponents<Ui.Utils.UiTextLocalizerComponent>()[0].LocalizationKey);
+            TouchScreen.Tap(Display.Find(dialog + "/OnNoButtonClick"));
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(dialog) == null, 5), "the dialog did not close");
+
+            // Affordable with an ask: the answer yes buys.
+            buy.BuyForSoftCurrency(10, () => bought++, new Ui.YesNoDialog.YesNoDialogViewOptions.KeySet("ask_title", "ask_text", "ask_yes", "ask_no"));
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(dialog) != null, 5), "no ask dialog");
+            Assert.Equal("ask_text", Display.Find(dialog + "/_mainText").GetComponents<Ui.Utils.UiTextLocalizerComponent>()[0].LocalizationKey);
+            TouchScreen.Tap(Display.Find(dialog + "/OnYesButtonClick"));
+            Assert.True(EngineLoop.RunUntil(() => bought == 1, 5), "yes did not buy");
+        }
+
         private static T Wait<T>(UrlLoader<T> loader) where T : class
         {
             Assert.True(EngineLoop.RunUntil(() => loader.Response != null, 10), "no answer from the server");
