@@ -254,17 +254,6 @@ namespace DG.Tweening
         public static Tweener ToAlpha(DOGetter<Color> getter, DOSetter<Color> setter, float endValue, float duration) =>
             Register(new ValueTweener<Color>(getter, setter, default, duration, (a, b, t) => new Color(a.r, a.g, a.b, Mathf.LerpUnclamped(a.a, endValue, t))));
 
-        public static int KillAll(bool complete = false)
-        {
-            var all = Active.ToList();
-            foreach (var tween in all)
-            {
-                if (complete) tween.Complete();
-                tween.DoKill();
-            }
-            Active.Clear();
-            return all.Count;
-        }
     }
 
     public static class TweenSettingsExtensions
@@ -309,12 +298,6 @@ namespace DG.Tweening
         public static T OnUpdate<T>(this T t, TweenCallback action) where T : Tween
         {
             t.onUpdate = action;
-            return t;
-        }
-
-        public static T OnKill<T>(this T t, TweenCallback action) where T : Tween
-        {
-            t.onKill = action;
             return t;
         }
 

@@ -16,7 +16,6 @@ namespace EnhancedUI.EnhancedScroller
         [NonSerialized] public int dataIndex;
         [NonSerialized] public bool active;
 
-        public virtual void RefreshCellView() { }
     }
 
     public class EnhancedScroller : MonoBehaviour

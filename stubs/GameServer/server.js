@@ -29,7 +29,6 @@ let nextId = 1000;
 let nonce = 0;
 
 function now() { return Math.floor(Date.now() / 1000); }
-function definitions(type) { return items[type]; }
 function findDefinition(type, id) { return (items[type] || []).find(d => d.item_id === id); }
 function money(c) { return { soft_currency: c.soft, hard_currency: c.hard, recycles: c.recycles }; }
 
@@ -238,7 +237,7 @@ const open = {
 };
 
 const api = {
-    'api/items/get_definitions': f => JSON.stringify(definitions(f.type) || []),
+    'api/items/get_definitions': f => JSON.stringify(items[f.type] || []),
     'api/npc/get_definition': () => world.npcs,
     'api/init/gifts': () => JSON.stringify(world.gifts),
     'api/init/interactions': () => ({ definitions: JSON.stringify(world.interactions), sets: world.interaction_sets }),

@@ -288,15 +288,6 @@ namespace Spine
 
         public TrackEntry AddEmptyAnimation(int trackIndex, float mixDuration, float delay) => AddAnimation(trackIndex, Empty, false, delay);
 
-        public void ClearTracks()
-        {
-            for (var i = 0; i < _tracks.Count; i++)
-            {
-                if (_tracks[i] != null) EndEntry(_tracks[i]);
-                _tracks[i] = null;
-            }
-        }
-
         /// <summary>Advances every track: completion when an animation's duration passes (each loop), then the queued entry once its delay is reached.</summary>
         public void Update(float delta)
         {

@@ -140,7 +140,6 @@ namespace UnityEngine.Networking
 
     public class UnityWebRequest : IDisposable
     {
-        private readonly Dictionary<string, string> _headers = new Dictionary<string, string>();
 
         public UnityWebRequest(string url, string method)
         {
@@ -158,8 +157,6 @@ namespace UnityEngine.Networking
         public bool isDone { get; private set; }
         public string ResponseText { get; private set; }
 
-        public void SetRequestHeader(string name, string value) => _headers[name] = value;
-
         public UnityWebRequestAsyncOperation SendWebRequest()
         {
             var operation = new UnityWebRequestAsyncOperation { webRequest = this };
@@ -172,10 +169,6 @@ namespace UnityEngine.Networking
                     {
                         request.Content = new ByteArrayContent(uploadHandler.Data);
                         request.Content.Headers.TryAddWithoutValidation("Content-Type", uploadHandler.contentType ?? "application/octet-stream");
-                    }
-                    foreach (var h in _headers)
-                    {
-                        if (!request.Headers.TryAddWithoutValidation(h.Key, h.Value)) request.Content?.Headers.TryAddWithoutValidation(h.Key, h.Value);
                     }
                     using var response = await WWW.Client.SendAsync(request);
                     responseCode = (long)response.StatusCode;

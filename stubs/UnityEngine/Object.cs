@@ -23,8 +23,6 @@ namespace UnityEngine
             set => _name = value ?? "";
         }
 
-        public int GetInstanceID() => _instanceId;
-
         internal Object ShallowCopy()
         {
             var copy = (Object)MemberwiseClone();
@@ -72,8 +70,6 @@ namespace UnityEngine
         public static void Destroy(Object obj) => EngineLoop.QueueDestroy(obj, 0f);
 
         public static void Destroy(Object obj, float t) => EngineLoop.QueueDestroy(obj, t);
-
-        public static void DestroyImmediate(Object obj) => EngineLoop.DestroyNow(obj);
 
         public static void DontDestroyOnLoad(Object target)
         {
@@ -269,9 +265,6 @@ namespace UnityEngine
             return null;
         }
 
-        public static GameObject FindWithTag(string tag) =>
-            SceneManager.AllLoadedRoots().SelectMany(r => r.transform.SelfAndDescendants()).Select(t => t.gameObject)
-                .FirstOrDefault(g => g.activeInHierarchy && g.tag == tag);
     }
 
     public class Component : Object

@@ -46,7 +46,6 @@ namespace UnityEngine
 
         public Texture2D(int width, int height, TextureFormat format, bool mipChain) : this(width, height) { }
 
-        public Color GetPixel(int x, int y) => _pixels[Mathf.Clamp(y, 0, height - 1) * width + Mathf.Clamp(x, 0, width - 1)];
         public Color[] GetPixels() => (Color[])_pixels.Clone();
 
         public void SetPixel(int x, int y, Color color)
@@ -265,7 +264,6 @@ namespace UnityEngine
     {
         private float _alpha = 1f;
         public void SetAlpha(float alpha) => _alpha = alpha;
-        public float GetAlpha() => _alpha;
     }
 
     /// <summary>An orthographic camera: screen and world positions convert through its size and the screen's.</summary>
@@ -360,11 +358,6 @@ namespace UnityEngine
         public bool isTrigger { get; set; }
         public virtual Bounds bounds => new Bounds(transform.position + (Vector3)offset, Vector3.zero);
 
-        public bool OverlapPoint(Vector2 point)
-        {
-            var b = bounds;
-            return point.x >= b.min.x && point.x <= b.max.x && point.y >= b.min.y && point.y <= b.max.y;
-        }
     }
 
     public sealed class BoxCollider2D : Collider2D

@@ -151,8 +151,6 @@ namespace UnityEngine
             }
         }
 
-        public string[] GetAllAssetNames() => Contents.Keys.ToArray();
-
         public T LoadAsset<T>(string assetName) where T : Object => (T)LoadAsset(assetName, typeof(T));
 
         public Object LoadAsset(string assetName, Type type)
@@ -200,11 +198,5 @@ namespace UnityEngine
         internal static readonly HashSet<(string, Hash128)> Cached = new HashSet<(string, Hash128)>();
 
         public static bool IsVersionCached(CachedAssetBundle cachedBundle) => Cached.Contains((cachedBundle.name, cachedBundle.hash));
-
-        public static bool ClearCache()
-        {
-            Cached.Clear();
-            return true;
-        }
     }
 }

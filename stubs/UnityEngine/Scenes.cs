@@ -42,7 +42,6 @@ namespace UnityEngine.SceneManagement
         public string name => Data?.Name;
         public bool isLoaded => Data != null && Data.Loaded;
         public int rootCount => Data?.Roots.Count ?? 0;
-        public bool IsValid() => Data != null;
         public GameObject[] GetRootGameObjects() => Data?.Roots.Where(r => r != null).ToArray() ?? new GameObject[0];
 
         public static bool operator ==(Scene a, Scene b) => a.Data == b.Data;
@@ -70,13 +69,6 @@ namespace UnityEngine.SceneManagement
         public static int sceneCount => LoadedScenes.Count;
 
         public static Scene GetActiveScene() => new Scene(_active);
-
-        public static bool SetActiveScene(Scene scene)
-        {
-            if (scene.Data == null || !LoadedScenes.Contains(scene.Data)) return false;
-            _active = scene.Data;
-            return true;
-        }
 
         public static Scene GetSceneAt(int index) => new Scene(LoadedScenes[index]);
 

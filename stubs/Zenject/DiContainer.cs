@@ -611,8 +611,6 @@ namespace Zenject
             return this;
         }
 
-        public BindingBuilder<TContract> AsCached() => AsSingle();
-
         public BindingBuilder<TContract> AsTransient()
         {
             Binding.Scope = Scope.Transient;
