@@ -263,6 +263,15 @@ namespace Game.Tests
             Assert.Equal(1, completions);
             Assert.Contains("\"orientations\"", cloth.Result.text);
             Assert.Contains("\"rotations\"", sofa.Result.text);
+
+            // A bundle the manifest lists but the server no longer has: the load is cancelled, and so is the asset.
+            var container = ProjectContext.Instance.Container;
+            var bundles = container.Instantiate<Services.Bundle.BundleService>();
+            bundles.Init("withdrawn", new Services.Bundle.Crc32Manifest { entries = new[] { new Services.Bundle.Crc32Manifest.ManifestEntry { name = "clothes/withdrawn", Hash128 = "1" } } });
+            var gone = new Services.Resource.ResourcesService(bundles, container.Resolve<Utils.DefaultMonoBehaviour>(), container.Resolve<Common.ResourceProvider>())
+                .Load<TextAsset>("clothes/withdrawn", "patterns.json");
+            Assert.True(EngineLoop.RunUntil(() => gone.IsCancelled, 10), "the failed bundle load was not reported");
+            Assert.False(gone.IsCompleted);
         }
 
         [Fact]
