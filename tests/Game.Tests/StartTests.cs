@@ -275,6 +275,29 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ATutorialModificatorFindsTheTaggedControlItAllows()
+        {
+            Assert.True(_start.ReachedHud);
+            var hud = Display.Find("UiRoot/Screen Canvas/HudDefault").GetComponent<Ui.Mainscreen.MainscreenView>();
+            UnityEngine.UI.Button Button(string name) => (UnityEngine.UI.Button)hud.GetType()
+                .GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(hud);
+            var tasks = Button("_tasksButton");
+            var console = Button("_consoleButton");
+            tasks.gameObject.AddComponent<Ui.Base.UiElementButton>().Id = "hud_tasks";
+
+            const string json = "{\"type\":\"UiModificatorEffect\",\"ui_id\":\"hud_default\"," +
+                "\"ui_modificator\":{\"type\":\"DisableControlsExceptModificator\",\"allowed_controls_ids\":[\"hud_tasks\"]}}";
+            var effect = Newtonsoft.Json.JsonConvert.DeserializeObject<Services.Tutorial.AEffect>(json, new Utils.Serialization.PolymorphicObjectConverter<Services.Tutorial.AEffect>());
+            GameObject.Find("SceneContext").GetComponent<SceneContext>().Container.Inject(effect);
+
+            effect.Apply();
+            Assert.True(tasks.enabled, "the tagged control was locked");
+            Assert.False(console.enabled, "an untagged control stayed open");
+            effect.Destroy();
+            Assert.True(console.enabled, "the controls were not given back");
+        }
+
+        [Fact]
         public void BuyFlowDialogsShowTheirKeysAndAnswerThroughTheCallback()
         {
             Assert.True(_start.ReachedHud);
