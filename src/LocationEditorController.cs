@@ -43,6 +43,8 @@ public class LocationEditorController : MonoBehaviour
     [Inject] private ObjectsObtainingService _objectsObtainingService;
     
     [Inject] public ResourcesService resources;
+    [Inject] private Services.Bundle.BundleService _bundleService;
+    [Inject] private ApplicationConfig _applicationConfig;
     [Inject] public Isometric.IsometricCameraComponent IsometricCameraComponent;
 
     private LocationDefinition _locationDefinition;
@@ -74,6 +76,11 @@ public class LocationEditorController : MonoBehaviour
         task.Start();
         var task2 = CreateTask<Initialization.InitializeUserOptions>();
         task2.Start();
+        // The objects' art comes from the bundles, which need the manifest before any loads; the
+        // bundle task can't run here, as the editor has no game network service.
+        var manifestLoader = new Utils.Network.UrlLoader<Services.Bundle.Crc32Manifest>(new Utils.Network.UrlRequest(
+            _applicationConfig.Servers.ResourcesBaseUrl + "checksum.json?dev", Utils.Network.UrlRequestMethod.GET));
+        manifestLoader.Completed += loader => _bundleService.Init("dev", loader.Response);
         // The editor starts on the "club" location, variant 0; SetLocatoinParams changes this
         // later.
         _locationService.CurrentLocationSpecifier = new LocationSpecifier("club", 0);
@@ -188,9 +195,9 @@ public class LocationEditorController : MonoBehaviour
             });
         }
 
-        // The spawn marker is found by the "respawn_arrow" item id, taken out of the saved object
-        // list and stored as the respawn point; First throws if no object has that id.
-        var respawnPoint = result.First((x) => x.item_id == "respawn_arrow");
+        // The spawn marker is found by the "respawn_point" item id LoadObjects gave it, taken out of
+        // the saved object list and stored as the respawn point; First throws if no object has that id.
+        var respawnPoint = result.First((x) => x.item_id == "respawn_point");
 
         result.Remove(respawnPoint);
 

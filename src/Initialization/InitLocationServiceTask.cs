@@ -38,8 +38,9 @@ namespace Initialization
                 locationMetaData = JsonConvert.DeserializeObject<List<LocationMetaData>>(locationMetaDataJson.text);
 
                 // Lockers come from JSON rather than the container, so their dependencies are
-                // injected here by hand.
-                locationMetaData.ForEach(i => i.Lockers.ForEach(j => _diContainer.Inject(j)));
+                // injected here by hand; the editor has no character for them to read, and no
+                // location is locked there.
+                if (!_editMode) locationMetaData.ForEach(i => i.Lockers.ForEach(j => _diContainer.Inject(j)));
             }
             catch (Exception exception)
             {

@@ -98,6 +98,8 @@ namespace SocketIO
 
         private void Deliver(SocketIOEvent e, bool? connected) => EngineLoop.Post(() =>
         {
+            // A socket destroyed meanwhile (its scene gone) delivers nothing more.
+            if (_client == null) return;
             if (connected != null) IsConnected = connected.Value;
             if (!_handlers.TryGetValue(e.name, out var handlers)) return;
             foreach (var handler in handlers.ToList()) handler(e);
