@@ -11,17 +11,30 @@ namespace Player
 {
     public static class Display
     {
-        /// <summary>The active object at a path of names from a scene root, such as "UiRoot/Screen Canvas/HudDefault".</summary>
+        /// <summary>The active object at a path of names from a scene root, such as "UiRoot/Screen Canvas/HudDefault";
+        /// "Name#2" is the second active child of that name, as the screen lists it.</summary>
         public static GameObject Find(string path)
         {
             var names = path.Split('/', 2);
             foreach (var root in Roots().Where(r => r.name == names[0] && r.activeInHierarchy))
             {
-                var found = names.Length == 1 ? root.transform : root.transform.Find(names[1]);
-                if (found != null && found.gameObject.activeInHierarchy) return found.gameObject;
+                var found = root.transform;
+                foreach (var name in names.Length == 1 ? new string[0] : names[1].Split('/'))
+                {
+                    var hash = name.LastIndexOf('#');
+                    var nth = 1;
+                    var indexed = hash > 0 && int.TryParse(name.Substring(hash + 1), out nth);
+                    var bare = indexed ? name.Substring(0, hash) : name;
+                    found = ActiveChildren(found).Where(child => child.name == bare).Skip(nth - 1).FirstOrDefault();
+                    if (found == null) break;
+                }
+                if (found != null) return found.gameObject;
             }
             throw new ArgumentException("nothing active at " + path);
         }
+
+        private static System.Collections.Generic.IEnumerable<Transform> ActiveChildren(Transform node) =>
+            Enumerable.Range(0, node.childCount).Select(node.GetChild).Where(child => child.gameObject.activeInHierarchy);
 
         public static bool TryFind(string path, out GameObject found)
         {
@@ -102,10 +115,11 @@ namespace Player
                 if (Has<InputField>(node) || Has<TMP_InputField>(node)) shown.Append(" [input]");
                 if (shown.Length > 0) output.Append(path).Append(shown).Append('\n');
             }
-            for (var i = 0; i < node.childCount; i++)
+            var seen = new System.Collections.Generic.Dictionary<string, int>();
+            foreach (var child in ActiveChildren(node).ToList())
             {
-                var child = node.GetChild(i);
-                Describe(child, path + "/" + child.name, underCanvas, output);
+                seen[child.name] = seen.TryGetValue(child.name, out var count) ? count + 1 : 1;
+                Describe(child, path + "/" + child.name + (seen[child.name] > 1 ? "#" + seen[child.name] : ""), underCanvas, output);
             }
         }
 

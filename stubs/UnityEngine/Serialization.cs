@@ -179,6 +179,8 @@ namespace UnityEngine
                 if (pair.Key is Component source && !(source is Transform)) CopyFields(source, pair.Value, map, 0);
             }
             root.name = sourceRoot.name + "(Clone)";
+            // An instance of a prefab reference is a live object, as the copy of an active prefab asset is.
+            if (sourceRoot._prefabReference) root._activeSelf = !(root._prefabReference = false);
             var scene = parent != null ? parent.gameObject._scene : UnityEngine.SceneManagement.SceneManager.SceneForNewObjects();
             root.transform.SetScene(scene);
             if (parent != null)

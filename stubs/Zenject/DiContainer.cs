@@ -427,8 +427,9 @@ namespace Zenject
             {
                 source.GetComponent(mainComponent);
             }
-            var wasActive = source.activeSelf;
-            source._activeSelf = false;
+            var wasActive = source.activeSelf || source._prefabReference;
+            var wasReference = source._prefabReference;
+            source._activeSelf = source._prefabReference = false;
             GameObject copy;
             try
             {
@@ -436,7 +437,8 @@ namespace Zenject
             }
             finally
             {
-                source._activeSelf = wasActive;
+                source._activeSelf = wasActive && !wasReference;
+                source._prefabReference = wasReference;
             }
             copy.name = source.name;
             var argList = args.ToList();

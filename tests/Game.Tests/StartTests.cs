@@ -128,14 +128,24 @@ namespace Game.Tests
         public void GlobalChatMessageGoesToTheServerAndComesBackIntoTheFlow()
         {
             Assert.True(_start.ReachedHud);
-            var chat = GameObject.Find("SceneContext").GetComponent<SceneContext>().Container.Resolve<Services.ChatService.ChatService>();
-            var received = new List<string>();
-            chat.Global.MessageAdded += message => received.Add(message.Text);
+            var container = GameObject.Find("SceneContext").GetComponent<SceneContext>().Container;
+            var chat = container.Resolve<Services.ChatService.ChatService>();
+            var text = "Hello from " + container.Resolve<Services.CharacterStateService>().CharacterId;
+            const string panel = "UiRoot/Popup Canvas/Chat/_chatPanelView";
+            TouchScreen.Tap(Display.Find("UiRoot/Popup Canvas/Chat/_globalButton"));
 
-            chat.Global.WriteMessage("Hello everyone");
+            // An empty message is not sent; a written one goes to the server and comes back into the list.
+            TouchScreen.Tap(Display.Find(panel + "/OnSendMessageButtonClick"));
+            Display.Type(panel + "/_chatMessageTextMeshProInputField " + text);
+            TouchScreen.Tap(Display.Find(panel + "/OnSendMessageButtonClick"));
 
-            Assert.True(EngineLoop.RunUntil(() => received.Contains("Hello everyone"), 10), "the message did not come back");
-            Assert.Contains(chat.Global.Messages, message => message.Text == "Hello everyone");
+            Assert.True(EngineLoop.RunUntil(() => chat.Global.Messages.Any(message => message.Text == text), 10), "the message did not come back");
+            Assert.Single(chat.Global.Messages, message => message.Text == text);
+            Assert.DoesNotContain(chat.Global.Messages, message => string.IsNullOrEmpty(message.Text));
+            // The newest message is on top, in the player's own style.
+            var top = Display.Find(panel + "/_scrollView/m_Content").transform.GetChild(0);
+            Assert.Equal(text, top.Find("_messageText").GetComponent<UnityEngine.UI.Text>().text);
+            Assert.Equal("_myChatMessageViewPrefab(Clone)", top.name);
         }
 
         [Fact]
@@ -244,7 +254,16 @@ namespace Game.Tests
             Assert.False(sent.HasError);
 
             Assert.True(EngineLoop.RunUntil(() => senders.Contains(me), 10), "the private message did not arrive");
-            Assert.Contains(storage.Conversations, conversation => conversation.Interlocutor.Id == me);
+            var conversation = Assert.Single(storage.Conversations, it => it.Interlocutor.Id == me);
+
+            // A further message in an open conversation counts as unviewed and asks for a refresh.
+            Assert.True(EngineLoop.RunUntil(() => conversation.Inited, 10), "the conversation's history did not load");
+            var unviewed = conversation.UnviewedChatMessagesCount.Value;
+            var refreshes = 0;
+            conversation.RefreshNeeded += () => refreshes++;
+            conversation.WriteMessage("second note");
+            Assert.True(EngineLoop.RunUntil(() => refreshes > 0, 10), "the conversation was not refreshed");
+            Assert.Equal(unviewed + 1, conversation.UnviewedChatMessagesCount.Value);
         }
 
         [Fact]
