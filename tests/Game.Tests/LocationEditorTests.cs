@@ -18,6 +18,7 @@ namespace Game.Tests
         {
             GameServer.Ensure();
             EngineLoop.Reset();
+            EngineLoop.FixedStep = null;
             var exceptions = new List<string>();
             Application.logMessageReceived += (message, stack, type) => { if (type == LogType.Exception) exceptions.Add(message + stack); };
             Program.Start(Path.Combine(Path.GetTempPath(), "game-editor-" + Guid.NewGuid().ToString("N")), "LocationEditor");
