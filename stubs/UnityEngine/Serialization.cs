@@ -134,11 +134,17 @@ namespace UnityEngine
                 if (component.transform.Find(method.Name) != null) continue;
                 var child = new GameObject(method.Name) { _placeholder = true };
                 AttachQuietly(child, component.gameObject);
-                child.AddComponent<UI.Button>();
-                var call = child.AddComponent<InspectorCall>();
-                call._target = component;
-                call._method = method.Name;
+                WireHandler(component, method.Name, child);
             }
+        }
+
+        /// <summary>A button on the object that calls the component's method, as an inspector's OnClick entry does.</summary>
+        public static void WireHandler(Component component, string method, GameObject button)
+        {
+            if (button.GetComponents<UI.Button>().Length == 0) button.AddComponent<UI.Button>();
+            var call = button.AddComponent<InspectorCall>();
+            call._target = component;
+            call._method = method;
         }
 
         /// <summary>Newtonsoft settings that read and write the fields Unity serializes.</summary>

@@ -317,6 +317,27 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AQuestStageSkippedForHardCurrencyLetsTheQuestPayItsReward()
+        {
+            Assert.True(_start.ReachedHud);
+            const string quest = "UiRoot/Popup Canvas/Quests/_questView";
+            TouchScreen.Tap(Display.Find("UiRoot/Screen Canvas/HudDefault/Quests"));
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(quest + "/StageSlot0/StageView/_skipButton") != null, 5), "the quest's stage did not show");
+            var title = FirstStart.Text(quest + "/_titleTextLocalizerComponent");
+            var soft = int.Parse(FirstStart.Text(FirstStart.SoftCurrency));
+            var hard = int.Parse(FirstStart.Text(FirstStart.HardCurrency));
+
+            TouchScreen.Tap(Display.Find(quest + "/StageSlot0/StageView/_skipButton"));
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(quest + "/_collectRewardButton") != null, 5), "the skipped stage did not finish the quest");
+            Assert.Equal((hard - 2).ToString(), FirstStart.Text(FirstStart.HardCurrency));
+
+            TouchScreen.Tap(Display.Find(quest + "/_collectRewardButton"));
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(quest + "/_titleTextLocalizerComponent") != title, 5), "the collected quest stayed");
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(FirstStart.SoftCurrency) == (soft + 30).ToString(), 5), "the reward was not paid");
+            TouchScreen.Tap(Display.Find("UiRoot/Popup Canvas/Quests/OnCloseButtonPressed"));
+        }
+
+        [Fact]
         public void BuyFlowDialogsShowTheirKeysAndAnswerThroughTheCallback()
         {
             Assert.True(_start.ReachedHud);
