@@ -54,7 +54,8 @@ namespace Player
         public static void Type(string pathAndText)
         {
             var split = pathAndText.Split(' ');
-            for (var i = split.Length - 1; i > 0; i--)
+            // "type PATH" alone clears the field.
+            for (var i = split.Length; i > 0; i--)
             {
                 var path = string.Join(" ", split, 0, i);
                 var text = string.Join(" ", split, i, split.Length - i);

@@ -301,21 +301,22 @@ namespace DG.Tweening
             return t;
         }
 
+        // A tween added to no sequence (null) is refused and left to run on its own, as DOTween does.
         public static Sequence Append(this Sequence s, Tween t)
         {
-            s.Add(s.End, t);
+            s?.Add(s.End, t);
             return s;
         }
 
         public static Sequence Join(this Sequence s, Tween t)
         {
-            s.Add(s.LastStart, t);
+            s?.Add(s.LastStart, t);
             return s;
         }
 
         public static Sequence Insert(this Sequence s, float atPosition, Tween t)
         {
-            s.Add(atPosition, t);
+            s?.Add(atPosition, t);
             return s;
         }
 

@@ -96,6 +96,7 @@ namespace UnityEngine
         internal SceneData _scene;
         /// <summary>A blank placeholder (an asset with no file): GetComponent adds what is asked for.</summary>
         internal bool _placeholder;
+        internal bool _copy;
         /// <summary>A placeholder standing for a prefab that a field references: an asset, not a part of
         /// the scene, so nothing under it is injected with the scene.</summary>
         internal bool _prefabReference;
@@ -177,11 +178,22 @@ namespace UnityEngine
             {
                 if (!c._destroyed && type.IsInstanceOfType(c)) return c;
             }
-            if (_placeholder && typeof(Component).IsAssignableFrom(type) && !type.IsAbstract && !type.IsInterface)
+            // A blank placeholder gains what is asked of it; but a copy that already is one kind of a generic
+            // base (one selector's button) is not also another kind of it when probed for that.
+            if (_placeholder && typeof(Component).IsAssignableFrom(type) && !type.IsAbstract && !type.IsInterface
+                && !(_copy && _components.Any(c => GenericBases(c.GetType()).Intersect(GenericBases(type)).Any())))
             {
                 return AddComponent(type);
             }
             return null;
+        }
+
+        private static IEnumerable<Type> GenericBases(Type type)
+        {
+            for (var t = type.BaseType; t != null; t = t.BaseType)
+            {
+                if (t.IsGenericType) yield return t.GetGenericTypeDefinition();
+            }
         }
 
         public bool TryGetComponent<T>(out T component)

@@ -138,10 +138,11 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>A button on the object that calls the component's method, as an inspector's OnClick entry does.</summary>
+        /// <summary>A button on the object that calls the component's method, as an inspector's OnClick entry does
+        /// (or its OnEndEdit entry, on an input field).</summary>
         public static void WireHandler(Component component, string method, GameObject button)
         {
-            if (button.GetComponents<UI.Button>().Length == 0) button.AddComponent<UI.Button>();
+            if (button.GetComponents<UI.Button>().Length == 0 && button.GetComponents<UI.InputField>().Length == 0) button.AddComponent<UI.Button>();
             var call = button.AddComponent<InspectorCall>();
             call._target = component;
             call._method = method;
@@ -212,6 +213,7 @@ namespace UnityEngine
             var go = GameObject.CreateAsset(source.name);
             go._activeSelf = source._activeSelf;
             go._placeholder = source._placeholder;
+            go._copy = true;
             go._prefabReference = source._prefabReference;
             go.layer = source.layer;
             go.tag = source.tag;
@@ -302,7 +304,11 @@ namespace UnityEngine
 
         private void Awake()
         {
-            GetComponent<UI.Button>().onClick.AddListener(() => _target.GetType().GetMethod(_method, Type.EmptyTypes).Invoke(_target, null));
+            // The handler's own exception is what the click raises, as a direct call would.
+            void Call() => _target.GetType().GetMethod(_method, Type.EmptyTypes).Invoke(_target, BindingFlags.DoNotWrapExceptions, null, null, null);
+            var input = GetComponents<UI.InputField>().FirstOrDefault();
+            if (input != null) input.onEndEdit.AddListener(_ => Call());
+            else GetComponent<UI.Button>().onClick.AddListener(Call);
         }
     }
 }

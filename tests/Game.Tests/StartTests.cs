@@ -338,6 +338,23 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void JoiningAClubEventFromTheEventsWindowChargesItsPrice()
+        {
+            Assert.True(_start.ReachedHud);
+            const string events = "UiRoot/Popup Canvas/Events";
+            var soft = int.Parse(FirstStart.Text(FirstStart.SoftCurrency));
+            TouchScreen.Tap(Display.Find("UiRoot/Screen Canvas/HudDefault/Events"));
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(events + "/_locationTypeSelector/_placeholder/LocationTypeSelectorButton#2/_nameText") == "club", 5), "no location tabs");
+
+            // The club's tab lists its events; joining one pays its price and closes the window.
+            TouchScreen.Tap(Display.Find(events + "/_locationTypeSelector/_placeholder/LocationTypeSelectorButton#2/Button"));
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(events + "/_eventsScrollView/m_Content/_eventViewPrefab(Clone)/_nameText") == "Friday party", 5), "the club's events did not show");
+            TouchScreen.Tap(Display.Find(events + "/_eventsScrollView/m_Content/_eventViewPrefab(Clone)/OnJoinEventButtonClick"));
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(events) == null, 5), "the events window stayed open");
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(FirstStart.SoftCurrency) == (soft - 20).ToString(), 5), "the join price was not charged");
+        }
+
+        [Fact]
         public void BuyFlowDialogsShowTheirKeysAndAnswerThroughTheCallback()
         {
             Assert.True(_start.ReachedHud);
