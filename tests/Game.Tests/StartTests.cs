@@ -355,6 +355,46 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheWardrobeRefusesAPatternNotOwnedAndSavesAnOwnedOne()
+        {
+            Assert.True(_start.ReachedHud);
+            const string wardrobe = "UiRoot/Popup Canvas/Wardrobe";
+            const string dialog = "UiRoot/Popup Canvas/YesNoDialog";
+            TouchScreen.Tap(Display.Find("UiRoot/Screen Canvas/HudDefault/ClothesEdit"));
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(wardrobe + "/_itemPatternSelector/_placeholder/ItemPatternButton#2/Button") != null, 5), "the wardrobe did not show the patterns");
+
+            // The shirt's red pattern is not the player's: applying it asks to get it first.
+            TouchScreen.Tap(Display.Find(wardrobe + "/_itemPatternSelector/_placeholder/ItemPatternButton#2/Button"));
+            TouchScreen.Tap(Display.Find(wardrobe + "/OnApplyButtonPressed"));
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(dialog) != null, 5), "no dialog for a pattern not owned");
+            Assert.Equal("dialog_title_save_appearance_unavailable", Display.Find(dialog + "/_titleText").GetComponents<Ui.Utils.UiTextLocalizerComponent>()[0].LocalizationKey);
+            TouchScreen.Tap(Display.Find(dialog + "/OnNoButtonClick"));
+
+            // The owned pattern is saved and the wardrobe closes.
+            TouchScreen.Tap(Display.Find(wardrobe + "/_itemPatternSelector/_placeholder/ItemPatternButton/Button"));
+            TouchScreen.Tap(Display.Find(wardrobe + "/OnApplyButtonPressed"));
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(wardrobe) == null, 5), "the wardrobe did not save and close");
+        }
+
+        [Fact]
+        public void TheBeautySalonOffersTheShopForAStyleNotOwned()
+        {
+            Assert.True(_start.ReachedHud);
+            const string salon = "UiRoot/Popup Canvas/BeautySalon";
+            const string dialog = "UiRoot/Popup Canvas/YesNoDialog";
+            TouchScreen.Tap(Display.Find("UiRoot/Screen Canvas/HudDefault/AppearanceEdit"));
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(salon + "/_cardsScrollView/m_Content/LookUpItemView#3") != null, 5), "the salon did not list the styles");
+
+            TouchScreen.Tap(Display.Find(salon + "/_cardsScrollView/m_Content/LookUpItemView#3"));
+            TouchScreen.Tap(Display.Find(salon + "/OnApplyButtonPressed"));
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(dialog + "/_titleText") == "Not yours yet", 5), "no dialog for a style not owned");
+            TouchScreen.Tap(Display.Find(dialog + "/OnYesButtonClick"));
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text("UiRoot/Popup Canvas/Shop") != null, 5), "the shop was not offered");
+            TouchScreen.Tap(Display.Find("UiRoot/Popup Canvas/Shop/OnCloseButtonClick"));
+            if (Display.TryFind(salon + "/OnCancelButtonPresed", out var cancel)) TouchScreen.Tap(cancel);
+        }
+
+        [Fact]
         public void BuyFlowDialogsShowTheirKeysAndAnswerThroughTheCallback()
         {
             Assert.True(_start.ReachedHud);

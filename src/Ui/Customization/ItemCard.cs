@@ -81,6 +81,8 @@ namespace Ui.Customization
                 // Despawn looks the pool up through card.Item, so the card must have been spawned
                 // through this factory and still hold its item.
                 card.OnDestroy();
+                // Back under the pool's group, so the card outlives the list it was shown in.
+                card.ReturnToPool();
                 _factoryMapping[card.Item.GetType()].Despawn(card);
             }
         }
