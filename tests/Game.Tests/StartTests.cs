@@ -395,6 +395,26 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheInteriorRefusesAnObjectOutOfStockAndLaysAnOwnedFloor()
+        {
+            Assert.True(_start.ReachedHud);
+            const string interior = "UiRoot/Popup Canvas/Interior";
+            TouchScreen.Tap(Display.Find("UiRoot/Screen Canvas/HudDefault/InteriorEdit"));
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(interior + "/_cardsScrollView/m_Content/InteriorItemView") != null, 5), "the interior did not list the objects");
+
+            // The one sofa is already in the home.
+            TouchScreen.Tap(Display.Find(interior + "/_cardsScrollView/m_Content/InteriorItemView"));
+            TouchScreen.Tap(Display.Find(interior + "/_fromStockButton"));
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text("UiRoot/Popup Canvas/ContextMessages/Neutral(Clone)") == "notice_out_of_stock", 5), "no out-of-stock notice");
+
+            // A floor replaces the one laid, and the panel closes.
+            TouchScreen.Tap(Display.Find(interior + "/_categorySelector/_placeholder/CategorySelectorButtonView#2/Button"));
+            TouchScreen.Tap(Display.Find(interior + "/_cardsScrollView/m_Content/InteriorItemView"));
+            TouchScreen.Tap(Display.Find(interior + "/_fromStockButton"));
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(interior) == null, 5), "the floor was not laid");
+        }
+
+        [Fact]
         public void BuyFlowDialogsShowTheirKeysAndAnswerThroughTheCallback()
         {
             Assert.True(_start.ReachedHud);
