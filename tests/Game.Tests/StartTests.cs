@@ -415,6 +415,17 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheSettingsFaqShowsTheDocumentOfTheLocale()
+        {
+            Assert.True(_start.ReachedHud);
+            TouchScreen.Tap(Display.Find("UiRoot/Screen Canvas/HudDefault/Settings"));
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text("UiRoot/Popup Canvas/Settings/OnQuestionsButtonClick") != null, 5), "the settings did not open");
+            TouchScreen.Tap(Display.Find("UiRoot/Popup Canvas/Settings/OnQuestionsButtonClick"));
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text("UiRoot/Popup Canvas/FAQ/_document")?.StartsWith("How do I walk?") == true, 5), "the FAQ did not show the English document");
+            TouchScreen.Tap(Display.Find("UiRoot/Popup Canvas/FAQ/_closeButton"));
+        }
+
+        [Fact]
         public void BuyFlowDialogsShowTheirKeysAndAnswerThroughTheCallback()
         {
             Assert.True(_start.ReachedHud);
