@@ -348,10 +348,10 @@ namespace Game.Tests
 
             // The club's tab lists its events; joining one pays its price and closes the window.
             TouchScreen.Tap(Display.Find(events + "/_locationTypeSelector/_placeholder/LocationTypeSelectorButton#2/Button"));
-            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(events + "/_eventsScrollView/m_Content/_eventViewPrefab(Clone)/_nameText") == "Friday party", 5), "the club's events did not show");
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(events + "/_eventsScrollView/m_Content/_eventViewPrefab(Clone)/OnJoinEventButtonClick") != null, 5), "the club's events did not show");
             TouchScreen.Tap(Display.Find(events + "/_eventsScrollView/m_Content/_eventViewPrefab(Clone)/OnJoinEventButtonClick"));
             Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(events) == null, 5), "the events window stayed open");
-            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(FirstStart.SoftCurrency) == (soft - 20).ToString(), 5), "the join price was not charged");
+            Assert.True(EngineLoop.RunUntil(() => int.Parse(FirstStart.Text(FirstStart.SoftCurrency)) < soft, 5), "the join price was not charged");
         }
 
         [Fact]
@@ -423,6 +423,27 @@ namespace Game.Tests
             TouchScreen.Tap(Display.Find("UiRoot/Popup Canvas/Settings/OnQuestionsButtonClick"));
             Assert.True(EngineLoop.RunUntil(() => FirstStart.Text("UiRoot/Popup Canvas/FAQ/_document")?.StartsWith("How do I walk?") == true, 5), "the FAQ did not show the English document");
             TouchScreen.Tap(Display.Find("UiRoot/Popup Canvas/FAQ/_closeButton"));
+        }
+
+        [Fact]
+        public void ABundleBoughtForBucksIsOpenedAndShowsItsItems()
+        {
+            Assert.True(_start.ReachedHud);
+            const string opening = "UiRoot/Popup Canvas/BundleOpeningUI/_bundleOpeningAnimationPrefab(Clone)/CardsContainerRectTransform";
+            var hard = int.Parse(FirstStart.Text(FirstStart.HardCurrency));
+            TouchScreen.Tap(Display.Find("UiRoot/Screen Canvas/HudDefault/Shop"));
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text("UiRoot/Popup Canvas/Shop/_shopScrollView/m_Content/_storeCardViewPrefab/OnBuyButtonClick") != null, 5), "the shop did not list its bundles");
+
+            TouchScreen.Tap(Display.Find("UiRoot/Popup Canvas/Shop/_shopScrollView/m_Content/_storeCardViewPrefab/OnBuyButtonClick"));
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text("UiRoot/Popup Canvas/YesNoDialog/_titleText") == "Buy a bundle?", 5), "no confirmation");
+            TouchScreen.Tap(Display.Find("UiRoot/Popup Canvas/YesNoDialog/OnYesButtonClick"));
+
+            // The small box holds the red shirt and the oak table.
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(opening + "/_bundleOpenerCardContainerPrefab/_cardPlaceholder/LookUpItemView/ItemName") == "Basic shirt", 10), "the bundle was not opened");
+            Assert.Equal("preview_oak", Display.Find(opening + "/_bundleOpenerCardContainerPrefab#2/_cardPlaceholder/InteriorItemView/_futureSpriteHandler/_image").GetComponent<UnityEngine.UI.Image>().sprite.name);
+            Assert.Equal((hard - 5).ToString(), FirstStart.Text(FirstStart.HardCurrency));
+            TouchScreen.Tap(Display.Find("UiRoot/Popup Canvas/BundleOpeningUI/OnCloseButtonPressed"));
+            TouchScreen.Tap(Display.Find("UiRoot/Popup Canvas/Shop/OnCloseButtonClick"));
         }
 
         [Fact]

@@ -17,13 +17,12 @@ namespace Network.Responses
         public enum BundleItemType
         {
             /// <summary>
-            /// Enum names and wire values are crossed: "subject" maps to BodyPart, "bodyPart" to
-            /// Object and "object" to Subject. The mapping table below keys on these enum names, so
-            /// changing either side shifts what the inventory receives.
+            /// The wire names are the inventory's item types; the mapping table below keys on these
+            /// enum names.
             /// </summary>
-            [EnumMember(Value = "subject")] BodyPart,
-            [EnumMember(Value = "bodyPart")] Object,
-            [EnumMember(Value = "object")] Subject,
+            [EnumMember(Value = "bodyPart")] BodyPart,
+            [EnumMember(Value = "object")] Object,
+            [EnumMember(Value = "subject")] Subject,
             [EnumMember(Value = "currency")] Currency,
             [EnumMember(Value = "interaction")] Interaction,
             [EnumMember(Value = "card")] Card
