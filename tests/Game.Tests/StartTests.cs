@@ -270,7 +270,12 @@ namespace Game.Tests
         public void ResourceFuturesDeliverTheBundlesTextAndACollectionWaitsForAll()
         {
             Assert.True(_start.ReachedHud);
-            var resources = ProjectContext.Instance.Container.Resolve<Services.Resource.ResourcesService>();
+            // A resource service of its own, so that no other test has loaded these bundles before.
+            var container = ProjectContext.Instance.Container;
+            var bundles = container.Instantiate<Services.Bundle.BundleService>();
+            bundles.Init("fresh", new Services.Bundle.Crc32Manifest { entries = new[] { "clothes/jeans_basic", "objects/table", "clothes/withdrawn" }
+                .Select(name => new Services.Bundle.Crc32Manifest.ManifestEntry { name = name, Hash128 = "1" }).ToArray() });
+            var resources = new Services.Resource.ResourcesService(bundles, container.Resolve<Utils.DefaultMonoBehaviour>(), container.Resolve<Common.ResourceProvider>());
             var cloth = resources.Load<TextAsset>("clothes/jeans_basic", "patterns.json");
             var sofa = resources.Load<TextAsset>("objects/table", "patterns.json");
             var both = new Utils.FutureCollectionFuture<TextAsset>(new[] { cloth, sofa });
@@ -284,11 +289,7 @@ namespace Game.Tests
             Assert.Contains("\"rotations\"", sofa.Result.text);
 
             // A bundle the manifest lists but the server no longer has: the load is cancelled, and so is the asset.
-            var container = ProjectContext.Instance.Container;
-            var bundles = container.Instantiate<Services.Bundle.BundleService>();
-            bundles.Init("withdrawn", new Services.Bundle.Crc32Manifest { entries = new[] { new Services.Bundle.Crc32Manifest.ManifestEntry { name = "clothes/withdrawn", Hash128 = "1" } } });
-            var gone = new Services.Resource.ResourcesService(bundles, container.Resolve<Utils.DefaultMonoBehaviour>(), container.Resolve<Common.ResourceProvider>())
-                .Load<TextAsset>("clothes/withdrawn", "patterns.json");
+            var gone = resources.Load<TextAsset>("clothes/withdrawn", "patterns.json");
             Assert.True(EngineLoop.RunUntil(() => gone.IsCancelled, 10), "the failed bundle load was not reported");
             Assert.False(gone.IsCompleted);
         }
@@ -352,10 +353,18 @@ namespace Game.Tests
             TouchScreen.Tap(Display.Find(events + "/_eventsScrollView/m_Content/_eventViewPrefab(Clone)/OnJoinEventButtonClick"));
             Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(events) == null, 5), "the events window stayed open");
             Assert.True(EngineLoop.RunUntil(() => int.Parse(FirstStart.Text(FirstStart.SoftCurrency)) < soft, 5), "the join price was not charged");
+
+            // Going home from the HUD asks to leave the event first.
+            var locations = GameObject.Find("SceneContext").GetComponent<SceneContext>().Container.Resolve<Services.Location.LocationService>();
+            Assert.True(EngineLoop.RunUntil(() => locations.CurrentLocationSpecifier.Type == "club" && !locations.IsLoading, 10), "the event's location did not load");
+            TouchScreen.Tap(Display.Find("UiRoot/Screen Canvas/HudDefault/Home"));
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text("UiRoot/Popup Canvas/YesNoDialog") != null, 5), "no question before leaving the event");
+            TouchScreen.Tap(Display.Find("UiRoot/Popup Canvas/YesNoDialog/OnYesButtonClick"));
+            Assert.True(EngineLoop.RunUntil(() => locations.CurrentLocationSpecifier.Type == "home" && !locations.IsLoading, 10), "the player did not get home");
         }
 
         [Fact]
-        public void TheWardrobeRefusesAPatternNotOwnedAndSavesAnOwnedOne()
+        public void TheWardrobeShowsHowToGetAPatternNotOwnedAndSavesAnOwnedOne()
         {
             Assert.True(_start.ReachedHud);
             const string wardrobe = "UiRoot/Popup Canvas/Wardrobe";
@@ -363,8 +372,18 @@ namespace Game.Tests
             TouchScreen.Tap(Display.Find("UiRoot/Screen Canvas/HudDefault/ClothesEdit"));
             Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(wardrobe + "/_itemPatternSelector/_placeholder/ItemPatternButton#2/Button") != null, 5), "the wardrobe did not show the patterns");
 
-            // The shirt's red pattern is not the player's: applying it asks to get it first.
+            // The shirt's red pattern is not the player's: its ways to get it show, and recyclate is wanting.
+            const string content = "UiRoot/Popup Canvas/GetContent";
             TouchScreen.Tap(Display.Find(wardrobe + "/_itemPatternSelector/_placeholder/ItemPatternButton#2/Button"));
+            TouchScreen.Tap(Display.Find(wardrobe + "/_obtainButton"));
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(content + "/_nameText") == "Basic shirt", 5), "the ways to get the shirt did not show");
+            Assert.NotNull(FirstStart.Text(content + "/_obtainersContainer/FromBundle"));
+            TouchScreen.Tap(Display.Find(content + "/_obtainersContainer/BuyForResources"));
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text("UiRoot/Popup Canvas/ContextMessages/Neutral(Clone)") == "notice_recyclates_not_enough", 5), "no notice for wanting recyclate");
+            TouchScreen.Tap(Display.Find(content + "/_closeButton"));
+
+            // Applying it asks to get it first.
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(wardrobe + "/OnApplyButtonPressed") != null, 5), "the wardrobe did not come back");
             TouchScreen.Tap(Display.Find(wardrobe + "/OnApplyButtonPressed"));
             Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(dialog) != null, 5), "no dialog for a pattern not owned");
             Assert.Equal("dialog_title_save_appearance_unavailable", Display.Find(dialog + "/_titleText").GetComponents<Ui.Utils.UiTextLocalizerComponent>()[0].LocalizationKey);
@@ -438,8 +457,8 @@ namespace Game.Tests
             Assert.True(EngineLoop.RunUntil(() => FirstStart.Text("UiRoot/Popup Canvas/YesNoDialog/_titleText") == "Buy a bundle?", 5), "no confirmation");
             TouchScreen.Tap(Display.Find("UiRoot/Popup Canvas/YesNoDialog/OnYesButtonClick"));
 
-            // The small box holds the red shirt and the oak table.
-            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(opening + "/_bundleOpenerCardContainerPrefab/_cardPlaceholder/LookUpItemView/ItemName") == "Basic shirt", 10), "the bundle was not opened");
+            // The small box holds the black jeans and the oak table.
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(opening + "/_bundleOpenerCardContainerPrefab/_cardPlaceholder/LookUpItemView/ItemName") == "Basic jeans", 10), "the bundle was not opened");
             Assert.Equal("preview_oak", Display.Find(opening + "/_bundleOpenerCardContainerPrefab#2/_cardPlaceholder/InteriorItemView/_futureSpriteHandler/_image").GetComponent<UnityEngine.UI.Image>().sprite.name);
             Assert.Equal((hard - 5).ToString(), FirstStart.Text(FirstStart.HardCurrency));
             TouchScreen.Tap(Display.Find("UiRoot/Popup Canvas/BundleOpeningUI/OnCloseButtonPressed"));

@@ -25,6 +25,7 @@ namespace Ui.GetContent
 
         protected override void OnViewModelReady()
         {
+            ViewModel.SetViewOptions((GetContentViewOptions) ViewOptions);
             _nameText.SetKey(ViewModel.Item.I18NKey);
             _subtitleText.SetKey(ViewModel.SubtitleKey);
             foreach (var obtainer in ViewModel.Obtainers)

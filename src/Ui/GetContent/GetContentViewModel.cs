@@ -13,20 +13,22 @@ namespace Ui.GetContent
     /// </summary>
     public class GetContentViewModel : AViewModel
     {
-        [Inject] private IViewOptions _viewOptions;
+        private GetContentViewOptions _options;
 
         private IObtainer _obtaining;
 
         public event Action CloseRequired = () => { };
 
-        private GetContentViewOptions Options => (GetContentViewOptions) _viewOptions;
-
-        public IObtainableItem Item => Options.Item;
-        public string SubtitleKey => Options.SubtitleKey;
+        public IObtainableItem Item => _options.Item;
+        public string SubtitleKey => _options.SubtitleKey;
         public List<IObtainer> Obtainers { get; private set; }
 
-        protected override void OnPostInject()
+        /// <summary>
+        /// The view hands on the options it was opened with, as the other windows' view models get theirs.
+        /// </summary>
+        public void SetViewOptions(GetContentViewOptions options)
         {
+            _options = options;
             Obtainers = Item.Obtainers.ToList();
         }
 
