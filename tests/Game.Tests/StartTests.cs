@@ -466,6 +466,33 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AnOfficeTaskIsStartedBoostedForBucksAndCollected()
+        {
+            Assert.True(_start.ReachedHud);
+            const string department = "UiRoot/Popup Canvas/Department";
+            TouchScreen.Tap(Display.Find("UiRoot/Screen Canvas/HudDefault/Office"));
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text("UiRoot/Popup Canvas/Office/_departmentsScrollView/m_Content/DepartmentCardView/OnClick") != null, 5), "the office did not list its departments");
+            TouchScreen.Tap(Display.Find("UiRoot/Popup Canvas/Office/_departmentsScrollView/m_Content/DepartmentCardView/OnClick"));
+            TouchScreen.Tap(Display.Find("UiRoot/Popup Canvas/Office/OnManageButtonClick"));
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(department + "/_buttonText") == "Start", 5), "the department did not offer to start its task");
+            var soft = int.Parse(FirstStart.Text(FirstStart.SoftCurrency));
+            var hard = int.Parse(FirstStart.Text(FirstStart.HardCurrency));
+
+            TouchScreen.Tap(Display.Find(department + "/OnMainButtonClicked"));
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(department + "/_buttonText") == "Boost", 5), "the task did not start");
+            // A boost costs bucks, and asks for a second press first.
+            TouchScreen.Tap(Display.Find(department + "/OnMainButtonClicked"));
+            Assert.Equal(hard.ToString(), FirstStart.Text(FirstStart.HardCurrency));
+            TouchScreen.Tap(Display.Find(department + "/OnMainButtonClicked"));
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(department + "/_buttonText") == "Collect", 5), "the boost did not finish the task");
+            Assert.Equal((hard - 1).ToString(), FirstStart.Text(FirstStart.HardCurrency));
+
+            TouchScreen.Tap(Display.Find(department + "/OnMainButtonClicked"));
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(FirstStart.SoftCurrency) == (soft + 10).ToString(), 5), "the task's reward was not paid");
+            TouchScreen.Tap(Display.Find(department + "/OnCloseButtonClick"));
+        }
+
+        [Fact]
         public void BuyFlowDialogsShowTheirKeysAndAnswerThroughTheCallback()
         {
             Assert.True(_start.ReachedHud);
