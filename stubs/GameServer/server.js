@@ -572,7 +572,7 @@ const api = {
             .sort((x, y) => y.win_scores - x.win_scores)
             .slice(0, f.top === 'group' ? 10 : 100)
             .map((p, i) => Object.assign({ rank: i + 1, avatar: '' }, p));
-        return { players, requirements: { dance_rating: 50, quests_ids: [] }, rewards: [{ min_points: 100, rank: 1, reward: { money: { soft_currency: 100, hard_currency: 5, recycles: 0 } } }, { min_points: 50, rank: 2, reward: { money: { soft_currency: 50, hard_currency: 0, recycles: 0 } } }],
+        return { players, requirements: { dance_rating: 50, quests_ids: [{ qid: 'first_steps', title: 'quest_first_steps' }] }, rewards: [{ min_points: 100, rank: 1, reward: { money: { soft_currency: 100, hard_currency: 5, recycles: 0 } } }, { min_points: 50, rank: 2, reward: { money: { soft_currency: 50, hard_currency: 0, recycles: 0 } } }],
             time: now() + 7 * 86400, update_ts: now() };
     },
     'api/top/get_reward': (f, a, c) => {
