@@ -493,6 +493,25 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheCityMapRefusesALockedLocationAndTakesThePlayerToAnOpenOne()
+        {
+            Assert.True(_start.ReachedHud);
+            const string map = "UiRoot/MetaMap Canvas/Default";
+            var locations = GameObject.Find("SceneContext").GetComponent<SceneContext>().Container.Resolve<Services.Location.LocationService>();
+            TouchScreen.Tap(Display.Find("UiRoot/Screen Canvas/HudDefault/Map"));
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(map + "/vip") != null, 5), "the city map did not show");
+
+            TouchScreen.Tap(Display.Find(map + "/vip"));
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text("UiRoot/Popup Canvas/ContextMessages/Neutral(Clone)") == "Coming soon!", 5), "no notice for a locked location");
+
+            TouchScreen.Tap(Display.Find(map + "/club"));
+            Assert.True(EngineLoop.RunUntil(() => locations.CurrentLocationSpecifier.Type == "club" && !locations.IsLoading, 10), "the club did not load");
+            Assert.Null(FirstStart.Text(map));
+            TouchScreen.Tap(Display.Find("UiRoot/Screen Canvas/HudDefault/Home"));
+            Assert.True(EngineLoop.RunUntil(() => locations.CurrentLocationSpecifier.Type == "home" && !locations.IsLoading, 10), "the player did not get home");
+        }
+
+        [Fact]
         public void BuyFlowDialogsShowTheirKeysAndAnswerThroughTheCallback()
         {
             Assert.True(_start.ReachedHud);
