@@ -512,6 +512,29 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void RenamingFromTheProfileRefusesAnEmptyNameAndKeepsAGivenOne()
+        {
+            Assert.True(_start.ReachedHud);
+            const string rename = "UiRoot/Popup Canvas/PlayerName";
+            const string confirm = rename + "/On\u0421onfirmButtonClick";
+            TouchScreen.Tap(Display.Find("UiRoot/Screen Canvas/HudDefault/Profile"));
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text("UiRoot/Popup Canvas/Profile/OnChangeNameButtonClick") != null, 5), "the profile did not show");
+            TouchScreen.Tap(Display.Find("UiRoot/Popup Canvas/Profile/OnChangeNameButtonClick"));
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(confirm) != null, 5), "the rename window did not show");
+
+            Display.Type(rename + "/_nameInputField");
+            TouchScreen.Tap(Display.Find(confirm));
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text("UiRoot/Popup Canvas/ContextMessages/Neutral(Clone)") == "notice_name_unacceptable", 5), "an empty name was not refused");
+
+            Display.Type(rename + "/_nameInputField Nova");
+            TouchScreen.Tap(Display.Find(confirm));
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(rename) == null, 5), "the name was not taken");
+            TouchScreen.Tap(Display.Find("UiRoot/Screen Canvas/HudDefault/Profile"));
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text("UiRoot/Popup Canvas/Profile/_nameText") == "Nova", 5), "the profile did not show the new name");
+            TouchScreen.Tap(Display.Find("UiRoot/Popup Canvas/Profile/OnCloseButtonClick"));
+        }
+
+        [Fact]
         public void BuyFlowDialogsShowTheirKeysAndAnswerThroughTheCallback()
         {
             Assert.True(_start.ReachedHud);
