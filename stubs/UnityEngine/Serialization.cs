@@ -248,7 +248,9 @@ namespace UnityEngine
         /// (whose state Unity keeps in serialized fields too).</summary>
         private static void CopyFields(object source, object target, Dictionary<object, object> map, int depth)
         {
-            var fields = new List<FieldInfo>(Serializer.SerializedFields(source.GetType()));
+            // A field of a type Unity does not serialize (a plain class such as an observed value) keeps
+            // the copy's own initial value.
+            var fields = new List<FieldInfo>(Serializer.SerializedFields(source.GetType()).Where(f => UnitySerializes(f.FieldType)));
             for (var t = source.GetType(); t != null && t != typeof(MonoBehaviour) && t != typeof(Behaviour) && t != typeof(Component) && t != typeof(object); t = t.BaseType)
             {
                 if (!IsStandIn(t)) continue;
@@ -260,6 +262,11 @@ namespace UnityEngine
                 field.SetValue(target, Remap(field.GetValue(source), map, depth));
             }
         }
+
+        private static bool UnitySerializes(Type t) =>
+            t.IsValueType || t == typeof(string) || typeof(Object).IsAssignableFrom(t) || (t.IsClass && t.IsDefined(typeof(SerializableAttribute), false))
+            || (t.IsArray && UnitySerializes(t.GetElementType()))
+            || (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>) && UnitySerializes(t.GetGenericArguments()[0]));
 
         private static bool IsStandIn(Type t) =>
             t.Namespace != null && (t.Namespace.StartsWith("UnityEngine") || t.Namespace.StartsWith("TMPro")) && t.Name != "CustomRaycaster";

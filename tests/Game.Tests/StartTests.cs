@@ -393,6 +393,12 @@ namespace Game.Tests
             TouchScreen.Tap(Display.Find(wardrobe + "/_itemPatternSelector/_placeholder/ItemPatternButton/Button"));
             TouchScreen.Tap(Display.Find(wardrobe + "/OnApplyButtonPressed"));
             Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(wardrobe) == null, 5), "the wardrobe did not save and close");
+
+            // Opened again, it lists the clothes again.
+            TouchScreen.Tap(Display.Find("UiRoot/Screen Canvas/HudDefault/ClothesEdit"));
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(wardrobe + "/_itemPatternSelector/_placeholder/ItemPatternButton#2/Button") != null, 5), "the wardrobe came back empty");
+            TouchScreen.Tap(Display.Find(wardrobe + "/OnCancelButtonPresed"));
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(wardrobe) == null, 5), "the wardrobe did not close");
         }
 
         [Fact]
