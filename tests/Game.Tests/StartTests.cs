@@ -330,7 +330,7 @@ namespace Game.Tests
 
             TouchScreen.Tap(Display.Find(quest + "/StageSlot0/StageView/_skipButton"));
             Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(quest + "/_collectRewardButton") != null, 5), "the skipped stage did not finish the quest");
-            Assert.Equal((hard - 2).ToString(), FirstStart.Text(FirstStart.HardCurrency));
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(FirstStart.HardCurrency) == (hard - 2).ToString(), 5), "the skip was not charged");
 
             TouchScreen.Tap(Display.Find(quest + "/_collectRewardButton"));
             Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(quest + "/_titleTextLocalizerComponent") != title, 5), "the collected quest stayed");
@@ -466,7 +466,7 @@ namespace Game.Tests
             // The small box holds the black jeans and the oak table.
             Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(opening + "/_bundleOpenerCardContainerPrefab/_cardPlaceholder/LookUpItemView/ItemName") == "Basic jeans", 10), "the bundle was not opened");
             Assert.Equal("preview_oak", Display.Find(opening + "/_bundleOpenerCardContainerPrefab#2/_cardPlaceholder/InteriorItemView/_futureSpriteHandler/_image").GetComponent<UnityEngine.UI.Image>().sprite.name);
-            Assert.Equal((hard - 5).ToString(), FirstStart.Text(FirstStart.HardCurrency));
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(FirstStart.HardCurrency) == (hard - 5).ToString(), 5), "the box was not charged");
             TouchScreen.Tap(Display.Find("UiRoot/Popup Canvas/BundleOpeningUI/OnCloseButtonPressed"));
             TouchScreen.Tap(Display.Find("UiRoot/Popup Canvas/Shop/OnCloseButtonClick"));
         }
@@ -491,7 +491,7 @@ namespace Game.Tests
             Assert.Equal(hard.ToString(), FirstStart.Text(FirstStart.HardCurrency));
             TouchScreen.Tap(Display.Find(department + "/OnMainButtonClicked"));
             Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(department + "/_buttonText") == "Collect", 5), "the boost did not finish the task");
-            Assert.Equal((hard - 1).ToString(), FirstStart.Text(FirstStart.HardCurrency));
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(FirstStart.HardCurrency) == (hard - 1).ToString(), 5), "the boost was not charged");
 
             TouchScreen.Tap(Display.Find(department + "/OnMainButtonClicked"));
             Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(FirstStart.SoftCurrency) == (soft + 10).ToString(), 5), "the task's reward was not paid");
