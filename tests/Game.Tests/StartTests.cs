@@ -541,6 +541,22 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheLeaderboardShowsItsRequirementsAndPaysItsRewardOnce()
+        {
+            Assert.True(_start.ReachedHud);
+            const string board = "UiRoot/Popup Canvas/Leaderboard";
+            var soft = int.Parse(FirstStart.Text(FirstStart.SoftCurrency));
+            TouchScreen.Tap(Display.Find("UiRoot/Screen Canvas/HudDefault/LeaderBoard"));
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(board + "/_requirementsView/_questName") == "First steps", 5), "the requirements did not show");
+            Assert.Equal("50", FirstStart.Text(board + "/_requirementsView/_minRating"));
+
+            TouchScreen.Tap(Display.Find(board + "/_leaderboardTotal/_getRewardButton"));
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(FirstStart.SoftCurrency) == (soft + 50).ToString(), 5), "the reward was not paid");
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(board + "/_leaderboardTotal/_getRewardButton") == null, 5), "the reward could be taken again");
+            TouchScreen.Tap(Display.Find(board + "/_closeButton"));
+        }
+
+        [Fact]
         public void BuyFlowDialogsShowTheirKeysAndAnswerThroughTheCallback()
         {
             Assert.True(_start.ReachedHud);
