@@ -96,6 +96,7 @@ namespace UnityEngine
         internal SceneData _scene;
         /// <summary>A blank placeholder (an asset with no file): GetComponent adds what is asked for.</summary>
         internal bool _placeholder;
+        /// <summary>Made by Instantiate: a copy of a prefab whose components were settled when it was built.</summary>
         internal bool _copy;
         /// <summary>A placeholder standing for a prefab that a field references: an asset, not a part of
         /// the scene, so nothing under it is injected with the scene.</summary>

@@ -427,7 +427,7 @@ namespace Zenject
             {
                 source.GetComponent(mainComponent);
             }
-            var wasActive = source.activeSelf || source._prefabReference;
+            var wasActive = source.activeSelf;
             var wasReference = source._prefabReference;
             source._activeSelf = source._prefabReference = false;
             GameObject copy;
@@ -437,7 +437,7 @@ namespace Zenject
             }
             finally
             {
-                source._activeSelf = wasActive && !wasReference;
+                source._activeSelf = wasActive;
                 source._prefabReference = wasReference;
             }
             copy.name = source.name;
@@ -450,7 +450,8 @@ namespace Zenject
             {
                 InjectMembers(component, mainComponent != null && mainComponent.IsInstanceOfType(component) ? argList : new List<object>());
             }
-            copy.SetActive(wasActive);
+            // A prefab reference's copy is live, as the copy of an active prefab asset is.
+            copy.SetActive(wasActive || wasReference);
             return copy;
         }
 
