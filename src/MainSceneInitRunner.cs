@@ -201,6 +201,9 @@ public class MainSceneInitRunner : MonoBehaviour
 
         _dependencyQueue.SetDependency(initOfficeManagerTask, initMyCharacterTask);
 
+        // The location lockers read the character's stats when they are injected.
+        _dependencyQueue.SetDependency(initLocationTask, initMyCharacterTask);
+
         _dependencyQueue.SetDependency(initQuestsTask, initLocationTask);
         _dependencyQueue.SetDependency(initQuestsTask, initMyCharacterTask);
         _dependencyQueue.SetDependency(initPlayerLocationTask, initMyCharacterTask);

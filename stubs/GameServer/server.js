@@ -193,6 +193,53 @@ function emitRound(c) {
     emit(c.cid, 'event:timeline:created', { bot_score: d.bot_timeline.length * 10, round: c.dance.round, timeline: d.timeline, bot_timeline: d.bot_timeline, bot_charisma_multi: 1, player_charisma_multi: 1 + c.charisma / 100 });
 }
 
+// Scores a recorded round as the dance rules do: each action point has a window as wide as the
+// smallest gap between points, centred on it; the first input inside a window is rated by where it
+// falls (the accuracy bands, in percent of the window) and must name the point's action; a point
+// that nobody touched fails when its window ends. One row per scored point, in order.
+function scoreDanceTest(timeline, input, difficulty) {
+    const byTime = new Map();
+    timeline.flatMap(s => s.timeline).sort((x, y) => x.time - y.time).forEach(p => { if (!byTime.has(p.time)) byTime.set(p.time, { ...p, judged: false }); });
+    const points = Array.from(byTime.values());
+    let delta = Number.MAX_SAFE_INTEGER;
+    for (let i = 1; i < points.length; i++) delta = Math.min(delta, points[i].time - points[i - 1].time);
+    const half = delta * 0.5, tiers = world.dance.multi, rows = [];
+    let score = 0, multi = 1, failed = false;
+    const rate = (p, time, id, band) => {
+        const action = world.dance.actions.find(a => a.action_id === p.id);
+        const success = band !== null && band.multiplier > 0 && id === p.id;
+        const before = score, multiBefore = multi;
+        if (success) {
+            score += Math.floor(action.points * multi * difficulty * band.multiplier);
+            multi = Math.min(multi + Math.trunc(action.multiplier), tiers[tiers.length - 1].limit);
+            failed = false;
+        } else {
+            let t = 0;
+            for (; t < tiers[t].limit; ++t) if (tiers[t].limit >= multi) break;
+            if (multi !== tiers[t].limit || failed) {
+                multi -= tiers[t].decrease;
+                if (t !== 0 && multi < tiers[t - 1].limit) multi = tiers[t - 1].limit;
+            }
+            failed = true;
+        }
+        p.judged = true;
+        rows.push({ time, id, origin: { id: p.id, left: p.time - half, right: p.time + half, origin: p.time }, score_mp: multiBefore, track_score_before: before,
+            offset: time - p.time, accuracy_mp: band ? band.multiplier : 0, base_score: action.points, difficulty_mp: difficulty, action_mp: action.multiplier,
+            compare_result: success ? 'True' : 'False', p_score: score - before, track_score_after: score });
+    };
+    const expire = until => points.filter(p => !p.judged && p.time + half < until).forEach(p => rate(p, Math.trunc(p.time + half) + 1, 'dance machin failer', null));
+    input.forEach(e => {
+        expire(e.time);
+        const p = points.find(x => e.time >= x.time - Math.trunc(half) && e.time <= x.time + Math.trunc(half));
+        if (!p || p.judged) return;
+        const value = (e.time - (p.time - half)) / delta * 100;
+        const bands = world.dance.accuracy;
+        rate(p, e.time, e.id, bands.find(b => value >= b.min && value < b.max) || bands[bands.length - 1]);
+    });
+    expire(Number.MAX_SAFE_INTEGER);
+    return rows;
+}
+
 // ---- quests --------------------------------------------------------------------------------
 function questAnswer(q) {
     return { id: q.id, def: q.def, status: q.status, started_ts: q.started_ts, event_id: null, join_price: null, create_price: null,
@@ -642,6 +689,7 @@ const api = {
         c.dance = null;
         return { ok: true };
     },
+    'api/dance/test': f => scoreDanceTest(JSON.parse(f.timeline), JSON.parse(f.user_actions), Number(f.difficulty_mp)),
     'api/dance/reset': (f, a, c) => {
         c.dance = null;
         c.dance_rating = Math.max(0, c.dance_rating - 10);
@@ -672,8 +720,8 @@ function bundleNames() {
     ['subject', 'bodyPart', 'object'].forEach(t => items[t].forEach(d => { names.add(d.composite_bundle); names.add(d.preview_bundle); }));
     return Array.from(names);
 }
-// A bundle holds no art: it is a JSON object from asset names to the text of its text assets
-// (null for sprites), as the engine stand-in reads it.
+// A bundle holds no art: it is a JSON object from asset names to the text of its text assets or
+// an audio clip's length (null for sprites), as the engine stand-in reads it.
 function bundleContents(name) {
     const contents = {};
     ['subject', 'bodyPart'].forEach(t => items[t].filter(d => d.composite_bundle === name).forEach(d => {
@@ -690,6 +738,8 @@ function bundleContents(name) {
             return { name: r, layers: d.obstacle_type === 'floor' || d.obstacle_type === 'wall' ? { floor: layer } : { IsometricIntact: layer } };
         }) })));
     });
+    // The dance music holds each sample's clip and its tail, with their lengths in seconds.
+    if (name === 'sounds/dancemusic') world.dance.timeline.forEach(s => { contents[s.sample_id + '.ogg'] = String(s.length / 1000); contents[s.tail_id + '.ogg'] = '1'; });
     ['subject', 'bodyPart', 'object'].forEach(t => items[t].filter(d => d.preview_bundle === name).forEach(d => d.patterns.forEach(p => { contents['preview_' + p.pattern_id + '.png'] = null; })));
     return contents;
 }
@@ -703,9 +753,9 @@ function send(res, status, body, type) {
     res.end(typeof body === 'string' ? body : JSON.stringify(body));
 }
 
-// Calls the start-up makes before the player has a character.
+// Calls the start-up (and the dance test scene) makes before the player has a character.
 const beforeCharacter = new Set(['api/character/my', 'api/character/presets', 'api/character/create', 'api/items/get_definitions', 'api/npc/get_definition',
-    'api/init/gifts', 'api/init/interactions', 'api/items/limits', 'api/dance/get_definitions', 'api/tutor/get']);
+    'api/init/gifts', 'api/init/interactions', 'api/items/limits', 'api/dance/get_definitions', 'api/tutor/get', 'api/dance/test']);
 
 function handle(req, res, body) {
     const url = new URL(req.url, 'http://localhost');

@@ -135,7 +135,8 @@ namespace UnityEngine
         public static AssetBundle LoadFromMemory(byte[] binary) => new AssetBundle(binary);
 
         /// <summary>A bundle's content is not art here: it is a JSON object from asset names to the text
-        /// of the text assets (null for any other asset), and every other asset loads as a blank placeholder.</summary>
+        /// of the text assets, or an audio clip's length in seconds (null for any other asset), and every
+        /// other asset loads as a blank placeholder.</summary>
         private Dictionary<string, string> Contents
         {
             get
@@ -157,9 +158,11 @@ namespace UnityEngine
         {
             if (!_loaded.TryGetValue((assetName, type), out var asset))
             {
-                asset = type == typeof(TextAsset) && Contents.TryGetValue(assetName, out var text) && text != null
-                    ? new TextAsset(text) { name = Path.GetFileNameWithoutExtension(assetName) }
-                    : Assets.Blank(type, Path.GetFileNameWithoutExtension(assetName), null);
+                var name = Path.GetFileNameWithoutExtension(assetName);
+                asset = !Contents.TryGetValue(assetName, out var text) || text == null ? Assets.Blank(type, name, null)
+                    : type == typeof(TextAsset) ? new TextAsset(text) { name = name }
+                    : type == typeof(AudioClip) ? new AudioClip { name = name, length = float.Parse(text, System.Globalization.CultureInfo.InvariantCulture) }
+                    : Assets.Blank(type, name, null);
                 _loaded[(assetName, type)] = asset;
             }
             return asset;

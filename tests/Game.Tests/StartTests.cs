@@ -472,6 +472,48 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ADanceBattleScoresATimelyTapMissesALateOneAndReturnsToMain()
+        {
+            Assert.True(_start.ReachedHud);
+            var soft = int.Parse(FirstStart.Text(FirstStart.SoftCurrency));
+            TouchScreen.Tap(Display.Find("UiRoot/Screen Canvas/HudDefault/DanceBattle"));
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text("UiRoot/Popup Canvas/StartDanceBattle/OnFindMatchButtonClick") != null, 5), "the battle window did not open");
+            TouchScreen.Tap(Display.Find("UiRoot/Popup Canvas/StartDanceBattle/OnFindMatchButtonClick"));
+            GameObject player = null;
+            Assert.True(EngineLoop.RunUntil(() => Display.TryFind("Player", out player), 20), "the battle scene did not load");
+            var dancer = player.GetComponent<GameObjectContext>().Container;
+            var clock = dancer.Resolve<DanceBattle.TimeService.ITimeService>();
+            var score = dancer.Resolve<DanceBattle.Score.ScoreDataModel>();
+
+            // The round's clock runs with the frames from the round's start.
+            Assert.True(EngineLoop.RunUntil(() => clock.CurrentTime > 0, 20), "the round did not start");
+            var points = dancer.Resolve<DanceBattle.TimeLine.DataModel.TimeLineModel>().Points;
+            var first = points[0];
+            Assert.True(EngineLoop.RunUntil(() => clock.CurrentTime >= first.DanceActionPointData.Time - 30, 5), "the clock stopped");
+            TouchScreen.Tap(Display.Find("Canvas/Actions/" + first.DanceActionPointData.Id));
+            Assert.True(first.Success);
+            var scored = score.Score.Value;
+            Assert.True(scored > 0, "the timely tap did not score");
+
+            // A tap long before the next point's window touches nothing; the point fails when its window ends.
+            var second = points[1];
+            TouchScreen.Tap(Display.Find("Canvas/Actions/" + second.DanceActionPointData.Id));
+            Assert.False(second.InteractedAtLeastOnce);
+            Assert.True(EngineLoop.RunUntil(() => second.InteractedAtLeastOnce, 5), "the missed point was not failed");
+            Assert.False(second.Success);
+            Assert.Equal(scored, score.Score.Value);
+
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text("Canvas/DanceBattleFinished/Panel/_finishButton") != null, 15), "the battle's result did not show");
+            Assert.Equal(scored.ToString(), FirstStart.Text("Canvas/DanceBattleFinished/Panel/_playerScoreText"));
+            TouchScreen.Tap(Display.Find("Canvas/DanceBattleFinished/Panel/_finishButton"));
+            // The stand-in pays 30 coins for a win and 5 for a loss; the HUD counts them in as they fly.
+            var paid = new[] { (soft + 30).ToString(), (soft + 5).ToString() };
+            Assert.True(EngineLoop.RunUntil(() => paid.Contains(FirstStart.Text(FirstStart.SoftCurrency)), 30),
+                "the HUD did not come back with the battle's reward " + string.Join("\n", _start.Exceptions));
+            Assert.False(Display.TryFind("Player", out _));
+        }
+
+        [Fact]
         public void AnOfficeTaskIsStartedBoostedForBucksAndCollected()
         {
             Assert.True(_start.ReachedHud);
@@ -545,7 +587,8 @@ namespace Game.Tests
         {
             Assert.True(_start.ReachedHud);
             const string board = "UiRoot/Popup Canvas/Leaderboard";
-            var soft = int.Parse(FirstStart.Text(FirstStart.SoftCurrency));
+            // The character's coins as the server last pushed them (the HUD may still be counting an earlier fly-in).
+            var soft = GameObject.Find("SceneContext").GetComponent<SceneContext>().Container.Resolve<Services.CharacterStateService>().CharacterStatsModel.Coins;
             TouchScreen.Tap(Display.Find("UiRoot/Screen Canvas/HudDefault/LeaderBoard"));
             Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(board + "/_requirementsView/_questName") == "First steps", 5), "the requirements did not show");
             Assert.Equal("50", FirstStart.Text(board + "/_requirementsView/_minRating"));

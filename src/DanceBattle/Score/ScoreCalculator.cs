@@ -22,6 +22,12 @@ namespace DanceBattle.Score
             _intervalCalculator = intervalCalculator;
             _definitionService = definitionService;
         }
+        /// <summary>
+        /// Raised after each hit or miss is scored, with the score as it stands then; the dance
+        /// test's logger records it.
+        /// </summary>
+        public event Action<DanceBattle.Test.TestDanceLogger.TestData> TestEvent = _ => { };
+
         public void Initialize()
         {
             _danceMachine.PointHitEvent += DanceMachineOnPointHitEvent;
@@ -90,6 +96,8 @@ namespace DanceBattle.Score
             {
                 _scoreDataModel.SetCurrentMultiplayerLowerBorder(currentMultiplayerLowerBorder);
             }
+
+            TestEvent(new DanceBattle.Test.TestDanceLogger.TestData(pointHitData, _scoreDataModel, _intervalCalculator));
         }
 
         /// <summary>

@@ -26,6 +26,7 @@ namespace DanceBattle.Test
             Container.Bind<DanceMachinFailer>().AsSingle();
             Container.Bind<DanceTestComparator>().AsSingle();
             Container.BindInterfacesAndSelfTo<DanceTestPlayer>().AsSingle();
+            Container.Bind<IDanceTestDataGetter>().To<NetworkDanceTestDataGetter>().AsSingle();
             // NonLazy so score calculation runs before anything asks for it.
             Container.BindInterfacesAndSelfTo<ScoreCalculator>().AsSingle().NonLazy();
 

@@ -108,10 +108,16 @@ namespace DanceBattle.Test
 
         public void Initialize()
         {
+            _scoreCalculator.TestEvent += ScoreCalculatorOnTestEvent;
+            _inputSource.InputEvent += InputSourceOnInputEvent;
+            _multiplayerService.DanceRoundResultReceived += MultiplayerServiceOnDanceRoundResultReceived;
         }
 
         public void Dispose()
         {
+            _scoreCalculator.TestEvent -= ScoreCalculatorOnTestEvent;
+            _inputSource.InputEvent -= InputSourceOnInputEvent;
+            _multiplayerService.DanceRoundResultReceived -= MultiplayerServiceOnDanceRoundResultReceived;
         }
 
         private void InputSourceOnInputEvent(InputEvent inputEvent)

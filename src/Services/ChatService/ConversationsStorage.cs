@@ -16,6 +16,7 @@ namespace Services.ChatService
         [Inject] private DiContainer _container;
         [Inject] private InterloctursStorage _interlocutors;
         [Inject] private MultiplayerService _multiplayerService;
+        [Inject] private MainSceneIsGoingToDestroySignal _mainSceneIsGoingToDestroySignal;
 
         private readonly Dictionary<int, Conversation> _conversations = new Dictionary<int, Conversation>();
 
@@ -41,11 +42,14 @@ namespace Services.ChatService
             }
 
             _multiplayerService.PrivateChatMessageReceived += OnPrivateChatMessageReceived;
+            // The socket outlives the Main scene: its messages go to the next scene's storage.
+            _mainSceneIsGoingToDestroySignal.Listen(Uninit);
         }
 
         public void Uninit()
         {
             _multiplayerService.PrivateChatMessageReceived -= OnPrivateChatMessageReceived;
+            _mainSceneIsGoingToDestroySignal.Unlisten(Uninit);
             foreach (var conversation in _conversations.Values)
             {
                 conversation.Stop();
