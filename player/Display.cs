@@ -114,6 +114,10 @@ namespace Player
                 var button = Get<Button>(node);
                 if (button != null) shown.Append(button.interactable ? " [button]" : " [button, disabled]");
                 if (Has<InputField>(node) || Has<TMP_InputField>(node)) shown.Append(" [input]");
+                var toggle = Get<Toggle>(node);
+                if (toggle != null) shown.Append(toggle.isOn ? " [toggle, on]" : " [toggle, off]");
+                var slider = Get<Slider>(node);
+                if (slider != null) shown.Append(" [slider ").Append(slider.value.ToString("0.00", System.Globalization.CultureInfo.InvariantCulture)).Append(']');
                 if (shown.Length > 0) output.Append(path).Append(shown).Append('\n');
             }
             var seen = new System.Collections.Generic.Dictionary<string, int>();

@@ -117,7 +117,9 @@ namespace UnityEngine.UI
         }
     }
 
-    public class Slider : Selectable
+    /// <summary>A drag across the slider's width moves it from its least to its greatest value; a press
+    /// alone leaves it where it is.</summary>
+    public class Slider : Selectable, IPointerDownHandler, IDragHandler
     {
         [Serializable]
         public class SliderEvent : UnityEvent<float> { }
@@ -138,6 +140,14 @@ namespace UnityEngine.UI
                 _value = clamped;
                 onValueChanged.Invoke(clamped);
             }
+        }
+
+        public void OnPointerDown(PointerEventData eventData) { }
+
+        public void OnDrag(PointerEventData eventData)
+        {
+            var width = GetComponent<RectTransform>()?.sizeDelta.x ?? 100f;
+            if (IsInteractable()) value += eventData.delta.x / width * (maxValue - minValue);
         }
     }
 

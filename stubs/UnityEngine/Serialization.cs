@@ -139,11 +139,12 @@ namespace UnityEngine
         }
 
         /// <summary>A button on the object that calls the component's method, as an inspector's OnClick entry does
-        /// (or its OnEndEdit entry, on an input field).</summary>
-        public static void WireHandler(Component component, string method, GameObject button)
+        /// (its OnEndEdit entry on an input field, its OnValueChanged entry on a toggle or a slider, or with
+        /// onRelease an EventTrigger's PointerUp entry).</summary>
+        public static void WireHandler(Component component, string method, GameObject button, bool onRelease = false)
         {
-            if (button.GetComponents<UI.Button>().Length == 0 && button.GetComponents<UI.InputField>().Length == 0) button.AddComponent<UI.Button>();
-            var call = button.AddComponent<InspectorCall>();
+            if (button.GetComponents<Component>().All(c => !(c is UI.Button || c is UI.InputField || c is UI.Toggle || c is UI.Slider))) button.AddComponent<UI.Button>();
+            var call = onRelease ? button.AddComponent<InspectorReleaseCall>() : button.AddComponent<InspectorCall>();
             call._target = component;
             call._method = method;
         }
@@ -304,18 +305,30 @@ namespace UnityEngine
 
     /// <summary>A button's call set in the inspector: on Awake it adds a listener that calls the
     /// target's method by name, so a copy of the prefab calls its own copy of the target.</summary>
-    internal sealed class InspectorCall : MonoBehaviour
+    internal class InspectorCall : MonoBehaviour
     {
         [SerializeField] internal Component _target;
         [SerializeField] internal string _method;
 
+        // The handler's own exception is what the click raises, as a direct call would.
+        protected void Call() => _target.GetType().GetMethod(_method, Type.EmptyTypes).Invoke(_target, BindingFlags.DoNotWrapExceptions, null, null, null);
+
         private void Awake()
         {
-            // The handler's own exception is what the click raises, as a direct call would.
-            void Call() => _target.GetType().GetMethod(_method, Type.EmptyTypes).Invoke(_target, BindingFlags.DoNotWrapExceptions, null, null, null);
+            if (this is InspectorReleaseCall) return;
             var input = GetComponents<UI.InputField>().FirstOrDefault();
+            var toggle = GetComponents<UI.Toggle>().FirstOrDefault();
+            var slider = GetComponents<UI.Slider>().FirstOrDefault();
             if (input != null) input.onEndEdit.AddListener(_ => Call());
+            else if (toggle != null) toggle.onValueChanged.AddListener(_ => Call());
+            else if (slider != null) slider.onValueChanged.AddListener(_ => Call());
             else GetComponent<UI.Button>().onClick.AddListener(Call);
         }
+    }
+
+    /// <summary>An EventTrigger's PointerUp entry.</summary>
+    internal sealed class InspectorReleaseCall : InspectorCall, EventSystems.IPointerUpHandler
+    {
+        public void OnPointerUp(EventSystems.PointerEventData eventData) => Call();
     }
 }

@@ -440,11 +440,24 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TheSettingsFaqShowsTheDocumentOfTheLocale()
+        public void TheSettingsSaveTheMusicVolumeKeepFacebookOffWithoutSignInAndShowTheFaq()
         {
             Assert.True(_start.ReachedHud);
+            const string settings = "UiRoot/Popup Canvas/Settings";
             TouchScreen.Tap(Display.Find("UiRoot/Screen Canvas/HudDefault/Settings"));
-            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text("UiRoot/Popup Canvas/Settings/OnQuestionsButtonClick") != null, 5), "the settings did not open");
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(settings + "/OnQuestionsButtonClick") != null, 5), "the settings did not open");
+
+            // Half the slider's width down; the volume is kept when the finger lifts.
+            var options = ProjectContext.Instance.Container.Resolve<Services.UserOptionsService.IUserOptionsService>();
+            var volume = options.MusicVolume;
+            TouchScreen.Drag(Display.Find(settings + "/_musicVolumeSlider"), new Vector2(-50, 0));
+            Assert.Equal(volume - 0.5f, options.MusicVolume, 3);
+            TouchScreen.Drag(Display.Find(settings + "/_musicVolumeSlider"), new Vector2(50, 0));
+
+            // The sign-in stand-in cancels, so the Facebook toggle goes back off.
+            TouchScreen.Tap(Display.Find(settings + "/_faceBookToggle"));
+            Assert.True(EngineLoop.RunUntil(() => !Display.Find(settings + "/_faceBookToggle").GetComponent<UnityEngine.UI.Toggle>().isOn, 5), "Facebook stayed on");
+
             TouchScreen.Tap(Display.Find("UiRoot/Popup Canvas/Settings/OnQuestionsButtonClick"));
             Assert.True(EngineLoop.RunUntil(() => FirstStart.Text("UiRoot/Popup Canvas/FAQ/_document")?.StartsWith("How do I walk?") == true, 5), "the FAQ did not show the English document");
             TouchScreen.Tap(Display.Find("UiRoot/Popup Canvas/FAQ/_closeButton"));
@@ -511,6 +524,27 @@ namespace Game.Tests
             Assert.True(EngineLoop.RunUntil(() => paid.Contains(FirstStart.Text(FirstStart.SoftCurrency)), 30),
                 "the HUD did not come back with the battle's reward " + string.Join("\n", _start.Exceptions));
             Assert.False(Display.TryFind("Player", out _));
+        }
+
+        [Fact]
+        public void CoinsShortForAPurchaseAreBoughtForBucksBeforeItGoesOn()
+        {
+            Assert.True(_start.ReachedHud);
+            var main = GameObject.Find("SceneContext").GetComponent<SceneContext>().Container;
+            var stats = main.Resolve<Services.CharacterStateService>().CharacterStatsModel;
+            var coins = stats.Coins;
+            var bucks = stats.Bucks;
+            var bought = false;
+            main.Resolve<Services.BuyForGameCurrencyService>().BuyForSoftCurrency(coins + 25, () => bought = true);
+
+            // The 25 coins missing cost a buck at the stand-in's rate of a hundred coins a buck.
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text("UiRoot/Popup Canvas/YesNoDialog/_titleText") == "Not enough coins", 5), "the exchange was not offered");
+            Assert.Equal("Get 25 coins for 1 bucks?", FirstStart.Text("UiRoot/Popup Canvas/YesNoDialog/_mainText"));
+            Assert.False(bought);
+            TouchScreen.Tap(Display.Find("UiRoot/Popup Canvas/YesNoDialog/OnYesButtonClick"));
+            Assert.True(EngineLoop.RunUntil(() => bought, 5), "the purchase did not go on after the exchange");
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(FirstStart.SoftCurrency) == (coins + 25).ToString() && FirstStart.Text(FirstStart.HardCurrency) == (bucks - 1).ToString(), 5),
+                "the HUD did not show the exchange");
         }
 
         [Fact]
