@@ -290,7 +290,7 @@ const api = {
     'api/init/interactions': () => ({ definitions: JSON.stringify(world.interactions), sets: world.interaction_sets }),
     'api/items/limits': () => items.limits,
     'api/dance/get_definitions': () => ({ actions: JSON.stringify(world.dance.actions), accuracy: JSON.stringify(world.dance.accuracy), multi: JSON.stringify(world.dance.multi) }),
-    'api/tutor/get': () => ({ main: [], dance: [] }),
+    'api/tutor/get': () => world.tutorial,
 
     'api/character/my': (f, a) => (a.cid === null ? null : myState(characters.get(a.cid))),
     'api/character/presets': () => world.presets,
