@@ -363,6 +363,9 @@ const api = {
 
     'api/location/multiplayer/visit': (f, a, c) => {
         const loc = resolveLocation(c, f.locType, Number(f.locId));
+        // Going anywhere but the event's place leaves the event, as the client's question before it warns.
+        const ev = events.find(e => e.id === c.event_id);
+        if (ev && (ev.loc_type !== loc.type || ev.loc_id !== loc.id)) leaveEvent(c, ev);
         moveTo(c, loc);
         return locationAnswer(loc);
     },
@@ -518,10 +521,7 @@ const api = {
         return { ok: true };
     },
     'api/events/leave': (f, a, c) => {
-        const ev = events.find(e => e.id === c.event_id) || refuse(400, 'not in an event');
-        ev.participants.forEach(p => emit(p.cid, 'event:event:leave', { eventId: ev.id, end_ts: ev.end_ts, uid: c.uid, cid: c.cid }));
-        remove(ev.participants, p => p.cid === c.cid);
-        c.event_id = null;
+        leaveEvent(c, events.find(e => e.id === c.event_id) || refuse(400, 'not in an event'));
         return { ok: true };
     },
 
@@ -697,6 +697,11 @@ const api = {
     }
 };
 
+function leaveEvent(c, ev) {
+    ev.participants.forEach(p => emit(p.cid, 'event:event:leave', { eventId: ev.id, end_ts: ev.end_ts, uid: c.uid, cid: c.cid }));
+    remove(ev.participants, p => p.cid === c.cid);
+    c.event_id = null;
+}
 function eventAnswer(e) {
     const copy = Object.assign({}, e, { players: e.participants.length });
     delete copy.participants;

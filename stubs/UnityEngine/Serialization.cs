@@ -143,8 +143,15 @@ namespace UnityEngine
         /// onRelease an EventTrigger's PointerUp entry).</summary>
         public static void WireHandler(Component component, string method, GameObject button, bool onRelease = false)
         {
-            if (button.GetComponents<Component>().All(c => !(c is UI.Button || c is UI.InputField || c is UI.Toggle || c is UI.Slider))) button.AddComponent<UI.Button>();
-            var call = onRelease ? button.AddComponent<InspectorReleaseCall>() : button.AddComponent<InspectorCall>();
+            if (!onRelease && button.GetComponents<Component>().All(c => !(c is UI.Button || c is UI.InputField || c is UI.Toggle || c is UI.Slider))) button.AddComponent<UI.Button>();
+            if (onRelease)
+            {
+                var release = button.AddComponent<InspectorReleaseCall>();
+                release._target = component;
+                release._method = method;
+                return;
+            }
+            var call = button.AddComponent<InspectorCall>();
             call._target = component;
             call._method = method;
         }
@@ -305,30 +312,33 @@ namespace UnityEngine
 
     /// <summary>A button's call set in the inspector: on Awake it adds a listener that calls the
     /// target's method by name, so a copy of the prefab calls its own copy of the target.</summary>
-    internal class InspectorCall : MonoBehaviour
+    internal sealed class InspectorCall : MonoBehaviour
     {
         [SerializeField] internal Component _target;
         [SerializeField] internal string _method;
 
         // The handler's own exception is what the click raises, as a direct call would.
-        protected void Call() => _target.GetType().GetMethod(_method, Type.EmptyTypes).Invoke(_target, BindingFlags.DoNotWrapExceptions, null, null, null);
+        internal static void Call(Component target, string method) =>
+            target.GetType().GetMethod(method, Type.EmptyTypes).Invoke(target, BindingFlags.DoNotWrapExceptions, null, null, null);
 
         private void Awake()
         {
-            if (this is InspectorReleaseCall) return;
             var input = GetComponents<UI.InputField>().FirstOrDefault();
             var toggle = GetComponents<UI.Toggle>().FirstOrDefault();
             var slider = GetComponents<UI.Slider>().FirstOrDefault();
-            if (input != null) input.onEndEdit.AddListener(_ => Call());
-            else if (toggle != null) toggle.onValueChanged.AddListener(_ => Call());
-            else if (slider != null) slider.onValueChanged.AddListener(_ => Call());
-            else GetComponent<UI.Button>().onClick.AddListener(Call);
+            if (input != null) input.onEndEdit.AddListener(_ => Call(_target, _method));
+            else if (toggle != null) toggle.onValueChanged.AddListener(_ => Call(_target, _method));
+            else if (slider != null) slider.onValueChanged.AddListener(_ => Call(_target, _method));
+            else GetComponent<UI.Button>().onClick.AddListener(() => Call(_target, _method));
         }
     }
 
-    /// <summary>An EventTrigger's PointerUp entry.</summary>
-    internal sealed class InspectorReleaseCall : InspectorCall, EventSystems.IPointerUpHandler
+    /// <summary>An EventTrigger with a PointerUp entry.</summary>
+    internal sealed class InspectorReleaseCall : EventSystems.EventTrigger
     {
-        public void OnPointerUp(EventSystems.PointerEventData eventData) => Call();
+        [SerializeField] internal Component _target;
+        [SerializeField] internal string _method;
+
+        public override void OnPointerUp(EventSystems.PointerEventData eventData) => InspectorCall.Call(_target, _method);
     }
 }

@@ -480,6 +480,15 @@ namespace Game.Tests
             Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(opening + "/_bundleOpenerCardContainerPrefab/_cardPlaceholder/LookUpItemView/ItemName") == "Basic jeans", 10), "the bundle was not opened");
             Assert.Equal("preview_oak", Display.Find(opening + "/_bundleOpenerCardContainerPrefab#2/_cardPlaceholder/InteriorItemView/_futureSpriteHandler/_image").GetComponent<UnityEngine.UI.Image>().sprite.name);
             Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(FirstStart.HardCurrency) == (hard - 5).ToString(), 5), "the box was not charged");
+
+            // A skip lands the cards in their row at once; opening all uncovers each of them.
+            TouchScreen.Tap(Display.Find("UiRoot/Popup Canvas/BundleOpeningUI/SkipAnimationButton"));
+            var row = Display.Find("UiRoot/Popup Canvas/BundleOpeningUI/_cardsFlyInFinishContainer").transform;
+            var cards = row.GetComponentsInChildren<Ui.Shop.BundleOpening.BundleOpenerCardContainer>();
+            Assert.Equal(2, cards.Length);
+            Assert.All(cards, card => Assert.True(card.Covered.Value));
+            TouchScreen.Tap(Display.Find("UiRoot/Popup Canvas/BundleOpeningUI/OnOpenAllButtonPressed"));
+            Assert.True(EngineLoop.RunUntil(() => cards.All(card => !card.Covered.Value), 5), "opening all left a card covered");
             TouchScreen.Tap(Display.Find("UiRoot/Popup Canvas/BundleOpeningUI/OnCloseButtonPressed"));
             TouchScreen.Tap(Display.Find("UiRoot/Popup Canvas/Shop/OnCloseButtonClick"));
         }
@@ -567,6 +576,40 @@ namespace Game.Tests
             }
             Assert.True(EngineLoop.RunUntil(() => File.ReadAllText(state) == "Finished", 5), "the tutorial's end was not recorded");
             Assert.Null(FirstStart.Text(dialog));
+        }
+
+        [Fact]
+        public void AnEventCreatedFromTheEventsWindowIsChargedAndTakesThePlayerToItsLocation()
+        {
+            Assert.True(_start.ReachedHud);
+            const string create = "UiRoot/Popup Canvas/EventCreate";
+            var soft = int.Parse(FirstStart.Text(FirstStart.SoftCurrency));
+            var locations = GameObject.Find("SceneContext").GetComponent<SceneContext>().Container.Resolve<Services.Location.LocationService>();
+            TouchScreen.Tap(Display.Find("UiRoot/Screen Canvas/HudDefault/Events"));
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text("UiRoot/Popup Canvas/Events/OnCreateEventButtonClick") != null, 5), "the events window did not open");
+            TouchScreen.Tap(Display.Find("UiRoot/Popup Canvas/Events/OnCreateEventButtonClick"));
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(create + "/_eventLocationText") == "Club", 5), "the event form did not open");
+
+            Display.Type(create + "/_nameInputField Big party");
+            TouchScreen.Tap(Display.Find(create + "/OnCreateEventButtonClick"));
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(create) == null, 5), "the form stayed open");
+            Assert.True(EngineLoop.RunUntil(() => int.Parse(FirstStart.Text(FirstStart.SoftCurrency)) < soft, 5), "the event's price was not charged");
+            Assert.True(EngineLoop.RunUntil(() => locations.CurrentLocationSpecifier.Type == "club" && !locations.IsLoading, 10), "the event's location did not load");
+            Assert.Equal("Big party", LeaveCurrentEvent(locations));
+        }
+
+        /// <summary>Leaves the event the player is in from its participants' window, which the HUD's events button opens; gives the event's name.</summary>
+        private static string LeaveCurrentEvent(Services.Location.LocationService locations)
+        {
+            const string participants = "UiRoot/Popup Canvas/EventParticipants";
+            TouchScreen.Tap(Display.Find("UiRoot/Screen Canvas/HudDefault/Events"));
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(participants + "/OnLeaveButtonClick") != null, 5), "the event's participants did not show");
+            var name = FirstStart.Text(participants + "/_eventNameText");
+            TouchScreen.Tap(Display.Find(participants + "/OnLeaveButtonClick"));
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text("UiRoot/Popup Canvas/YesNoDialog") != null, 5), "no question before leaving the event");
+            TouchScreen.Tap(Display.Find("UiRoot/Popup Canvas/YesNoDialog/OnYesButtonClick"));
+            Assert.True(EngineLoop.RunUntil(() => locations.CurrentLocationSpecifier.Type == "home" && !locations.IsLoading && FirstStart.Text(participants) == null, 10), "the player did not get home");
+            return name;
         }
 
         [Fact]

@@ -331,10 +331,10 @@ namespace Ui.Shop.BundleOpening
             var animator = _bundleOpeningAnimationView.gameObject.GetComponent<Animator>();
             // The animation jumps to its end, normalised time 1. The card sequences are then built
             // directly and completed at once, so their OnComplete callbacks chain through to the
-            // final layout.
+            // final layout: the sequences those callbacks add are completed in the same pass.
             animator.Play("BundleFlyInAnimation", 0, 1);
             OnBundleOpeningAnimationStarted();
-            _localSequences.ForEach(sequence => { sequence.Complete(); });
+            for (var i = 0; i < _localSequences.Count; i++) _localSequences[i].Complete();
             _animationWasSkipped = true;
         }
 
