@@ -420,7 +420,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TheInteriorRefusesAnObjectOutOfStockAndLaysAnOwnedFloor()
+        public void TheInteriorRefusesAnObjectOutOfStockAndLaysAnOwnedFloorAndWalls()
         {
             Assert.True(_start.ReachedHud);
             const string interior = "UiRoot/Popup Canvas/Interior";
@@ -437,6 +437,15 @@ namespace Game.Tests
             TouchScreen.Tap(Display.Find(interior + "/_cardsScrollView/m_Content/InteriorItemView"));
             TouchScreen.Tap(Display.Find(interior + "/_fromStockButton"));
             Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(interior) == null, 5), "the floor was not laid");
+
+            // So do the walls, the decor's second subcategory.
+            TouchScreen.Tap(Display.Find("UiRoot/Screen Canvas/HudDefault/InteriorEdit"));
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(interior + "/_cardsScrollView/m_Content/InteriorItemView") != null, 5), "the interior did not open again");
+            TouchScreen.Tap(Display.Find(interior + "/_categorySelector/_placeholder/CategorySelectorButtonView#2/Button"));
+            TouchScreen.Tap(Display.Find(interior + "/_subcategorySelector/_placeholder/SubCategorySelectorButtonView#2/Button"));
+            TouchScreen.Tap(Display.Find(interior + "/_cardsScrollView/m_Content/InteriorItemView"));
+            TouchScreen.Tap(Display.Find(interior + "/_fromStockButton"));
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(interior) == null, 5), "the walls were not put up");
         }
 
         [Fact]
