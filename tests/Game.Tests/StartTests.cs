@@ -622,6 +622,20 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheStartSchedulesAReturnReminderAndLogsUnderTheDataFolder()
+        {
+            Assert.True(_start.ReachedHud);
+            // A reminder to come back a day after the session, in the player's language.
+            Assert.Contains(Assets.SimpleAndroidNotifications.NotificationManager.Scheduled.Values,
+                reminder => reminder.Delay == TimeSpan.FromDays(1) && reminder.Message == "Come back, your friends miss you!");
+
+            // The session's log is written as it goes.
+            UnityEngine.Debug.Log("a line for the session's log");
+            var logs = Directory.GetFiles(Path.Combine(Application.persistentDataPath, "logs"));
+            Assert.Contains(logs, log => File.ReadAllText(log).Contains("a line for the session's log"));
+        }
+
+        [Fact]
         public void AnOfficeTaskIsStartedBoostedForBucksAndCollected()
         {
             Assert.True(_start.ReachedHud);
