@@ -636,6 +636,27 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheCollectionsListOpensACollectionAndStepsToTheNext()
+        {
+            Assert.True(_start.ReachedHud);
+            const string list = "UiRoot/Popup Canvas/CollectionsList/_scrollerDelegate/scroller/cellViewCellsPrefab/CollectionItemView0";
+            const string collection = "UiRoot/Popup Canvas/Collection";
+            const string reward = collection + "/_rewardSubView/_itemsContainer/_itemViewPrefab(Clone)/_textMeshProText";
+            TouchScreen.Tap(Display.Find("UiRoot/Screen Canvas/HudDefault/Collections"));
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(list + "/NameText") == "collection_starter", 5), "the list did not show the starter collection");
+
+            // The starter set pays 50 coins; the next, the home set, pays 5 bucks.
+            TouchScreen.Tap(Display.Find(list));
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(reward) == "50", 5), "the starter collection did not open");
+            Assert.Equal("Basic shirt", FirstStart.Text(collection + "/_itemPreviewNameTextMeshProLocalizerComponent"));
+            TouchScreen.Tap(Display.Find(collection + "/OnNextCollectionButtonClick"));
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(reward) == "5", 5), "the next collection did not show");
+            TouchScreen.Tap(Display.Find(collection + "/OnCloseButtonClick"));
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(collection) == null, 5), "the collection stayed open");
+            Assert.Null(FirstStart.Text("UiRoot/Popup Canvas/CollectionsList"));
+        }
+
+        [Fact]
         public void AnOfficeTaskIsStartedBoostedForBucksAndCollected()
         {
             Assert.True(_start.ReachedHud);
