@@ -657,6 +657,32 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TappingACharacterOpensTheMenuOfItsKind()
+        {
+            Assert.True(_start.ReachedHud);
+            var main = GameObject.Find("SceneContext").GetComponent<SceneContext>().Container;
+            var me = main.Resolve<Services.CharacterStateService>().CharacterId;
+            var avatar = "MapView/Avatar View (" + me + ")";
+            const string buttons = "/MenuCanvas(Clone)/MyCharacterMenuView/_buttonsContainer/_actionButtonContainerPrefab(Clone)";
+            TouchScreen.Tap(Display.Find(avatar));
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(avatar + buttons + "#2/MenuButtonView/OnClick") != null, 5), "the character's menu did not open");
+
+            TouchScreen.Tap(Display.Find(avatar + buttons + "#2/MenuButtonView/OnClick"));
+            Assert.True(EngineLoop.RunUntil(() => !string.IsNullOrEmpty(FirstStart.Text("UiRoot/Popup Canvas/Profile/_nameText")), 5), "the profile did not open");
+            Assert.Null(FirstStart.Text(avatar + "/MenuCanvas(Clone)"));
+            TouchScreen.Tap(Display.Find("UiRoot/Popup Canvas/Profile/OnCloseButtonClick"));
+
+            // An NPC of the club opens the NPC's menu.
+            var locations = main.Resolve<Services.Location.LocationService>();
+            TouchScreen.Tap(Display.Find("UiRoot/Screen Canvas/HudDefault/Club"));
+            Assert.True(EngineLoop.RunUntil(() => locations.CurrentLocationSpecifier.Type == "club" && !locations.IsLoading && Display.TryFind("MapView/Avatar View (0)", out _), 10), "the club's NPC did not show");
+            TouchScreen.Tap(Display.Find("MapView/Avatar View (0)"));
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text("MapView/Avatar View (0)/MenuCanvas(Clone)/NpcCharacterMenuView") != null, 5), "the NPC's menu did not open");
+            TouchScreen.Tap(Display.Find("UiRoot/Screen Canvas/HudDefault/Home"));
+            Assert.True(EngineLoop.RunUntil(() => locations.CurrentLocationSpecifier.Type == "home" && !locations.IsLoading, 10), "the player did not get home");
+        }
+
+        [Fact]
         public void AnOfficeTaskIsStartedBoostedForBucksAndCollected()
         {
             Assert.True(_start.ReachedHud);
