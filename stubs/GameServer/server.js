@@ -48,7 +48,8 @@ function createCharacter(account, sex, presetId) {
     const c = {
         cid, uid: account.publicId, name: '', is_name_changed: 0, sex, soft: 500, hard: 20, recycles: 10, charisma: 5,
         experience: 0, level: 1, wear: [], body: [], inventory: { subject: {}, bodyPart: {}, object: {} }, bundles: {},
-        actions: world.interaction_sets.filter(s => s.is_unlocked).map(s => s.isid), collections: {},
+        // The character's interactions by id (the client matches them to the definitions): those of the unlocked sets.
+        actions: Array.from(new Set(world.interaction_sets.filter(s => s.is_unlocked).flatMap(s => [s.single, s.pair]))), collections: {},
         location: { type: 'home', instance_id: cid }, coords: { x: 1, y: 1 }, event_id: null, offices: {}, cooldowns: {},
         quests: world.quests.map((q, i) => ({ id: i + 1, def: q.def, status: 'active', started_ts: now(),
             stages: q.stages.map(s => ({ def: s.def, status: 'active', amount: 0, started_ts: now(), skip_price: s.skip_price })) })),

@@ -657,7 +657,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TappingACharacterOpensTheMenuOfItsKind()
+        public void ATappedCharacterOpensTheMenuOfItsKindWhichOpensTheProfileAndPerformsAGreeting()
         {
             Assert.True(_start.ReachedHud);
             var main = GameObject.Find("SceneContext").GetComponent<SceneContext>().Container;
@@ -671,6 +671,17 @@ namespace Game.Tests
             Assert.True(EngineLoop.RunUntil(() => !string.IsNullOrEmpty(FirstStart.Text("UiRoot/Popup Canvas/Profile/_nameText")), 5), "the profile did not open");
             Assert.Null(FirstStart.Text(avatar + "/MenuCanvas(Clone)"));
             TouchScreen.Tap(Display.Find("UiRoot/Popup Canvas/Profile/OnCloseButtonClick"));
+
+            // The second page's greetings hold the wave the player owns: it is performed for the location to see.
+            var waves = new List<int>();
+            ProjectContext.Instance.Container.Resolve<Services.Network.MultiplayerService>().SingleInteractionCreated += interaction => waves.Add(interaction.InitiatorId);
+            TouchScreen.Tap(Display.Find(avatar));
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(avatar + buttons + "#7/MenuButtonView/OnClick") != null, 5), "the character's menu did not open again");
+            TouchScreen.Tap(Display.Find(avatar + buttons + "#7/MenuButtonView/OnClick"));
+            TouchScreen.Tap(Display.Find(avatar + buttons + "/MenuButtonView/OnClick"));
+            Assert.True(EngineLoop.RunUntil(() => Display.Find(avatar + buttons + "/MenuButtonView/_futureSpriteHandler/_image").GetComponent<UnityEngine.UI.Image>().sprite?.name == "wave", 5), "the greetings did not show the wave");
+            TouchScreen.Tap(Display.Find(avatar + buttons + "/MenuButtonView/OnClick"));
+            Assert.True(EngineLoop.RunUntil(() => waves.Contains(me), 5), "the wave was not performed");
 
             // An NPC of the club opens the NPC's menu.
             var locations = main.Resolve<Services.Location.LocationService>();
