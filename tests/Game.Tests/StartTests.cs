@@ -694,6 +694,53 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AnotherPlayerInTheHomeOpensTheOthersMenu()
+        {
+            Assert.True(_start.ReachedHud);
+            var me = GameObject.Find("SceneContext").GetComponent<SceneContext>().Container.Resolve<Services.CharacterStateService>().CharacterId;
+            var other = new OtherPlayer();
+            other.Call("api/location/multiplayer/visit", ("locType", "home"), ("locId", me.ToString()));
+            var avatar = "MapView/Avatar View (" + other.Cid + ")";
+            Assert.True(EngineLoop.RunUntil(() => Display.TryFind(avatar, out _), 5), "the visitor did not show");
+
+            TouchScreen.Tap(Display.Find(avatar));
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(avatar + "/MenuCanvas(Clone)/OthersCharacterMenuView") != null, 5), "the other player's menu did not open");
+            other.Call("api/location/multiplayer/visit", ("locType", "home"), ("locId", "-1"));
+            Assert.True(EngineLoop.RunUntil(() => !Display.TryFind(avatar, out _), 5), "the visitor did not leave");
+        }
+
+        /// <summary>A second player, signed in over HTTP as the client signs in, to meet the player in its places.</summary>
+        private sealed class OtherPlayer
+        {
+            private static readonly System.Net.Http.HttpClient Http = new System.Net.Http.HttpClient { BaseAddress = new Uri("http://127.0.0.1:8081/") };
+            private readonly string _publicId;
+            private readonly string _sessionId;
+
+            public OtherPlayer()
+            {
+                var token = Post("auth/get_token/");
+                _publicId = (string)token["publicId"];
+                using var hmac = new System.Security.Cryptography.HMACSHA1(System.Text.Encoding.UTF8.GetBytes((string)token["token"]));
+                var sign = Convert.ToHexString(hmac.ComputeHash(System.Text.Encoding.UTF8.GetBytes("POST get_session " + _publicId))).ToLowerInvariant();
+                _sessionId = (string)Post("auth/get_session/", ("publicId", _publicId), ("sign", sign))["sessionId"];
+                Cid = (int)Call("api/character/create", ("sex", "1"), ("preset", ""))["cid"];
+            }
+
+            public int Cid { get; }
+
+            public Newtonsoft.Json.Linq.JToken Call(string endpoint, params (string, string)[] fields) =>
+                Post(endpoint, fields.Concat(new[] { ("publicId", _publicId), ("sessionId", _sessionId), ("ver", "1.0.0") }).ToArray());
+
+            private static Newtonsoft.Json.Linq.JToken Post(string endpoint, params (string name, string value)[] fields)
+            {
+                var form = new System.Net.Http.FormUrlEncodedContent(fields.Select(f => new KeyValuePair<string, string>(f.name, f.value)));
+                var answer = Newtonsoft.Json.Linq.JObject.Parse(Http.PostAsync(endpoint, form).GetAwaiter().GetResult().Content.ReadAsStringAsync().GetAwaiter().GetResult());
+                Assert.True(answer["error"].Type == Newtonsoft.Json.Linq.JTokenType.Null, endpoint + ": " + answer["error"]);
+                return answer["result"];
+            }
+        }
+
+        [Fact]
         public void AnOfficeTaskIsStartedBoostedForBucksAndCollected()
         {
             Assert.True(_start.ReachedHud);
