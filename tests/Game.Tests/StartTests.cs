@@ -694,10 +694,11 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void AnotherPlayerInTheHomeOpensTheOthersMenu()
+        public void AnotherPlayerInTheHomeOpensTheOthersMenuAndReceivesAPaidGift()
         {
             Assert.True(_start.ReachedHud);
-            var me = GameObject.Find("SceneContext").GetComponent<SceneContext>().Container.Resolve<Services.CharacterStateService>().CharacterId;
+            var main = GameObject.Find("SceneContext").GetComponent<SceneContext>().Container;
+            var me = main.Resolve<Services.CharacterStateService>().CharacterId;
             var other = new OtherPlayer();
             other.Call("api/location/multiplayer/visit", ("locType", "home"), ("locId", me.ToString()));
             var avatar = "MapView/Avatar View (" + other.Cid + ")";
@@ -705,6 +706,15 @@ namespace Game.Tests
 
             TouchScreen.Tap(Display.Find(avatar));
             Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(avatar + "/MenuCanvas(Clone)/OthersCharacterMenuView") != null, 5), "the other player's menu did not open");
+            // The second page's gifts: the first is the paid teddy, a big box for the visitor for 100 coins.
+            var menu = avatar + "/MenuCanvas(Clone)/OthersCharacterMenuView/_buttonsContainer/_actionButtonContainerPrefab(Clone)";
+            var coins = main.Resolve<Services.CharacterStateService>().CharacterStatsModel.Coins;
+            TouchScreen.Tap(Display.Find(menu + "#7/MenuButtonView/OnClick"));
+            TouchScreen.Tap(Display.Find(menu + "/MenuButtonView/OnClick"));
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(menu + "#4/MenuButtonView/OnClick") != null, 5), "the gifts did not show");
+            TouchScreen.Tap(Display.Find(menu + "/MenuButtonView/OnClick"));
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(FirstStart.SoftCurrency) == (coins - 100).ToString(), 5), "the paid gift was not charged");
+            Assert.NotNull(other.Call("api/bundles/open", ("bundleId", "big_box")));
             other.Call("api/location/multiplayer/visit", ("locType", "home"), ("locId", "-1"));
             Assert.True(EngineLoop.RunUntil(() => !Display.TryFind(avatar, out _), 5), "the visitor did not leave");
         }
