@@ -694,7 +694,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void AnotherPlayerInTheHomeOpensTheOthersMenuAndReceivesAPaidGift()
+        public void AnotherPlayerInTheHomeOpensTheOthersMenuAndReceivesGifts()
         {
             Assert.True(_start.ReachedHud);
             var main = GameObject.Find("SceneContext").GetComponent<SceneContext>().Container;
@@ -715,6 +715,19 @@ namespace Game.Tests
             TouchScreen.Tap(Display.Find(menu + "/MenuButtonView/OnClick"));
             Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(FirstStart.SoftCurrency) == (coins - 100).ToString(), 5), "the paid gift was not charged");
             Assert.NotNull(other.Call("api/bundles/open", ("bundleId", "big_box")));
+
+            // A free flower gives a small box; a second one is refused while it cools down.
+            for (var flower = 1; flower <= 2; flower++)
+            {
+                TouchScreen.Tap(Display.Find(avatar));
+                Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(menu + "#7/MenuButtonView/OnClick") != null, 5), "the other player's menu did not open again");
+                TouchScreen.Tap(Display.Find(menu + "#7/MenuButtonView/OnClick"));
+                TouchScreen.Tap(Display.Find(menu + "/MenuButtonView/OnClick"));
+                Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(menu + "#4/MenuButtonView/OnClick") != null, 5), "the gifts did not show again");
+                TouchScreen.Tap(Display.Find(menu + "#2/MenuButtonView/OnClick"));
+                if (flower == 1) Assert.True(EngineLoop.RunUntil(() => { try { other.Call("api/bundles/open", ("bundleId", "small_box")); return true; } catch (Xunit.Sdk.XunitException) { return false; } }, 5), "the flower's box did not come");
+            }
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text("UiRoot/Popup Canvas/ContextMessages/Neutral(Clone)") == "This gift is not ready yet.", 5), "a second flower was not refused");
             other.Call("api/location/multiplayer/visit", ("locType", "home"), ("locId", "-1"));
             Assert.True(EngineLoop.RunUntil(() => !Display.TryFind(avatar, out _), 5), "the visitor did not leave");
         }
