@@ -143,7 +143,6 @@ namespace UnityEngine
         /// onRelease an EventTrigger's PointerUp entry).</summary>
         public static void WireHandler(Component component, string method, GameObject button, bool onRelease = false)
         {
-            if (!onRelease && button.GetComponents<Component>().All(c => !(c is UI.Button || c is UI.InputField || c is UI.Toggle || c is UI.Slider))) button.AddComponent<UI.Button>();
             if (onRelease)
             {
                 var release = button.AddComponent<InspectorReleaseCall>();
@@ -151,6 +150,7 @@ namespace UnityEngine
                 release._method = method;
                 return;
             }
+            if (button.GetComponents<Component>().All(c => !(c is UI.Button || c is UI.InputField || c is UI.Toggle || c is UI.Slider))) button.AddComponent<UI.Button>();
             var call = button.AddComponent<InspectorCall>();
             call._target = component;
             call._method = method;
