@@ -18,6 +18,7 @@ const MIN_VERSION = process.env.GAME_MIN_VERSION || '0.0.0';
 const LATEST_VERSION = process.env.GAME_LATEST_VERSION || MIN_VERSION;
 const SOFT_PER_HARD = 100;
 
+const requests = new Map();   // pair interaction request id -> the request, until it is answered or cancelled
 const accounts = new Map();   // publicId -> { token, sessionId, cid }
 const characters = new Map(); // cid -> character state
 const locations = new Map();  // "type:instance" -> { type, id, grid, floor, wall, objects, players: Map cid -> coords }
@@ -526,7 +527,9 @@ const api = {
         return { ok: true };
     },
 
-    'api/store/get': () => world.store,
+    // The gifts tab lists the bundles the player holds, to be opened.
+    'api/store/get': (f, a, c) => Object.assign({}, world.store, { gifts: Object.keys(c.bundles).filter(id => c.bundles[id] > 0)
+        .map(id => Object.assign({}, world.store.gifts.find(g => g.bundleId === id), { bundleId: id, amount: c.bundles[id] })) }),
     'api/store/buy_bundle': (f, a, c) => {
         const item = world.store.bundles.concat(world.store.money).find(s => s.pid === f.pid) || refuse(404, 'no such product');
         if (item.money_type === 'real') refuse(400, 'real-money products are bought through the store');
@@ -540,7 +543,7 @@ const api = {
         c.bundles[f.bundleId]--;
         const contents = world.bundle_contents[f.bundleId] || [];
         contents.forEach(it => addItem(c, it.type, it.item_id, it.pattern_id, 1));
-        emit(c.cid, 'event:character:bundle:open', { bundle_opened: f.bundleId, items: contents.map(it => Object.assign({ amount: 1 }, it)), converted: [], bundles: [], actions: [] });
+        emit(c.cid, 'event:character:bundle:open', { bundle_opened: f.bundleId, items: contents.map(it => Object.assign({ amount: 1 }, it)), converted: [], bundles: Object.keys(c.bundles).map(id => ({ bundleId: id, amount: c.bundles[id] })), actions: [] });
         return { ok: true };
     },
     'api/payments/submit': (f, a, c) => {
@@ -643,20 +646,24 @@ const api = {
     'api/interactions/pair_request': (f, a, c) => {
         const request = { id: nextId++, sender_id: c.cid, target_id: Number(f.cid), interaction_id: f.id };
         c.request = request;
-        emit(request.target_id, 'event:interaction:request:create', request);
+        requests.set(request.id, request);
+        // Both sides hear it: the sender's client shows its waiting notice, the target's asks to accept.
+        [c.cid, request.target_id].forEach(cid => emit(cid, 'event:interaction:request:create', request));
         return { request_id: request.id };
     },
     'api/interactions/cancel': (f, a, c) => {
         if (c.request) emit(c.request.target_id, 'event:interaction:request:cancel', c.request);
+        if (c.request) requests.delete(c.request.id);
         c.request = null;
         return { ok: true };
     },
     'api/interactions/reply': (f, a, c) => {
-        const sender = Array.from(characters.values()).find(s => s.request && s.request.id === Number(f.request_id)) || refuse(404, 'no such request');
-        const request = sender.request;
-        sender.request = null;
-        emit(sender.cid, f.reply === '1' ? 'event:interaction:request:accept' : 'event:interaction:request:reject', request);
+        const request = requests.get(Number(f.request_id)) || refuse(404, 'no such request');
+        requests.delete(request.id);
+        emit(request.sender_id, f.reply === '1' ? 'event:interaction:request:accept' : 'event:interaction:request:reject', request);
         emit(c.cid, 'event:interaction:request:deleted', request);
+        // An accepted request becomes the pair interaction everyone in the place sees.
+        if (f.reply === '1') emitToLocation(resolveLocation(c, c.location.type, c.location.instance_id), 'event:interaction:pair:create', request);
         return { ok: true };
     },
     'api/interactions/done': () => ({ ok: true }),

@@ -700,9 +700,7 @@ namespace Game.Tests
             var main = GameObject.Find("SceneContext").GetComponent<SceneContext>().Container;
             var me = main.Resolve<Services.CharacterStateService>().CharacterId;
             var other = new OtherPlayer();
-            other.Call("api/location/multiplayer/visit", ("locType", "home"), ("locId", me.ToString()));
-            var avatar = "MapView/Avatar View (" + other.Cid + ")";
-            Assert.True(EngineLoop.RunUntil(() => Display.TryFind(avatar, out _), 5), "the visitor did not show");
+            var avatar = other.VisitHomeOf(me);
 
             TouchScreen.Tap(Display.Find(avatar));
             Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(avatar + "/MenuCanvas(Clone)/OthersCharacterMenuView") != null, 5), "the other player's menu did not open");
@@ -732,6 +730,103 @@ namespace Game.Tests
             Assert.True(EngineLoop.RunUntil(() => !Display.TryFind(avatar, out _), 5), "the visitor did not leave");
         }
 
+        [Fact]
+        public void AHugIsAskedForAcceptedAndStartedWhicheverSideAsks()
+        {
+            Assert.True(_start.ReachedHud);
+            var main = GameObject.Find("SceneContext").GetComponent<SceneContext>().Container;
+            var me = main.Resolve<Services.CharacterStateService>().CharacterId;
+            // Other tests' notices fill the three places until their lifetime ends.
+            Assert.True(EngineLoop.RunUntil(() => Notification("") == null, 15), "an earlier notification stayed");
+            var other = new OtherPlayer();
+            var avatar = other.VisitHomeOf(me);
+            // The visitor steps away from the door, where the player stands.
+            other.Call("api/location/multiplayer/move", ("coords[x]", "4"), ("coords[y]", "1"));
+            Assert.True(EngineLoop.RunUntil(() => main.Resolve<Map.MapModel>().GetCharacterById(other.Cid).TargetGridPosition.Value == new Vector2Int(4, 1), 5), "the visitor did not step away");
+            var started = new List<(int, int)>();
+            main.Resolve<Services.CharactersInteractions.InteractionsHandlingService>().InteractionStarted += interaction => started.Add((interaction.InitiatorId, interaction.AcceptorId));
+            var asked = new List<int>();
+            ProjectContext.Instance.Container.Resolve<Services.Network.MultiplayerService>().InteractionRequestCreated += request => asked.Add(request.Aid);
+
+            // The player asks from the flirt page of the visitor's menu and waits; the visitor says yes.
+            var menu = avatar + "/MenuCanvas(Clone)/OthersCharacterMenuView/_buttonsContainer/_actionButtonContainerPrefab(Clone)";
+            TouchScreen.Tap(Display.Find(avatar));
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(menu + "#4/MenuButtonView/OnClick") != null, 5), "the other player's menu did not open");
+            TouchScreen.Tap(Display.Find(menu + "#4/MenuButtonView/OnClick"));
+            TouchScreen.Tap(Display.Find(menu + "/MenuButtonView/OnClick"));
+            Assert.True(EngineLoop.RunUntil(() => Notification("Waiting for an answer") != null, 5), "the player's request did not wait for an answer");
+            other.Call("api/interactions/reply", ("request_id", asked.Single().ToString()), ("reply", "1"));
+            Assert.True(EngineLoop.RunUntil(() => Notification("Said yes") != null && started.Contains((me, other.Cid)), 10), "the accepted hug did not start");
+            Assert.Null(Notification("Waiting for an answer"));
+
+            // The visitor asks once the first hug's animation, a second long here, has let them move again; the player accepts from the notification.
+            EngineLoop.RunFor(2);
+            other.Call("api/interactions/pair_request", ("cid", me.ToString()), ("id", "hug"));
+            Assert.True(EngineLoop.RunUntil(() => Notification("Wants to hug you") != null, 5), "the visitor's request did not show");
+            TouchScreen.Tap(Display.Find(Notification("Wants to hug you") + "/OnAcceptButtonPressed"));
+            Assert.True(EngineLoop.RunUntil(() => started.Contains((other.Cid, me)), 10), "the hug the player accepted did not start");
+            TouchScreen.Drag(Display.Find(Notification("Said yes")), new Vector2(-150, 0));
+            other.Call("api/location/multiplayer/visit", ("locType", "home"), ("locId", "-1"));
+            Assert.True(EngineLoop.RunUntil(() => !Display.TryFind(avatar, out _), 5), "the visitor did not leave");
+        }
+
+        [Fact]
+        public void NotificationsShowThreeAtATimeAndARejectedOrSwipedOneMakesRoomForTheNext()
+        {
+            Assert.True(_start.ReachedHud);
+            var me = GameObject.Find("SceneContext").GetComponent<SceneContext>().Container.Resolve<Services.CharacterStateService>().CharacterId;
+            // Other tests' notices fill the three places until their lifetime ends.
+            Assert.True(EngineLoop.RunUntil(() => Notification("") == null, 15), "an earlier notification stayed");
+            var other = new OtherPlayer();
+            other.VisitHomeOf(me);
+            var answers = new List<Services.Network.InteractionData>();
+            ProjectContext.Instance.Container.Resolve<Services.Network.MultiplayerService>().InteractionRequestDeleted += answers.Add;
+            for (var request = 0; request < 4; request++) other.Call("api/interactions/pair_request", ("cid", me.ToString()), ("id", "hug"));
+            Assert.True(EngineLoop.RunUntil(() => Notification("", 3) != null, 5), "the requests did not show");
+            Assert.Null(Notification("", 4));
+
+            // A rejected request is answered and leaves, and the fourth takes its place.
+            TouchScreen.Tap(Display.Find(Notification("") + "/OnRejectButtonPressed"));
+            Assert.True(EngineLoop.RunUntil(() => answers.Count == 1, 5), "the rejection was not sent");
+            Assert.True(EngineLoop.RunUntil(() => Notification("", 3) != null, 5), "the queued request did not show");
+            // A short swipe leaves it; one far enough to the left takes it away.
+            TouchScreen.Drag(Display.Find(Notification("")), new Vector2(-50, 0));
+            Assert.NotNull(Notification("", 3));
+            TouchScreen.Drag(Display.Find(Notification("")), new Vector2(-150, 0));
+            Assert.True(EngineLoop.RunUntil(() => Notification("", 3) == null, 5), "a long swipe did not take the notification away");
+            Assert.True(EngineLoop.RunUntil(() => Notification("") == null, 15), "the notifications did not go when their time ran out");
+            other.Call("api/location/multiplayer/visit", ("locType", "home"), ("locId", "-1"));
+        }
+
+        [Fact]
+        public void GiftsFromAnotherPlayerAreNotifiedAndTheirBoxesOpenOneAfterTheOther()
+        {
+            Assert.True(_start.ReachedHud);
+            var me = GameObject.Find("SceneContext").GetComponent<SceneContext>().Container.Resolve<Services.CharacterStateService>().CharacterId;
+            const string opening = "UiRoot/Popup Canvas/BundleOpeningUI";
+            var other = new OtherPlayer();
+            for (var teddy = 0; teddy < 2; teddy++) other.Call("api/gifts/send_paid_gift", ("gift_id", "teddy"), ("target_id", me.ToString()));
+            Assert.True(EngineLoop.RunUntil(() => Notification("A teddy bear for you", 2) != null, 5), "the gifts were not notified");
+
+            // Accepting opens the gifts shop, which holds both big boxes; one opens, and the next one after it.
+            TouchScreen.Tap(Display.Find(Notification("A teddy bear for you") + "/OnAcceptButtonPressed"));
+            const string box = "UiRoot/Popup Canvas/Shop/_giftsScrollView/m_Content/_giftCardViewPrefab";
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(box + "/_nameText") == "Big box" && FirstStart.Text(box + "/_quantityText") == "2", 5), "the gifts shop did not hold the boxes");
+            TouchScreen.Tap(Display.Find(box + "/OnOpenButtonClicked"));
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(opening + "/_bundleCounterText") == "1" && FirstStart.Text(opening + "/_openNextButton") != null, 5), "the first box did not open");
+            TouchScreen.Tap(Display.Find(opening + "/_openNextButton"));
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(opening + "/_bundleCounterText") == "0", 5), "the next box did not open");
+            Assert.Null(FirstStart.Text(opening + "/_openNextButton"));
+            TouchScreen.Tap(Display.Find(opening + "/OnCloseButtonPressed"));
+            TouchScreen.Tap(Display.Find("UiRoot/Popup Canvas/Shop/OnCloseButtonClick"));
+            TouchScreen.Drag(Display.Find(Notification("A teddy bear for you")), new Vector2(-150, 0));
+        }
+
+        /// <summary>The path of the nth shown notification whose header starts with the text, null when there is none.</summary>
+        private static string Notification(string header, int nth = 1) =>
+            Enumerable.Range(1, 5).Select(index => "UiRoot/Popup Canvas/Notifications/Notification" + (index == 1 ? "" : "#" + index))
+                .Where(path => FirstStart.Text(path + "/_headerTextLocalizerComponent")?.StartsWith(header) == true).Skip(nth - 1).FirstOrDefault();
+
         /// <summary>A second player, signed in over HTTP as the client signs in, to meet the player in its places.</summary>
         private sealed class OtherPlayer
         {
@@ -750,6 +845,15 @@ namespace Game.Tests
             }
 
             public int Cid { get; }
+
+            /// <summary>Visits the player's home and waits to show there; the path of its avatar.</summary>
+            public string VisitHomeOf(int cid)
+            {
+                Call("api/location/multiplayer/visit", ("locType", "home"), ("locId", cid.ToString()));
+                var avatar = "MapView/Avatar View (" + Cid + ")";
+                Assert.True(EngineLoop.RunUntil(() => Display.TryFind(avatar, out _), 5), "the visitor did not show");
+                return avatar;
+            }
 
             public Newtonsoft.Json.Linq.JToken Call(string endpoint, params (string, string)[] fields) =>
                 Post(endpoint, fields.Concat(new[] { ("publicId", _publicId), ("sessionId", _sessionId), ("ver", "1.0.0") }).ToArray());
