@@ -473,6 +473,27 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheSecondLanguageSwitchesTheTextsShownAndEnglishComesBack()
+        {
+            Assert.True(_start.ReachedHud);
+            const string settings = "UiRoot/Popup Canvas/Settings";
+            const string languages = settings + "/_languagesScrollView/m_Content/_languageViewPrefab(Clone)";
+            const string faq = "UiRoot/Popup Canvas/FAQ/_document";
+
+            // The FAQ, which takes the settings' place, is in the language picked last.
+            foreach (var (language, faqStart) in new[] { ("#2", "Как ходить?"), ("", "How do I walk?") })
+            {
+                TouchScreen.Tap(Display.Find("UiRoot/Screen Canvas/HudDefault/Settings"));
+                Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(languages + language + "/OnClick") != null, 5), "the settings did not list the languages");
+                TouchScreen.Tap(Display.Find(languages + language + "/OnClick"));
+                TouchScreen.Tap(Display.Find(settings + "/OnQuestionsButtonClick"));
+                Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(faq)?.StartsWith(faqStart) == true, 5), "the FAQ was not in the language picked: " + faqStart);
+                TouchScreen.Tap(Display.Find("UiRoot/Popup Canvas/FAQ/_closeButton"));
+                Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(settings) == null && FirstStart.Text("UiRoot/Popup Canvas/FAQ") == null, 5), "the FAQ stayed");
+            }
+        }
+
+        [Fact]
         public void ABundleBoughtForBucksIsOpenedAndShowsItsItems()
         {
             Assert.True(_start.ReachedHud);
