@@ -705,6 +705,16 @@ const api = {
     }
 };
 
+// An event ends when its time is up: everyone hears it, and its participants get the end's reward.
+setInterval(() => events.filter(e => e.is_active && e.end_ts <= now()).forEach(ev => {
+    ev.is_active = false;
+    sockets.forEach((_, cid) => emit(cid, 'event:event:end', { eventId: ev.id, end_ts: ev.end_ts, uid: 0, cid: ev.owner_id }));
+    ev.participants.map(p => characters.get(p.cid)).forEach(c => {
+        c.event_id = null;
+        emit(c.cid, 'event:character:event:reward', world.event_reward);
+        reward(c, world.event_reward);
+    });
+}), 1000);
 function leaveEvent(c, ev) {
     ev.participants.forEach(p => emit(p.cid, 'event:event:leave', { eventId: ev.id, end_ts: ev.end_ts, uid: c.uid, cid: c.cid }));
     remove(ev.participants, p => p.cid === c.cid);

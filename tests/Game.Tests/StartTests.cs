@@ -449,6 +449,33 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AnEventThatRunsOutPaysItsParticipantAReward()
+        {
+            Assert.True(_start.ReachedHud);
+            const string events = "UiRoot/Popup Canvas/Events";
+            var other = new OtherPlayer();
+            other.Call("api/events/create", ("title", "Short party"), ("type", "party"), ("duration", "8"), ("loc_type", "club"), ("seats", "5"), ("visibility", "public"),
+                ("members_type", "all"), ("level_limit", "1"), ("price[soft_currency]", "50"));
+            TouchScreen.Tap(Display.Find("UiRoot/Screen Canvas/HudDefault/Events"));
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(events + "/_locationTypeSelector/_placeholder/LocationTypeSelectorButton#2/Button") != null, 5), "no location tabs");
+            TouchScreen.Tap(Display.Find(events + "/_locationTypeSelector/_placeholder/LocationTypeSelectorButton#2/Button"));
+            string party = null;
+            Assert.True(EngineLoop.RunUntil(() => (party = Enumerable.Range(1, 8).Select(n => events + "/_eventsScrollView/m_Content/_eventViewPrefab(Clone)" + (n == 1 ? "" : "#" + n))
+                .FirstOrDefault(item => FirstStart.Text(item + "/_nameText") == "Short party")) != null, 5), "the other player's event was not listed");
+            TouchScreen.Tap(Display.Find(party + "/OnJoinEventButtonClick"));
+
+            // Its end pays a hundred experience, a level's worth: both rewards show.
+            const string reward = "UiRoot/Popup Canvas/Reward";
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(reward + "/_congratulationTextLocalizerComponent") == "The event is over.", 15), "the event's reward did not show");
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(reward + "#2/_congratulationTextLocalizerComponent")?.StartsWith("You reached level") == true, 5), "the level reached did not show");
+            TouchScreen.Tap(Display.Find(reward + "#2/OnCloseButtonClick"));
+            TouchScreen.Tap(Display.Find(reward + "/OnCloseButtonClick"));
+            var locations = GameObject.Find("SceneContext").GetComponent<SceneContext>().Container.Resolve<Services.Location.LocationService>();
+            TouchScreen.Tap(Display.Find("UiRoot/Screen Canvas/HudDefault/Home"));
+            Assert.True(EngineLoop.RunUntil(() => locations.CurrentLocationSpecifier.Type == "home" && !locations.IsLoading, 10), "the player did not get home");
+        }
+
+        [Fact]
         public void TheSettingsSaveTheMusicVolumeKeepFacebookOffWithoutSignInAndShowTheFaq()
         {
             Assert.True(_start.ReachedHud);

@@ -9,7 +9,7 @@ namespace Services.Network {
 	using Zenject;
 	
 	/// <summary>
-	/// Turns server pushes (department rewards, level-ups, event invites) into windows. Subscribes
+	/// Turns server pushes (department rewards, level-ups, event rewards, event invites) into windows. Subscribes
 	/// itself after injection and unsubscribes when the main scene signals it is about to be
 	/// destroyed.
 	/// </summary>
@@ -32,6 +32,7 @@ namespace Services.Network {
 			_mainSceneIsGoingToDestroySignal.Listen(MainSceneIsGoingToDestroySignalListener);
 			_multiplayerService.OfficeDepartmentRewardReceived += MultiplayerServiceOnOfficeDepartmentRewardReceived;
 			_multiplayerService.CharacterLevelChanged += MultiplayerServiceOnCharacterLevelChanged;
+			_multiplayerService.EventRewardReceived += MultiplayerServiceOnEventRewardReceived;
 			_multiplayerService.EventInviteReceived += OnEventInviteReceived;
 		}
 	
@@ -39,6 +40,7 @@ namespace Services.Network {
 			_mainSceneIsGoingToDestroySignal.Unlisten(MainSceneIsGoingToDestroySignalListener);
 			_multiplayerService.OfficeDepartmentRewardReceived -= MultiplayerServiceOnOfficeDepartmentRewardReceived;
 			_multiplayerService.CharacterLevelChanged -= MultiplayerServiceOnCharacterLevelChanged;
+			_multiplayerService.EventRewardReceived -= MultiplayerServiceOnEventRewardReceived;
 			_multiplayerService.EventInviteReceived -= OnEventInviteReceived;
 		}
 		
@@ -52,6 +54,10 @@ namespace Services.Network {
 	
 		private void MultiplayerServiceOnCharacterLevelChanged(CharacterLevelChangedResponse characterLevelChangedResponse) {
 			OnRewardReceived(characterLevelChangedResponse, RewardType.LevelUp);
+		}
+	
+		private void MultiplayerServiceOnEventRewardReceived(CharacterLevelChangedResponse.Rewards rewards) {
+			OnRewardReceived(rewards, RewardType.EventEnd);
 		}
 	
 		private void OnEventInviteReceived(InviteData inviteData) {
