@@ -542,7 +542,11 @@ const api = {
         if (!(c.bundles[f.bundleId] > 0)) refuse(400, 'no such bundle to open');
         c.bundles[f.bundleId]--;
         const contents = world.bundle_contents[f.bundleId] || [];
-        contents.forEach(it => addItem(c, it.type, it.item_id, it.pattern_id, 1));
+        // Each item reaches the inventory as a bought one does; then the opening shows them all.
+        contents.forEach(it => {
+            addItem(c, it.type, it.item_id, it.pattern_id, 1);
+            emit(c.cid, 'event:character:item:add', { item: { type: it.type, item_id: it.item_id, pattern_id: it.pattern_id, amount: 1 } });
+        });
         emit(c.cid, 'event:character:bundle:open', { bundle_opened: f.bundleId, items: contents.map(it => Object.assign({ amount: 1 }, it)), converted: [], bundles: Object.keys(c.bundles).map(id => ({ bundleId: id, amount: c.bundles[id] })), actions: [] });
         return { ok: true };
     },

@@ -212,11 +212,11 @@ namespace Game.Tests
             // The quests of the answer were made through the game's Quest.Factory.
             Assert.Equal(2, main.Resolve<Services.Quests.QuestsManager>().Quests.Count());
 
-            // The card pool made its 50 cards at install; spawning takes one, despawning gives it back
+            // The card pool made its 50 cards at install (some may be out on screens); spawning takes one, despawning gives it back
             // (the cards' own overrides, not the pool, show and hide them).
             var pool = main.Resolve<Ui.Customization.ItemCard.LookUpFactory>();
             var inactive = pool.NumInactive;
-            Assert.True(inactive >= 50);
+            Assert.True(pool.NumActive + inactive >= 50);
             var card = pool.Spawn();
             Assert.Equal(inactive - 1, pool.NumInactive);
             pool.Despawn(card);
@@ -702,6 +702,47 @@ namespace Game.Tests
             TouchScreen.Tap(Display.Find(collection + "/OnCloseButtonClick"));
             Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(collection) == null, 5), "the collection stayed open");
             Assert.Null(FirstStart.Text("UiRoot/Popup Canvas/CollectionsList"));
+        }
+
+        [Fact]
+        public void ACollectionShortOfRecyclateIsCompletedByAGiftAndPaysItsReward()
+        {
+            Assert.True(_start.ReachedHud);
+            var me = GameObject.Find("SceneContext").GetComponent<SceneContext>().Container.Resolve<Services.CharacterStateService>().CharacterId;
+            const string starter = "UiRoot/Popup Canvas/CollectionsList/_scrollerDelegate/scroller/cellViewCellsPrefab/CollectionItemView0";
+            const string collection = "UiRoot/Popup Canvas/Collection";
+            TouchScreen.Tap(Display.Find("UiRoot/Screen Canvas/HudDefault/Collections"));
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(starter + "/NameText") == "collection_starter", 5), "the list did not show the starter collection");
+            TouchScreen.Tap(Display.Find(starter));
+
+            // The starter set's missing piece costs more recyclate than the player has.
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(collection + "/_obtainFullCollectionForRecyclateButton") != null, 5), "the starter collection was not short of an item");
+            TouchScreen.Tap(Display.Find(collection + "/_obtainFullCollectionForRecyclateButton"));
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text("UiRoot/Popup Canvas/ContextMessages/Neutral(Clone)") == "notice_recyclates_not_enough", 5), "no notice for wanting recyclate");
+            TouchScreen.Tap(Display.Find(collection + "/OnCloseButtonClick"));
+
+            // Another player's ring comes in a box that holds the starter set's clothes.
+            new OtherPlayer().Call("api/gifts/send_paid_gift", ("gift_id", "ring"), ("target_id", me.ToString()));
+            Assert.True(EngineLoop.RunUntil(() => Notification("A ring for you") != null, 5), "the ring was not notified");
+            TouchScreen.Tap(Display.Find(Notification("A ring for you") + "/OnAcceptButtonPressed"));
+            const string box = "UiRoot/Popup Canvas/Shop/_giftsScrollView/m_Content/_giftCardViewPrefab";
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(box + "/_nameText") == "Ring box", 5), "the gifts shop did not hold the ring's box");
+            TouchScreen.Tap(Display.Find(box + "/OnOpenButtonClicked"));
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text("UiRoot/Popup Canvas/BundleOpeningUI/OnCloseButtonPressed") != null, 5), "the box did not open");
+            TouchScreen.Tap(Display.Find("UiRoot/Popup Canvas/BundleOpeningUI/SkipAnimationButton"));
+            TouchScreen.Tap(Display.Find("UiRoot/Popup Canvas/BundleOpeningUI/OnCloseButtonPressed"));
+            TouchScreen.Tap(Display.Find("UiRoot/Popup Canvas/Shop/OnCloseButtonClick"));
+
+            // The full collection pays its reward once.
+            var soft = int.Parse(FirstStart.Text(FirstStart.SoftCurrency));
+            TouchScreen.Tap(Display.Find("UiRoot/Screen Canvas/HudDefault/Collections"));
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(starter + "/NameText") == "collection_starter", 5), "the list did not show again");
+            TouchScreen.Tap(Display.Find(starter));
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(collection + "/_collectRewardButton") != null, 5), "the full collection did not offer its reward");
+            TouchScreen.Tap(Display.Find(collection + "/_collectRewardButton"));
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(FirstStart.SoftCurrency) == (soft + 50).ToString(), 5), "the collection's reward was not paid");
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(collection + "/_collectRewardButton") == null, 5), "the reward was offered again");
+            TouchScreen.Tap(Display.Find(collection + "/OnCloseButtonClick"));
         }
 
         [Fact]
