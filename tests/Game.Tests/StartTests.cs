@@ -53,6 +53,10 @@ namespace Game.Tests
             Welcomed = EngineLoop.RunUntil(() => Text(start) != null && Text("Canvas/Welcome/_inputBlocker") == null, 60);
             if (Welcomed) TouchScreen.Tap(Display.Find(start));
             ReachedHud = EngineLoop.RunUntil(() => Text(SoftCurrency) != null, 90);
+            // The first quest's welcome dialog is said goodbye to, as a player does; left open, the next window would close it
+            // half way and keep the dialog engine waiting for its end.
+            const string bye = "UiRoot/Popup Canvas/NpcDialog/_firstButtonsContainer/ButtonView#2/OnButtonClicked";
+            if (EngineLoop.RunUntil(() => Text(bye) != null, 5)) TouchScreen.Tap(Display.Find(bye));
             SoftAtHud = Text(SoftCurrency);
             HardAtHud = Text(HardCurrency);
         }
@@ -210,7 +214,7 @@ namespace Game.Tests
             var main = GameObject.Find("SceneContext").GetComponent<SceneContext>().Container;
 
             // The quests of the answer were made through the game's Quest.Factory.
-            Assert.Equal(2, main.Resolve<Services.Quests.QuestsManager>().Quests.Count());
+            Assert.Equal(3, main.Resolve<Services.Quests.QuestsManager>().Quests.Count());
 
             // The card pool made its 50 cards at install (some may be out on screens); spawning takes one, despawning gives it back
             // (the cards' own overrides, not the pool, show and hide them).
@@ -743,6 +747,32 @@ namespace Game.Tests
             Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(FirstStart.SoftCurrency) == (soft + 50).ToString(), 5), "the collection's reward was not paid");
             Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(collection + "/_collectRewardButton") == null, 5), "the reward was offered again");
             TouchScreen.Tap(Display.Find(collection + "/OnCloseButtonClick"));
+        }
+
+        [Fact]
+        public void TalkingToAnNpcWithAQuestStageShowsItsDialogWhoseButtonOpensTheQuests()
+        {
+            Assert.True(_start.ReachedHud);
+            const string dialog = "UiRoot/Popup Canvas/NpcDialog";
+            var map = GameObject.Find("SceneContext").GetComponent<SceneContext>().Container.Resolve<Map.MapModel>();
+            string npc = null, talk = null;
+            var locations = GameObject.Find("SceneContext").GetComponent<SceneContext>().Container.Resolve<Services.Location.LocationService>();
+            TouchScreen.Tap(Display.Find("UiRoot/Screen Canvas/HudDefault/Club"));
+            Assert.True(EngineLoop.RunUntil(() => locations.CurrentLocationSpecifier.Type == "club" && !locations.IsLoading
+                && (npc = Enumerable.Range(0, 2).Where(id => (map.GetCharacterById(id) as Map.Objects.Characters.NpcViewModel)?.BaseId == "anna").Select(id => "MapView/Avatar View (" + id + ")").FirstOrDefault()) != null
+                && Display.TryFind(npc, out _), 10), "Anna did not show in the club");
+            talk = npc + "/MenuCanvas(Clone)/NpcCharacterMenuView/_buttonsContainer/_actionButtonContainerPrefab(Clone)/MenuButtonView/OnClick";
+
+            // Anna is the one to talk to for the "meet Anna" quest; her dialog's first button opens the quests.
+            TouchScreen.Tap(Display.Find(npc));
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(talk) != null, 5), "Anna's menu did not open");
+            TouchScreen.Tap(Display.Find(talk));
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(dialog + "/_messageUiTextLocalizerComponent") == "Hello! Ready for your first quest?", 5), "Anna's dialog did not show");
+            TouchScreen.Tap(Display.Find(dialog + "/_firstButtonsContainer/ButtonView/OnButtonClicked"));
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text("UiRoot/Popup Canvas/Quests/OnCloseButtonPressed") != null, 5), "the dialog's button did not open the quests");
+            TouchScreen.Tap(Display.Find("UiRoot/Popup Canvas/Quests/OnCloseButtonPressed"));
+            TouchScreen.Tap(Display.Find("UiRoot/Screen Canvas/HudDefault/Home"));
+            Assert.True(EngineLoop.RunUntil(() => locations.CurrentLocationSpecifier.Type == "home" && !locations.IsLoading, 10), "the player did not get home");
         }
 
         [Fact]
