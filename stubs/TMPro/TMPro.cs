@@ -46,7 +46,17 @@ namespace TMPro
         private string _text = "";
 
         public SubmitEvent onEndEdit { get; set; } = new SubmitEvent();
-        public string text { get => _text; set => _text = value ?? ""; }
+        /// <summary>The text the field shows what is typed in.</summary>
+        public TMP_Text textComponent;
+        public string text
+        {
+            get => _text;
+            set
+            {
+                _text = value ?? "";
+                if (textComponent != null) textComponent.text = _text;
+            }
+        }
     }
 
     public class TMP_Dropdown : Selectable

@@ -141,7 +141,7 @@ namespace UnityEngine
         /// <summary>A button on the object that calls the component's method, as an inspector's OnClick entry does
         /// (its OnEndEdit entry on an input field, its OnValueChanged entry on a toggle or a slider, or with
         /// onRelease an EventTrigger's PointerUp entry).</summary>
-        public static void WireHandler(Component component, string method, GameObject button, bool onRelease = false)
+        public static void WireHandler(Component component, string method, GameObject button, bool onRelease = false, int argument = 0)
         {
             if (onRelease)
             {
@@ -154,6 +154,7 @@ namespace UnityEngine
             var call = button.AddComponent<InspectorCall>();
             call._target = component;
             call._method = method;
+            call._argument = argument;
         }
 
         /// <summary>Newtonsoft settings that read and write the fields Unity serializes.</summary>
@@ -316,10 +317,15 @@ namespace UnityEngine
     {
         [SerializeField] internal Component _target;
         [SerializeField] internal string _method;
+        /// <summary>The entry's number, for a handler that takes one.</summary>
+        [SerializeField] internal int _argument;
 
         // The handler's own exception is what the click raises, as a direct call would.
-        internal static void Call(Component target, string method) =>
-            target.GetType().GetMethod(method, Type.EmptyTypes).Invoke(target, BindingFlags.DoNotWrapExceptions, null, null, null);
+        internal static void Call(Component target, string method, int argument = 0)
+        {
+            var handler = target.GetType().GetMethod(method, Type.EmptyTypes) ?? target.GetType().GetMethod(method, new[] { typeof(int) });
+            handler.Invoke(target, BindingFlags.DoNotWrapExceptions, null, handler.GetParameters().Length == 0 ? null : new object[] { argument }, null);
+        }
 
         private void Awake()
         {
@@ -329,7 +335,7 @@ namespace UnityEngine
             if (input != null) input.onEndEdit.AddListener(_ => Call(_target, _method));
             else if (toggle != null) toggle.onValueChanged.AddListener(_ => Call(_target, _method));
             else if (slider != null) slider.onValueChanged.AddListener(_ => Call(_target, _method));
-            else GetComponent<UI.Button>().onClick.AddListener(() => Call(_target, _method));
+            else GetComponent<UI.Button>().onClick.AddListener(() => Call(_target, _method, _argument));
         }
     }
 

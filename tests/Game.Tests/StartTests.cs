@@ -597,6 +597,40 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AfterAFourthDanceTheGameAsksForARatingAndALowOneGoesToSupportWithItsComment()
+        {
+            Assert.True(_start.ReachedHud);
+            int Dances() => GameObject.Find("SceneContext").GetComponent<SceneContext>().Container.Resolve<Services.CharacterStateService>().CharacterStatsModel.DanceCount;
+            // The tour's dialog hides the dialogs' layer, where the rating shows, until it is walked.
+            WalkTheTour();
+            // Battles left to themselves until the fourth; Main asks for a rating when it comes back after it.
+            while (Dances() <= 3)
+            {
+                TouchScreen.Tap(Display.Find("UiRoot/Screen Canvas/HudDefault/DanceBattle"));
+                Assert.True(EngineLoop.RunUntil(() => FirstStart.Text("UiRoot/Popup Canvas/StartDanceBattle/OnFindMatchButtonClick") != null, 5), "the battle window did not open");
+                TouchScreen.Tap(Display.Find("UiRoot/Popup Canvas/StartDanceBattle/OnFindMatchButtonClick"));
+                Assert.True(EngineLoop.RunUntil(() => FirstStart.Text("Canvas/DanceBattleFinished/Panel/_finishButton") != null, 40), "the battle did not finish");
+                TouchScreen.Tap(Display.Find("Canvas/DanceBattleFinished/Panel/_finishButton"));
+                Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(FirstStart.SoftCurrency) != null && !Display.TryFind("Player", out _), 30), "Main did not come back");
+            }
+            const string rate = "UiRoot/Dialog Canvas/RateGameWindow";
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(rate + "/OnApplyRatingButtonClick") != null, 10), "no rating was asked for");
+
+            // Two stars ask for a comment, which goes to support with the rating.
+            var sent = ZendeskSDK.ZDKRequestProvider.CreatedRequests.Count;
+            TouchScreen.Tap(Display.Find(rate + "/_rateGamePanel/Star2"));
+            TouchScreen.Tap(Display.Find(rate + "/OnApplyRatingButtonClick"));
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(rate + "/_commentaryPanel") != null, 5), "a low rating did not ask for a comment");
+            Display.Type(rate + "/_commentaryPanel/CommentaryInputField Too few songs");
+            TouchScreen.Tap(Display.Find(rate + "/OnSendCommentaryButtonClick"));
+            Assert.Equal(sent + 1, ZendeskSDK.ZDKRequestProvider.CreatedRequests.Count);
+            var request = ZendeskSDK.ZDKRequestProvider.CreatedRequests.Last().Description;
+            Assert.Contains("Description: Too few songs", request);
+            Assert.Contains("Game Rate: 2", request);
+            TouchScreen.Tap(Display.Find(rate + "/OnCloseButtonClick"));
+        }
+
+        [Fact]
         public void CoinsShortForAPurchaseAreBoughtForBucksBeforeItGoesOn()
         {
             Assert.True(_start.ReachedHud);
@@ -624,19 +658,24 @@ namespace Game.Tests
             // The stand-in's tour asks for the city map, then for the club; the city map test may have walked it already.
             const string dialog = "UiRoot/Tutorial Canvas/TutorialDialog/_messageUiTextLocalizerComponent";
             var state = Path.Combine(Application.persistentDataPath, "tutor_state.json");
-            var locations = GameObject.Find("SceneContext").GetComponent<SceneContext>().Container.Resolve<Services.Location.LocationService>();
-            if (File.ReadAllText(state) != "Finished")
-            {
-                Assert.Equal("Open the city map to see where you can go.", FirstStart.Text(dialog));
-                TouchScreen.Tap(Display.Find("UiRoot/Screen Canvas/HudDefault/Map"));
-                Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(dialog) == "Tap the club to go there.", 5), "the tour did not go on when the map opened");
-                TouchScreen.Tap(Display.Find("UiRoot/MetaMap Canvas/Default/club"));
-                Assert.True(EngineLoop.RunUntil(() => locations.CurrentLocationSpecifier.Type == "club" && !locations.IsLoading, 10), "the club did not load");
-                TouchScreen.Tap(Display.Find("UiRoot/Screen Canvas/HudDefault/Home"));
-                Assert.True(EngineLoop.RunUntil(() => locations.CurrentLocationSpecifier.Type == "home" && !locations.IsLoading, 10), "the player did not get home");
-            }
+            WalkTheTour();
             Assert.True(EngineLoop.RunUntil(() => File.ReadAllText(state) == "Finished", 5), "the tutorial's end was not recorded");
             Assert.Null(FirstStart.Text(dialog));
+        }
+
+        /// <summary>Walks the stand-in's tour, unless it was walked already: the city map, then the club, then home.</summary>
+        private static void WalkTheTour()
+        {
+            const string dialog = "UiRoot/Tutorial Canvas/TutorialDialog/_messageUiTextLocalizerComponent";
+            if (File.ReadAllText(Path.Combine(Application.persistentDataPath, "tutor_state.json")) == "Finished") return;
+            var locations = GameObject.Find("SceneContext").GetComponent<SceneContext>().Container.Resolve<Services.Location.LocationService>();
+            Assert.Equal("Open the city map to see where you can go.", FirstStart.Text(dialog));
+            TouchScreen.Tap(Display.Find("UiRoot/Screen Canvas/HudDefault/Map"));
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(dialog) == "Tap the club to go there.", 5), "the tour did not go on when the map opened");
+            TouchScreen.Tap(Display.Find("UiRoot/MetaMap Canvas/Default/club"));
+            Assert.True(EngineLoop.RunUntil(() => locations.CurrentLocationSpecifier.Type == "club" && !locations.IsLoading, 10), "the club did not load");
+            TouchScreen.Tap(Display.Find("UiRoot/Screen Canvas/HudDefault/Home"));
+            Assert.True(EngineLoop.RunUntil(() => locations.CurrentLocationSpecifier.Type == "home" && !locations.IsLoading, 10), "the player did not get home");
         }
 
         [Fact]
