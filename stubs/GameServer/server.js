@@ -143,7 +143,8 @@ function location(type, instance) {
     return locations.get(key);
 }
 function publicInstance(type) { return 100 + Object.keys(world.locations).concat(type).indexOf(type); }
-function resolveLocation(c, type, id) { return type === 'home' ? location('home', id >= 0 ? id : c.cid) : location(type, id >= 0 ? id : publicInstance(type)); }
+// No instance (the client's default 0, or -1) means the player's own home or the public instance of the place.
+function resolveLocation(c, type, id) { return type === 'home' ? location('home', id > 0 ? id : c.cid) : location(type, id > 0 ? id : publicInstance(type)); }
 function locationAnswer(loc) {
     return {
         grid_size_x: loc.grid[0], grid_size_y: loc.grid[1],

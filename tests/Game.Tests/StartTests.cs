@@ -1053,6 +1053,22 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ALoadedLocationReloadsItsLobbiesWithThePlayerInTheirs()
+        {
+            Assert.True(_start.ReachedHud);
+            var main = GameObject.Find("SceneContext").GetComponent<SceneContext>().Container;
+            var me = main.Resolve<Services.CharacterStateService>().CharacterId;
+            var locations = main.Resolve<Services.Location.LocationService>();
+            List<Services.Network.Responses.GetLobbiesResponse.Lobby> loaded = null;
+            main.Resolve<Services.Lobbies.LobbyManager>().LobbiesLoaded += lobbies => loaded = lobbies;
+            TouchScreen.Tap(Display.Find("UiRoot/Screen Canvas/HudDefault/Club"));
+            Assert.True(EngineLoop.RunUntil(() => loaded != null && loaded.Any(lobby => lobby.locType == "club" && lobby.players.Contains(me)), 10),
+                "the club's lobbies were not loaded with the player in theirs");
+            TouchScreen.Tap(Display.Find("UiRoot/Screen Canvas/HudDefault/Home"));
+            Assert.True(EngineLoop.RunUntil(() => locations.CurrentLocationSpecifier.Type == "home" && !locations.IsLoading, 10), "the player did not get home");
+        }
+
+        [Fact]
         public void TheCityMapRefusesALockedLocationAndTakesThePlayerToAnOpenOne()
         {
             Assert.True(_start.ReachedHud);
