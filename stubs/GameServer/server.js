@@ -665,6 +665,8 @@ const api = {
     'api/interactions/reply': (f, a, c) => {
         const request = requests.get(Number(f.request_id)) || refuse(404, 'no such request');
         requests.delete(request.id);
+        const sender = characters.get(request.sender_id);
+        if (sender && sender.request === request) sender.request = null;
         emit(request.sender_id, f.reply === '1' ? 'event:interaction:request:accept' : 'event:interaction:request:reject', request);
         emit(c.cid, 'event:interaction:request:deleted', request);
         // An accepted request becomes the pair interaction everyone in the place sees.

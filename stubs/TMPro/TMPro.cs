@@ -46,7 +46,7 @@ namespace TMPro
         private string _text = "";
 
         public SubmitEvent onEndEdit { get; set; } = new SubmitEvent();
-        /// <summary>The text the field shows what is typed in.</summary>
+        /// <summary>The text component that shows what is typed.</summary>
         public TMP_Text textComponent;
         public string text
         {
