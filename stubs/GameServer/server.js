@@ -18,6 +18,7 @@ const MIN_VERSION = process.env.GAME_MIN_VERSION || '0.0.0';
 const LATEST_VERSION = process.env.GAME_LATEST_VERSION || MIN_VERSION;
 const SOFT_PER_HARD = 100;
 
+const avatars = new Map();    // cid -> the PNG of the character's avatar, as uploaded
 const requests = new Map();   // pair interaction request id -> the request, until it is answered or cancelled
 const accounts = new Map();   // publicId -> { token, sessionId, cid }
 const characters = new Map(); // cid -> character state
@@ -80,7 +81,7 @@ function owned(c, type, id, pattern) { return ((c.inventory[type] || {})[id] || 
 function levelOf(c) { return { experience: c.experience, progress: c.experience % 100, level: c.level, next_lvl_exp: c.level * 100 }; }
 function publicState(c) {
     return {
-        avatar: '', cid: c.cid, name: c.name, sex: c.sex, wear_items: c.wear, body_items: c.body, color: '', tasks: [],
+        avatar: c.avatar || '', cid: c.cid, name: c.name, sex: c.sex, wear_items: c.wear, body_items: c.body, color: '', tasks: [],
         stats: { charisma: c.charisma }, level: levelOf(c), money: money(c), is_payer: false,
         dance_rating: c.dance_rating, dance_count: c.dance_count, in_dance_battle: c.dance !== null
     };
@@ -96,7 +97,7 @@ function myState(c) {
     });
 }
 function characterInfo(c) {
-    return { cid: c.cid, character_name: c.name, sex: c.sex, level: c.level, online: sockets.has(c.cid), avatar: '', status: '', message: '' };
+    return { cid: c.cid, character_name: c.name, sex: c.sex, level: c.level, online: sockets.has(c.cid), avatar: c.avatar || '', status: '', message: '' };
 }
 function isCollected(c, col) {
     const types = { Subject: 'subject', Object: 'object', BodyPart: 'bodyPart' };
@@ -332,7 +333,15 @@ const api = {
         emitToLocation(resolveLocation(c, c.location.type, c.location.instance_id), 'event:character:lookup:update', publicState(c), c.cid);
         return { ok: true };
     },
-    'api/character/set_avatar': () => ({ ok: true }),
+    // The picture is the form's "file" part: kept for the character and served back at the address its state gives.
+    'api/character/set_avatar': (f, a, c, raw) => {
+        const text = raw.toString('latin1');
+        const part = /name="?file"?[^\r]*\r\n(?:[^\r]+\r\n)*\r\n/.exec(text) || refuse(400, 'no picture');
+        const start = part.index + part[0].length;
+        avatars.set(c.cid, raw.subarray(start, text.indexOf('\r\n--', start)));
+        c.avatar = 'http://static.local:8081/avatars/' + c.cid + '.png';
+        return { ok: true };
+    },
     'api/character/buy_soft_money': (f, a, c) => {
         const price = Math.ceil(Number(f.amount) / SOFT_PER_HARD);
         if (f.buy !== '1') return { amount: price };
@@ -780,19 +789,22 @@ function checksum() {
 // ---- HTTP ----------------------------------------------------------------------------------
 function send(res, status, body, type) {
     res.writeHead(status, { 'Content-Type': type || 'application/json' });
-    res.end(typeof body === 'string' ? body : JSON.stringify(body));
+    res.end(typeof body === 'string' || Buffer.isBuffer(body) ? body : JSON.stringify(body));
 }
 
 // Calls the start-up (and the dance test scene) makes before the player has a character.
 const beforeCharacter = new Set(['api/character/my', 'api/character/presets', 'api/character/create', 'api/items/get_definitions', 'api/npc/get_definition',
     'api/init/gifts', 'api/init/interactions', 'api/items/limits', 'api/dance/get_definitions', 'api/tutor/get', 'api/dance/test']);
 
-function handle(req, res, body) {
+function handle(req, res, raw) {
+    const body = raw.toString('utf8');
     const url = new URL(req.url, 'http://localhost');
     const route = url.pathname.replace(/^\/+/, '');
     if (req.method === 'GET') {
         if (route === 'checksum.json') return send(res, 200, checksum());
         if (bundleNames().includes(route)) return send(res, 200, bundleContents(route), 'application/octet-stream');
+        const avatar = /^avatars\/(\d+)\.png$/.exec(route);
+        if (avatar && avatars.has(Number(avatar[1]))) return send(res, 200, avatars.get(Number(avatar[1])), 'image/png');
         return send(res, 404, { error: 'not found' });
     }
     const form = (req.headers['content-type'] || '').startsWith('application/x-www-form-urlencoded') ? Object.fromEntries(new URLSearchParams(body)) : {};
@@ -807,7 +819,7 @@ function handle(req, res, body) {
             if (!account || account.sessionId === null || account.sessionId !== (form.sessionId || multipartField(body, 'sessionId'))) refuse(401, 'no session');
             const c = characters.get(account.cid);
             if (!c && !beforeCharacter.has(route)) refuse(400, 'no character');
-            result = handler(form, account, c);
+            result = handler(form, account, c, raw);
         }
         send(res, 200, { error: null, result: result === undefined ? null : result });
     } catch (e) {
@@ -816,14 +828,15 @@ function handle(req, res, body) {
     }
 }
 function multipartField(body, name) {
-    const match = new RegExp('name="' + name + '"\\r\\n\\r\\n([^\\r]*)').exec(body);
+    // A part's name may come with or without quotes, and other headers may follow it.
+    const match = new RegExp('name="?' + name + '"?(?:;[^\\r]*)?\\r\\n(?:[^\\r]+\\r\\n)*\\r\\n([^\\r]*)').exec(body);
     return match ? match[1] : undefined;
 }
 
 const server = http.createServer((req, res) => {
     const chunks = [];
     req.on('data', chunk => chunks.push(chunk));
-    req.on('end', () => handle(req, res, Buffer.concat(chunks).toString('utf8')));
+    req.on('end', () => handle(req, res, Buffer.concat(chunks)));
 });
 
 const io = new Server(server, { path: '/socket.io', cors: { origin: '*' } });

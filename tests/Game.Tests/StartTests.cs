@@ -397,6 +397,12 @@ namespace Game.Tests
             TouchScreen.Tap(Display.Find(wardrobe + "/_itemPatternSelector/_placeholder/ItemPatternButton/Button"));
             TouchScreen.Tap(Display.Find(wardrobe + "/OnApplyButtonPressed"));
             Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(wardrobe) == null, 5), "the wardrobe did not save and close");
+            // The saved look's picture is uploaded as the player's avatar, which the server hands to others.
+            var me = GameObject.Find("SceneContext").GetComponent<SceneContext>().Container.Resolve<Services.CharacterStateService>().CharacterId;
+            var other = new OtherPlayer();
+            string avatar = null;
+            Assert.True(EngineLoop.RunUntil(() => !string.IsNullOrEmpty(avatar = (string)other.Call("api/character/get", ("cids[0]", me.ToString()))[0]["avatar"]), 5), "the avatar was not uploaded");
+            using (var http = new System.Net.Http.HttpClient()) Assert.Equal(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G' }, http.GetByteArrayAsync(avatar).GetAwaiter().GetResult().Take(4));
 
             // Opened again, it lists the clothes again.
             TouchScreen.Tap(Display.Find("UiRoot/Screen Canvas/HudDefault/ClothesEdit"));
