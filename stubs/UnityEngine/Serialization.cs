@@ -320,11 +320,12 @@ namespace UnityEngine
         /// <summary>The entry's number, for a handler that takes one.</summary>
         [SerializeField] internal int _argument;
 
-        // The handler's own exception is what the click raises, as a direct call would.
-        internal static void Call(Component target, string method, int argument = 0)
+        // The handler's own exception is what the click raises, as a direct call would. A handler with
+        // a parameter gets the entry's number, or the control's own value (a toggle's, a field's text).
+        internal static void Call(Component target, string method, object argument = null)
         {
-            var handler = target.GetType().GetMethod(method, Type.EmptyTypes) ?? target.GetType().GetMethod(method, new[] { typeof(int) });
-            handler.Invoke(target, BindingFlags.DoNotWrapExceptions, null, handler.GetParameters().Length == 0 ? null : new object[] { argument }, null);
+            var handler = target.GetType().GetMethod(method, Type.EmptyTypes) ?? target.GetType().GetMethods().First(m => m.Name == method && m.GetParameters().Length == 1);
+            handler.Invoke(target, BindingFlags.DoNotWrapExceptions, null, handler.GetParameters().Length == 0 ? null : new[] { argument }, null);
         }
 
         private void Awake()
@@ -332,8 +333,8 @@ namespace UnityEngine
             var input = GetComponents<UI.InputField>().FirstOrDefault();
             var toggle = GetComponents<UI.Toggle>().FirstOrDefault();
             var slider = GetComponents<UI.Slider>().FirstOrDefault();
-            if (input != null) input.onEndEdit.AddListener(_ => Call(_target, _method));
-            else if (toggle != null) toggle.onValueChanged.AddListener(_ => Call(_target, _method));
+            if (input != null) input.onEndEdit.AddListener(text => Call(_target, _method, text));
+            else if (toggle != null) toggle.onValueChanged.AddListener(on => Call(_target, _method, on));
             else if (slider != null) slider.onValueChanged.AddListener(_ => Call(_target, _method));
             else GetComponent<UI.Button>().onClick.AddListener(() => Call(_target, _method, _argument));
         }

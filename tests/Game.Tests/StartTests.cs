@@ -754,6 +754,28 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheCollectionsListFindsACollectionByNameAndFiltersOutTheCompleted()
+        {
+            Assert.True(_start.ReachedHud);
+            const string list = "UiRoot/Popup Canvas/CollectionsList";
+            const string first = list + "/_scrollerDelegate/scroller/cellViewCellsPrefab/CollectionItemView0/NameText";
+            TouchScreen.Tap(Display.Find("UiRoot/Screen Canvas/HudDefault/Collections"));
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(first) == "collection_starter", 5), "the list did not show the starter collection first");
+            Display.Type(list + "/_searchInputField home");
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(first) == "collection_home", 5), "the search did not find the home collection");
+            // The home set's reward was taken at the start: it is completed, and the uncompleted filter leaves it out.
+            TouchScreen.Tap(Display.Find(list + "/_filterMenu/Uncompleted"));
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(first) != "collection_home", 5), "the uncompleted filter kept the completed collection");
+            // The list closes with a collection it opened.
+            TouchScreen.Tap(Display.Find(list + "/_filterMenu/All"));
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(first) != null, 5), "the list did not come back whole");
+            TouchScreen.Tap(Display.Find(list + "/_scrollerDelegate/scroller/cellViewCellsPrefab/CollectionItemView0"));
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text("UiRoot/Popup Canvas/Collection/OnCloseButtonClick") != null, 5), "the collection did not open");
+            TouchScreen.Tap(Display.Find("UiRoot/Popup Canvas/Collection/OnCloseButtonClick"));
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(list) == null, 5), "the list stayed open");
+        }
+
+        [Fact]
         public void ACollectionShortOfRecyclateIsCompletedByAGiftAndPaysItsReward()
         {
             Assert.True(_start.ReachedHud);
