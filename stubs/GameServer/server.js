@@ -1,7 +1,7 @@
 // Stand-in for the game's server, which is not part of this project: a plain server that lets the
 // game's code run. One process on 127.0.0.1:8081 serves the API (form-encoded POSTs answered with
 // {"error": null | {code, message}, "result": ...}), the static files (checksum.json and the bundles it
-// lists, which hold no art) and socket.io. Data comes from data/*.json; each player's state is kept
+// lists, which hold no art, and the avatars players upload) and socket.io. Data comes from data/*.json; each player's state is kept
 // in memory and every answer is computed from the request.
 'use strict';
 const http = require('http');
