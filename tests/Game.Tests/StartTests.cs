@@ -334,6 +334,11 @@ namespace Game.Tests
 
             TouchScreen.Tap(Display.Find(quest + "/StageSlot0/StageView/_skipButton"));
             Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(quest + "/_collectRewardButton") != null, 5), "the skipped stage did not finish the quest");
+            // The finished quest's closing dialog shows over the quests; it is said goodbye to.
+            const string dialog = "UiRoot/Popup Canvas/NpcDialog";
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(dialog + "/_messageUiTextLocalizerComponent") == "Hi there.", 5), "the quest's closing dialog did not show");
+            TouchScreen.Tap(Display.Find(dialog + "/_firstButtonsContainer/ButtonView/OnButtonClicked"));
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(dialog) == null, 5), "the closing dialog stayed");
             Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(FirstStart.HardCurrency) == (hard - 2).ToString(), 5), "the skip was not charged");
 
             TouchScreen.Tap(Display.Find(quest + "/_collectRewardButton"));
