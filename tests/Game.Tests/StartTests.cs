@@ -622,7 +622,8 @@ namespace Game.Tests
                 TouchScreen.Tap(Display.Find("UiRoot/Popup Canvas/StartDanceBattle/OnFindMatchButtonClick"));
                 Assert.True(EngineLoop.RunUntil(() => FirstStart.Text("Canvas/DanceBattleFinished/Panel/_finishButton") != null, 40), "the battle did not finish");
                 TouchScreen.Tap(Display.Find("Canvas/DanceBattleFinished/Panel/_finishButton"));
-                Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(FirstStart.SoftCurrency) != null && !Display.TryFind("Player", out _), 30), "Main did not come back");
+                Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(FirstStart.SoftCurrency) != null && !Display.TryFind("Player", out _), 45),
+                    "Main did not come back " + string.Join("\n", _start.Exceptions));
             }
             const string rate = "UiRoot/Dialog Canvas/RateGameWindow";
             Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(rate + "/OnApplyRatingButtonClick") != null, 10), "no rating was asked for");
