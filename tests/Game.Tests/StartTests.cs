@@ -57,6 +57,12 @@ namespace Game.Tests
             // half way and keep the dialog engine waiting for its end.
             const string bye = "UiRoot/Popup Canvas/NpcDialog/_firstButtonsContainer/ButtonView#2/OnButtonClicked";
             if (EngineLoop.RunUntil(() => Text(bye) != null, 5)) TouchScreen.Tap(Display.Find(bye));
+            // The HUD's counters have caught up with the player's money before any test reads them.
+            if (ReachedHud)
+            {
+                var stats = GameObject.Find("SceneContext").GetComponent<SceneContext>().Container.Resolve<Services.CharacterStateService>().CharacterStatsModel;
+                EngineLoop.RunUntil(() => Text(SoftCurrency) == stats.Coins.ToString(), 10);
+            }
             SoftAtHud = Text(SoftCurrency);
             HardAtHud = Text(HardCurrency);
         }
