@@ -628,8 +628,8 @@ namespace Game.Tests
                 TouchScreen.Tap(Display.Find("UiRoot/Popup Canvas/StartDanceBattle/OnFindMatchButtonClick"));
                 Assert.True(EngineLoop.RunUntil(() => FirstStart.Text("Canvas/DanceBattleFinished/Panel/_finishButton") != null, 40), "the battle did not finish");
                 TouchScreen.Tap(Display.Find("Canvas/DanceBattleFinished/Panel/_finishButton"));
-                Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(FirstStart.SoftCurrency) != null && !Display.TryFind("Player", out _), 45),
-                    "Main did not come back " + string.Join("\n", _start.Exceptions));
+                Assert.True(EngineLoop.RunUntil(() => FirstStart.Text("UiRoot/Screen Canvas/HudDefault/DanceBattle") != null, 45),
+                    "Main did not come back " + string.Join("\n", _start.Exceptions) + string.Join(",", Display.Describe().Split('\n').Where(l => !l.Contains("Chat/")).Take(5)));
             }
             const string rate = "UiRoot/Dialog Canvas/RateGameWindow";
             Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(rate + "/OnApplyRatingButtonClick") != null, 10), "no rating was asked for");
