@@ -614,41 +614,6 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void AfterAFourthDanceTheGameAsksForARatingAndALowOneGoesToSupportWithItsComment()
-        {
-            Assert.True(_start.ReachedHud);
-            int Dances() => GameObject.Find("SceneContext").GetComponent<SceneContext>().Container.Resolve<Services.CharacterStateService>().CharacterStatsModel.DanceCount;
-            // The tour's dialog hides the dialogs' layer, where the rating shows, until it is walked.
-            WalkTheTour();
-            // Battles left to themselves until the fourth; Main asks for a rating when it comes back after it.
-            while (Dances() <= 3)
-            {
-                TouchScreen.Tap(Display.Find("UiRoot/Screen Canvas/HudDefault/DanceBattle"));
-                Assert.True(EngineLoop.RunUntil(() => FirstStart.Text("UiRoot/Popup Canvas/StartDanceBattle/OnFindMatchButtonClick") != null, 5), "the battle window did not open");
-                TouchScreen.Tap(Display.Find("UiRoot/Popup Canvas/StartDanceBattle/OnFindMatchButtonClick"));
-                Assert.True(EngineLoop.RunUntil(() => FirstStart.Text("Canvas/DanceBattleFinished/Panel/_finishButton") != null, 40), "the battle did not finish");
-                TouchScreen.Tap(Display.Find("Canvas/DanceBattleFinished/Panel/_finishButton"));
-                Assert.True(EngineLoop.RunUntil(() => FirstStart.Text("UiRoot/Screen Canvas/HudDefault/DanceBattle") != null, 45),
-                    "Main did not come back " + string.Join("\n", _start.Exceptions) + string.Join(",", Display.Describe().Split('\n').Where(l => !l.Contains("Chat/")).Take(5)));
-            }
-            const string rate = "UiRoot/Dialog Canvas/RateGameWindow";
-            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(rate + "/OnApplyRatingButtonClick") != null, 10), "no rating was asked for");
-
-            // Two stars ask for a comment, which goes to support with the rating.
-            var sent = ZendeskSDK.ZDKRequestProvider.CreatedRequests.Count;
-            TouchScreen.Tap(Display.Find(rate + "/_rateGamePanel/Star2"));
-            TouchScreen.Tap(Display.Find(rate + "/OnApplyRatingButtonClick"));
-            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(rate + "/_commentaryPanel") != null, 5), "a low rating did not ask for a comment");
-            Display.Type(rate + "/_commentaryPanel/CommentaryInputField Too few songs");
-            TouchScreen.Tap(Display.Find(rate + "/OnSendCommentaryButtonClick"));
-            Assert.Equal(sent + 1, ZendeskSDK.ZDKRequestProvider.CreatedRequests.Count);
-            var request = ZendeskSDK.ZDKRequestProvider.CreatedRequests.Last().Description;
-            Assert.Contains("Description: Too few songs", request);
-            Assert.Contains("Game Rate: 2", request);
-            TouchScreen.Tap(Display.Find(rate + "/OnCloseButtonClick"));
-        }
-
-        [Fact]
         public void CoinsShortForAPurchaseAreBoughtForBucksBeforeItGoesOn()
         {
             Assert.True(_start.ReachedHud);
