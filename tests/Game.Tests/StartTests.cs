@@ -641,24 +641,19 @@ namespace Game.Tests
             // The stand-in's tour asks for the city map, then for the club; the city map test may have walked it already.
             const string dialog = "UiRoot/Tutorial Canvas/TutorialDialog/_messageUiTextLocalizerComponent";
             var state = Path.Combine(Application.persistentDataPath, "tutor_state.json");
-            WalkTheTour();
+            var locations = GameObject.Find("SceneContext").GetComponent<SceneContext>().Container.Resolve<Services.Location.LocationService>();
+            if (File.ReadAllText(state) != "Finished")
+            {
+                Assert.Equal("Open the city map to see where you can go.", FirstStart.Text(dialog));
+                TouchScreen.Tap(Display.Find("UiRoot/Screen Canvas/HudDefault/Map"));
+                Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(dialog) == "Tap the club to go there.", 5), "the tour did not go on when the map opened");
+                TouchScreen.Tap(Display.Find("UiRoot/MetaMap Canvas/Default/club"));
+                Assert.True(EngineLoop.RunUntil(() => locations.CurrentLocationSpecifier.Type == "club" && !locations.IsLoading, 10), "the club did not load");
+                TouchScreen.Tap(Display.Find("UiRoot/Screen Canvas/HudDefault/Home"));
+                Assert.True(EngineLoop.RunUntil(() => locations.CurrentLocationSpecifier.Type == "home" && !locations.IsLoading, 10), "the player did not get home");
+            }
             Assert.True(EngineLoop.RunUntil(() => File.ReadAllText(state) == "Finished", 5), "the tutorial's end was not recorded");
             Assert.Null(FirstStart.Text(dialog));
-        }
-
-        /// <summary>Walks the stand-in's tour, unless it was walked already: the city map, then the club, then home.</summary>
-        private static void WalkTheTour()
-        {
-            const string dialog = "UiRoot/Tutorial Canvas/TutorialDialog/_messageUiTextLocalizerComponent";
-            if (File.ReadAllText(Path.Combine(Application.persistentDataPath, "tutor_state.json")) == "Finished") return;
-            var locations = GameObject.Find("SceneContext").GetComponent<SceneContext>().Container.Resolve<Services.Location.LocationService>();
-            Assert.Equal("Open the city map to see where you can go.", FirstStart.Text(dialog));
-            TouchScreen.Tap(Display.Find("UiRoot/Screen Canvas/HudDefault/Map"));
-            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(dialog) == "Tap the club to go there.", 5), "the tour did not go on when the map opened");
-            TouchScreen.Tap(Display.Find("UiRoot/MetaMap Canvas/Default/club"));
-            Assert.True(EngineLoop.RunUntil(() => locations.CurrentLocationSpecifier.Type == "club" && !locations.IsLoading, 10), "the club did not load");
-            TouchScreen.Tap(Display.Find("UiRoot/Screen Canvas/HudDefault/Home"));
-            Assert.True(EngineLoop.RunUntil(() => locations.CurrentLocationSpecifier.Type == "home" && !locations.IsLoading, 10), "the player did not get home");
         }
 
         [Fact]
