@@ -659,23 +659,23 @@ const api = {
     },
     'api/interactions/pair_request': (f, a, c) => {
         const request = { id: nextId++, sender_id: c.cid, target_id: Number(f.cid), interaction_id: f.id };
-        c.request = request;
         requests.set(request.id, request);
         // Both sides hear it: the sender's client shows its waiting notice, the target's asks to accept.
         [c.cid, request.target_id].forEach(cid => emit(cid, 'event:interaction:request:create', request));
         return { request_id: request.id };
     },
     'api/interactions/cancel': (f, a, c) => {
-        if (c.request) emit(c.request.target_id, 'event:interaction:request:cancel', c.request);
-        if (c.request) requests.delete(c.request.id);
-        c.request = null;
+        // The cancel names no request: the sender's latest one still waiting is taken back.
+        const request = Array.from(requests.values()).reverse().find(r => r.sender_id === c.cid);
+        if (request) {
+            requests.delete(request.id);
+            emit(request.target_id, 'event:interaction:request:cancel', request);
+        }
         return { ok: true };
     },
     'api/interactions/reply': (f, a, c) => {
         const request = requests.get(Number(f.request_id)) || refuse(404, 'no such request');
         requests.delete(request.id);
-        const sender = characters.get(request.sender_id);
-        if (sender && sender.request === request) sender.request = null;
         emit(request.sender_id, f.reply === '1' ? 'event:interaction:request:accept' : 'event:interaction:request:reject', request);
         emit(c.cid, 'event:interaction:request:deleted', request);
         // An accepted request becomes the pair interaction everyone in the place sees.
