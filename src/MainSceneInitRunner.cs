@@ -102,8 +102,8 @@ public class MainSceneInitRunner : MonoBehaviour
         _diContainer.Inject(initPlayerLocationTask);
         _dependencyQueue.AddTask(initPlayerLocationTask);
         // Weighted 10 against 1 for every other step, so this step takes a larger share of the
-        // loading bar. With the character id step present there are 21 steps, a total weight of
-        // 30, and this one alone moves the bar about a third.
+        // loading bar. With the character id step present there are 23 steps, a total weight of
+        // 32, and this one alone moves the bar about a third.
         monitors.Add(new KeyValuePair<AProcessMonitor, int>(new InitializeTaskMonitor(initPlayerLocationTask), 10));
 
         var initializeDOTweenTask = CreateTask<Initialization.InitializeDOTweenTask>();
@@ -161,6 +161,10 @@ public class MainSceneInitRunner : MonoBehaviour
         var initRateGameServiceTask = CreateTask<Initialization.InitRateGameServiceTask>();
         _dependencyQueue.AddTask(initRateGameServiceTask);
         monitors.Add(new KeyValuePair<AProcessMonitor, int>(new InitializeTaskMonitor(initRateGameServiceTask), 1));
+
+        var initLobbyManagerTask = CreateTask<Initialization.InitLobbyManagerTask>();
+        _dependencyQueue.AddTask(initLobbyManagerTask);
+        monitors.Add(new KeyValuePair<AProcessMonitor, int>(new InitializeTaskMonitor(initLobbyManagerTask), 1));
 
         var initInventoryTask = CreateTask<Initialization.InitInventoryTask>();
         _dependencyQueue.AddTask(initInventoryTask);
@@ -228,6 +232,9 @@ public class MainSceneInitRunner : MonoBehaviour
         _dependencyQueue.SetDependency(initFreeGiftsCooldownTask, initMyCharacterTask);
 
         _dependencyQueue.SetDependency(initChatServiceTask, initMyCharacterTask);
+
+        // The lobbies are those of the location the player starts in.
+        _dependencyQueue.SetDependency(initLobbyManagerTask, initPlayerLocationTask);
 
         _dependencyQueue.SetDependency(initRateGameServiceTask, initEventManagerTask);
 

@@ -93,7 +93,7 @@ function myState(c) {
         event_data: ev ? { eventId: ev.id, ownerId: ev.owner_id, softPrice: ev.create_price, joinPrice: ev.join_price } : null,
         actions: c.actions,
         collections: items.collection.map(col => ({ collection_id: col.collection_id, reward: !!c.collections[col.collection_id], collected: isCollected(c, col) })),
-        reward_limit: { refresh: 3600, current_limit: 0, max: 10, updated_ts: now() }
+        reward_limit: { refresh: 10, current_limit: 0, max: 100, updated_ts: now() }
     });
 }
 function characterInfo(c) {
@@ -847,6 +847,9 @@ io.on('connection', socket => {
         socket.data.cid = cid;
         if (!sockets.has(cid)) sockets.set(cid, new Set());
         sockets.get(cid).add(socket);
+        // A player whose connection dropped comes back into the place it left.
+        const c = characters.get(cid);
+        moveTo(c, location(c.location.type, c.location.instance_id));
     });
     socket.on('disconnect', () => {
         const cid = socket.data.cid;

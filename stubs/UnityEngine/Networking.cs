@@ -88,7 +88,8 @@ namespace UnityEngine
             }
             finally
             {
-                _isDone = true;
+                // Unity updates a request in its player loop, so the code that made it never sees it done before its next frame.
+                EngineLoop.Post(() => _isDone = true);
             }
         }
 
@@ -180,8 +181,11 @@ namespace UnityEngine.Networking
                     isNetworkError = true;
                     error = e is HttpRequestException || e is TaskCanceledException ? "Cannot connect to destination host" : e.Message;
                 }
-                isDone = true;
-                EngineLoop.Post(operation.Complete);
+                EngineLoop.Post(() =>
+                {
+                    isDone = true;
+                    operation.Complete();
+                });
             });
             return operation;
         }

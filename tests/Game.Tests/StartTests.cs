@@ -33,6 +33,7 @@ namespace Game.Tests
         public const string SoftCurrency = "UiRoot/Screen Canvas/HudDefault/_softCurrencyTextMeshProText";
         public const string HardCurrency = "UiRoot/Screen Canvas/HudDefault/_hardCurrencyTextMeshProText";
         public readonly List<string> Exceptions = new List<string>();
+        public readonly string DataFolder = Path.Combine(Path.GetTempPath(), "game-start-" + Guid.NewGuid().ToString("N"));
         public readonly bool Welcomed;
         public readonly bool ReachedHud;
         public readonly string SoftAtHud;
@@ -47,7 +48,7 @@ namespace Game.Tests
             {
                 if (type == LogType.Exception) Exceptions.Add(message + "\n" + stack);
             };
-            Program.Start(Path.Combine(Path.GetTempPath(), "game-start-" + Guid.NewGuid().ToString("N")), "Zero");
+            Program.Start(DataFolder, "Zero");
             const string start = "Canvas/Welcome/OnStartGameButtonClicked";
             // The welcome screen blocks input until the presets arrive.
             Welcomed = EngineLoop.RunUntil(() => Text(start) != null && Text("Canvas/Welcome/_inputBlocker") == null, 60);
@@ -556,7 +557,8 @@ namespace Game.Tests
 
             // The small box holds the black jeans and the oak table.
             Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(opening + "/_bundleOpenerCardContainerPrefab/_cardPlaceholder/LookUpItemView/ItemName") == "Basic jeans", 10), "the bundle was not opened");
-            Assert.Equal("preview_oak", Display.Find(opening + "/_bundleOpenerCardContainerPrefab#2/_cardPlaceholder/InteriorItemView/_futureSpriteHandler/_image").GetComponent<UnityEngine.UI.Image>().sprite.name);
+            Assert.True(EngineLoop.RunUntil(() => Display.Find(opening + "/_bundleOpenerCardContainerPrefab#2/_cardPlaceholder/InteriorItemView/_futureSpriteHandler/_image").GetComponent<UnityEngine.UI.Image>().sprite.name == "preview_oak", 5),
+                "the oak table's picture did not load");
             Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(FirstStart.HardCurrency) == (hard - 5).ToString(), 5), "the box was not charged");
 
             // A skip lands the cards in their row at once; opening all uncovers each of them.
@@ -614,6 +616,40 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AfterAFourthDanceTheGameAsksForARatingAndALowOneGoesToSupportWithItsComment()
+        {
+            Assert.True(_start.ReachedHud);
+            int Dances() => GameObject.Find("SceneContext").GetComponent<SceneContext>().Container.Resolve<Services.CharacterStateService>().CharacterStatsModel.DanceCount;
+            // The tour's dialog hides the dialogs' layer, where the rating shows, until it is walked.
+            WalkTheTour();
+            // Battles left to themselves until the fourth; Main asks for a rating when it comes back after it.
+            while (Dances() <= 3)
+            {
+                TouchScreen.Tap(Display.Find("UiRoot/Screen Canvas/HudDefault/DanceBattle"));
+                Assert.True(EngineLoop.RunUntil(() => FirstStart.Text("UiRoot/Popup Canvas/StartDanceBattle/OnFindMatchButtonClick") != null, 5), "the battle window did not open");
+                TouchScreen.Tap(Display.Find("UiRoot/Popup Canvas/StartDanceBattle/OnFindMatchButtonClick"));
+                Assert.True(EngineLoop.RunUntil(() => FirstStart.Text("Canvas/DanceBattleFinished/Panel/_finishButton") != null, 40), "the battle did not finish");
+                TouchScreen.Tap(Display.Find("Canvas/DanceBattleFinished/Panel/_finishButton"));
+                Assert.True(EngineLoop.RunUntil(() => FirstStart.Text("UiRoot/Screen Canvas/HudDefault/DanceBattle") != null, 45), "Main did not come back");
+            }
+            const string rate = "UiRoot/Dialog Canvas/RateGameWindow";
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(rate + "/OnApplyRatingButtonClick") != null, 10), "no rating was asked for");
+
+            // Two stars ask for a comment, which goes to support with the rating.
+            var sent = ZendeskSDK.ZDKRequestProvider.CreatedRequests.Count;
+            TouchScreen.Tap(Display.Find(rate + "/_rateGamePanel/Star2"));
+            TouchScreen.Tap(Display.Find(rate + "/OnApplyRatingButtonClick"));
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(rate + "/_commentaryPanel") != null, 5), "a low rating did not ask for a comment");
+            Display.Type(rate + "/_commentaryPanel/CommentaryInputField Too few songs");
+            TouchScreen.Tap(Display.Find(rate + "/OnSendCommentaryButtonClick"));
+            Assert.Equal(sent + 1, ZendeskSDK.ZDKRequestProvider.CreatedRequests.Count);
+            var request = ZendeskSDK.ZDKRequestProvider.CreatedRequests.Last().Description;
+            Assert.Contains("Description: Too few songs", request);
+            Assert.Contains("Game Rate: 2", request);
+            TouchScreen.Tap(Display.Find(rate + "/OnCloseButtonClick"));
+        }
+
+        [Fact]
         public void CoinsShortForAPurchaseAreBoughtForBucksBeforeItGoesOn()
         {
             Assert.True(_start.ReachedHud);
@@ -641,19 +677,23 @@ namespace Game.Tests
             // The stand-in's tour asks for the city map, then for the club; the city map test may have walked it already.
             const string dialog = "UiRoot/Tutorial Canvas/TutorialDialog/_messageUiTextLocalizerComponent";
             var state = Path.Combine(Application.persistentDataPath, "tutor_state.json");
-            var locations = GameObject.Find("SceneContext").GetComponent<SceneContext>().Container.Resolve<Services.Location.LocationService>();
-            if (File.ReadAllText(state) != "Finished")
-            {
-                Assert.Equal("Open the city map to see where you can go.", FirstStart.Text(dialog));
-                TouchScreen.Tap(Display.Find("UiRoot/Screen Canvas/HudDefault/Map"));
-                Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(dialog) == "Tap the club to go there.", 5), "the tour did not go on when the map opened");
-                TouchScreen.Tap(Display.Find("UiRoot/MetaMap Canvas/Default/club"));
-                Assert.True(EngineLoop.RunUntil(() => locations.CurrentLocationSpecifier.Type == "club" && !locations.IsLoading, 10), "the club did not load");
-                TouchScreen.Tap(Display.Find("UiRoot/Screen Canvas/HudDefault/Home"));
-                Assert.True(EngineLoop.RunUntil(() => locations.CurrentLocationSpecifier.Type == "home" && !locations.IsLoading, 10), "the player did not get home");
-            }
+            WalkTheTour();
             Assert.True(EngineLoop.RunUntil(() => File.ReadAllText(state) == "Finished", 5), "the tutorial's end was not recorded");
             Assert.Null(FirstStart.Text(dialog));
+        }
+
+        internal static void WalkTheTour()
+        {
+            const string dialog = "UiRoot/Tutorial Canvas/TutorialDialog/_messageUiTextLocalizerComponent";
+            if (File.ReadAllText(Path.Combine(Application.persistentDataPath, "tutor_state.json")) == "Finished") return;
+            var locations = GameObject.Find("SceneContext").GetComponent<SceneContext>().Container.Resolve<Services.Location.LocationService>();
+            Assert.Equal("Open the city map to see where you can go.", FirstStart.Text(dialog));
+            TouchScreen.Tap(Display.Find("UiRoot/Screen Canvas/HudDefault/Map"));
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(dialog) == "Tap the club to go there.", 5), "the tour did not go on when the map opened");
+            TouchScreen.Tap(Display.Find("UiRoot/MetaMap Canvas/Default/club"));
+            Assert.True(EngineLoop.RunUntil(() => locations.CurrentLocationSpecifier.Type == "club" && !locations.IsLoading, 10), "the club did not load");
+            TouchScreen.Tap(Display.Find("UiRoot/Screen Canvas/HudDefault/Home"));
+            Assert.True(EngineLoop.RunUntil(() => locations.CurrentLocationSpecifier.Type == "home" && !locations.IsLoading, 10), "the player did not get home");
         }
 
         [Fact]
@@ -688,6 +728,17 @@ namespace Game.Tests
             TouchScreen.Tap(Display.Find("UiRoot/Popup Canvas/YesNoDialog/OnYesButtonClick"));
             Assert.True(EngineLoop.RunUntil(() => locations.CurrentLocationSpecifier.Type == "home" && !locations.IsLoading && FirstStart.Text(participants) == null, 10), "the player did not get home");
             return name;
+        }
+
+        [Fact]
+        public void TheRewardLimitRefillsAUnitEachPeriod()
+        {
+            Assert.True(_start.ReachedHud);
+            // The stand-in's limit refills one unit every ten seconds, up to a hundred.
+            var limit = GameObject.Find("SceneContext").GetComponent<SceneContext>().Container.Resolve<Ui.Mainscreen.RewardLimitTimer.RewardLimitService>();
+            var before = limit.CurrentLimit.Value;
+            Assert.True(before < limit.MaxLimit);
+            Assert.True(EngineLoop.RunUntil(() => limit.CurrentLimit.Value == before + 1, 12), "the limit did not refill");
         }
 
         [Fact]
@@ -726,7 +777,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TheCollectionsListFindsACollectionByNameAndFiltersOutTheCompleted()
+        public void TheCollectionsListFindsACollectionByNameFiltersOutTheCompletedAndSortsByPiecesCollected()
         {
             Assert.True(_start.ReachedHud);
             const string list = "UiRoot/Popup Canvas/CollectionsList";
@@ -741,6 +792,12 @@ namespace Game.Tests
             // The list closes with a collection it opened.
             TouchScreen.Tap(Display.Find(list + "/_filterMenu/All"));
             Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(first) != null, 5), "the list did not come back whole");
+            // Sorted by the pieces collected: the colours set, whose red shirt the player lacks, comes first with the increase and after the starter set with the decrease.
+            const string second = list + "/_scrollerDelegate/scroller/cellViewCellsPrefab/CollectionItemView1/NameText";
+            TouchScreen.Tap(Display.Find(list + "/_filterMenu/Increase"));
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(first) == "collection_colours" && FirstStart.Text(second) == "collection_starter", 5), "the increase did not put the fewest collected first");
+            TouchScreen.Tap(Display.Find(list + "/_filterMenu/Decrease"));
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(first) == "collection_starter" && FirstStart.Text(second) == "collection_colours", 5), "the decrease did not put the most collected first");
             TouchScreen.Tap(Display.Find(list + "/_scrollerDelegate/scroller/cellViewCellsPrefab/CollectionItemView0"));
             Assert.True(EngineLoop.RunUntil(() => FirstStart.Text("UiRoot/Popup Canvas/Collection/OnCloseButtonClick") != null, 5), "the collection did not open");
             TouchScreen.Tap(Display.Find("UiRoot/Popup Canvas/Collection/OnCloseButtonClick"));
@@ -882,6 +939,8 @@ namespace Game.Tests
                 Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(menu + "#4/MenuButtonView/OnClick") != null, 5), "the gifts did not show again");
                 TouchScreen.Tap(Display.Find(menu + "#2/MenuButtonView/OnClick"));
                 if (flower == 1) Assert.True(EngineLoop.RunUntil(() => { try { other.Call("api/bundles/open", ("bundleId", "small_box")); return true; } catch (Xunit.Sdk.XunitException) { return false; } }, 5), "the flower's box did not come");
+                // The server's word that the flower cools down reaches the game before its menu opens again.
+                if (flower == 1) Assert.True(EngineLoop.RunUntil(() => main.Resolve<Services.FreeGiftsCooldownService>().GetCooldown("flower") > TimeSpan.Zero, 5), "the flower's cooldown did not come");
             }
             Assert.True(EngineLoop.RunUntil(() => FirstStart.Text("UiRoot/Popup Canvas/ContextMessages/Neutral(Clone)") == "This gift is not ready yet.", 5), "a second flower was not refused");
             other.Call("api/location/multiplayer/visit", ("locType", "home"), ("locId", "-1"));
