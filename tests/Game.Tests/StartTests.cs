@@ -632,10 +632,17 @@ namespace Game.Tests
                 TouchScreen.Tap(Display.Find("Canvas/DanceBattleFinished/Panel/_finishButton"));
                 Assert.True(EngineLoop.RunUntil(() => FirstStart.Text("UiRoot/Screen Canvas/HudDefault/DanceBattle") != null, 45), "Main did not come back");
             }
+            // The last battle's coins have flown into the HUD's counter before the next test reads it.
+            var stats = GameObject.Find("SceneContext").GetComponent<SceneContext>().Container.Resolve<Services.CharacterStateService>().CharacterStatsModel;
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(FirstStart.SoftCurrency) == stats.Coins.ToString(), 10), "the battles' coins did not reach the HUD");
             const string rate = "UiRoot/Dialog Canvas/RateGameWindow";
             Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(rate + "/OnApplyRatingButtonClick") != null, 10), "no rating was asked for");
 
-            // Two stars ask for a comment, which goes to support with the rating.
+            // Five stars thank the player and offer the store; back on the stars, two ask for a comment, which goes to support with the rating.
+            TouchScreen.Tap(Display.Find(rate + "/_rateGamePanel/Star5"));
+            TouchScreen.Tap(Display.Find(rate + "/OnApplyRatingButtonClick"));
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(rate + "/_gratitudePanel") != null && FirstStart.Text(rate + "/_commentaryPanel") == null, 5), "a high rating did not lead to the store's thanks");
+            TouchScreen.Tap(Display.Find(rate + "/OnBackToRatePanelButtonClick"));
             var sent = ZendeskSDK.ZDKRequestProvider.CreatedRequests.Count;
             TouchScreen.Tap(Display.Find(rate + "/_rateGamePanel/Star2"));
             TouchScreen.Tap(Display.Find(rate + "/OnApplyRatingButtonClick"));
