@@ -1,7 +1,7 @@
 // Stand-in for Unity's HTTP classes (UnityEngine core and UnityWebRequest modules): WWW, WWWForm
-// and UnityWebRequest send real requests through HttpClient; a coroutine that yields them resumes
-// once the answer is in. Bodies are built as Unity sends them (url-encoded form, or multipart when
-// binary data is added).
+// and UnityWebRequest send real requests through HttpClient; an answer is marked in at the next
+// frame, as Unity's player loop does, and a coroutine that yields the request resumes then. Bodies
+// are built as Unity sends them (url-encoded form, or multipart when binary data is added).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -88,7 +88,7 @@ namespace UnityEngine
             }
             finally
             {
-                // Unity updates a request in its player loop, so the code that made it never sees it done before its next frame.
+                // Never done under the code that made it: its handlers are subscribed first.
                 EngineLoop.Post(() => _isDone = true);
             }
         }
