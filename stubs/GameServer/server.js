@@ -336,8 +336,8 @@ const api = {
     // The picture is the form's "file" part: kept for the character and served back at the address its state gives.
     'api/character/set_avatar': (f, a, c, raw) => {
         const text = raw.toString('latin1');
-        const part = /name="?file"?[^\r]*\r\n(?:[^\r]+\r\n)*\r\n/.exec(text) || refuse(400, 'no picture');
-        const start = part.index + part[0].length;
+        const start = multipartStart(text, 'file');
+        if (start < 0) refuse(400, 'no picture');
         avatars.set(c.cid, raw.subarray(start, text.indexOf('\r\n--', start)));
         c.avatar = 'http://static.local:8081/avatars/' + c.cid + '.png';
         return { ok: true };
@@ -827,10 +827,15 @@ function handle(req, res, raw) {
         send(res, 200, { error: { code: e instanceof Refusal ? e.code : 500, message: e.message }, result: null });
     }
 }
+// Where the content of the form part of that name starts, -1 when there is none: a part's name may
+// come with or without quotes, and other headers may follow it.
+function multipartStart(body, name) {
+    const match = new RegExp('name="?' + name + '"?(?:;[^\\r]*)?\\r\\n(?:[^\\r]+\\r\\n)*\\r\\n').exec(body);
+    return match ? match.index + match[0].length : -1;
+}
 function multipartField(body, name) {
-    // A part's name may come with or without quotes, and other headers may follow it.
-    const match = new RegExp('name="?' + name + '"?(?:;[^\\r]*)?\\r\\n(?:[^\\r]+\\r\\n)*\\r\\n([^\\r]*)').exec(body);
-    return match ? match[1] : undefined;
+    const start = multipartStart(body, name);
+    return start < 0 ? undefined : /[^\r]*/.exec(body.slice(start))[0];
 }
 
 const server = http.createServer((req, res) => {
