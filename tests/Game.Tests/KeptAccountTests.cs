@@ -9,7 +9,8 @@ using Zenject;
 namespace Game.Tests
 {
     /// <summary>Jobs that change the whole game's state, on a start of their own: a connection to the
-    /// server made again, and a second start with the same account.</summary>
+    /// server made again, a second start with the same account, and recyclate, which the shared start's
+    /// tests need the player short of.</summary>
     public class KeptAccountTests : IClassFixture<FirstStart>
     {
         private readonly FirstStart _start;
@@ -56,6 +57,58 @@ namespace Game.Tests
             Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(reward + "/_congratulationTextLocalizerComponent") == "The dance battle was left unfinished.", 60), "the battle left did not show its cost");
             Assert.Equal("-10", FirstStart.Text(reward + "/_rewardSubView/_itemsContainer/_itemViewPrefab(Clone)/_textMeshProText"));
             TouchScreen.Tap(Display.Find(reward + "/OnCloseButtonClick"));
+        }
+
+        [Fact]
+        public void DuplicatesFromBoxesTurnIntoRecyclateThatBuysAWholeCollectionAndAnItemOnASecondPress()
+        {
+            Assert.True(_start.ReachedHud);
+            StartTests.WalkTheTour();
+            const string recyclate = "UiRoot/Screen Canvas/HudDefault/_recyclateCurrencyTextMeshProText";
+            const string shop = "UiRoot/Popup Canvas/Shop";
+            const string opening = "UiRoot/Popup Canvas/BundleOpeningUI";
+            var held = int.Parse(FirstStart.Text(recyclate));
+
+            // Three small boxes: the black jeans of the second and the third are duplicates, each turned into its price of 40.
+            for (var box = 0; box < 3; box++)
+            {
+                TouchScreen.Tap(Display.Find("UiRoot/Screen Canvas/HudDefault/Shop"));
+                Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(shop + "/_shopScrollView/m_Content/_storeCardViewPrefab/OnBuyButtonClick") != null, 5), "the shop did not list its bundles");
+                TouchScreen.Tap(Display.Find(shop + "/_shopScrollView/m_Content/_storeCardViewPrefab/OnBuyButtonClick"));
+                Assert.True(EngineLoop.RunUntil(() => FirstStart.Text("UiRoot/Popup Canvas/YesNoDialog/OnYesButtonClick") != null, 5), "no confirmation");
+                TouchScreen.Tap(Display.Find("UiRoot/Popup Canvas/YesNoDialog/OnYesButtonClick"));
+                Assert.True(EngineLoop.RunUntil(() => Display.TryFind(opening + "/_bundleOpeningAnimationPrefab(Clone)/CardsContainerRectTransform/_bundleOpenerCardContainerPrefab#2", out _), 10), "the box did not open");
+                TouchScreen.Tap(Display.Find(opening + "/SkipAnimationButton"));
+                TouchScreen.Tap(Display.Find(opening + "/OnOpenAllButtonPressed"));
+                if (box > 0)
+                    Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(opening + "/_cardsFlyInFinishContainer/_bundleOpenerCardContainerPrefab#2/_duplicateCounterTextMeshProText") == "x40", 5), "the duplicate jeans did not show as recyclate");
+                TouchScreen.Tap(Display.Find(opening + "/OnCloseButtonPressed"));
+                TouchScreen.Tap(Display.Find(shop + "/OnCloseButtonClick"));
+            }
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(recyclate) == (held + 80).ToString(), 5), "the duplicates' recyclate did not reach the HUD");
+
+            // The starter set lacks its jeans, which the whole set's button buys for their 40.
+            const string collection = "UiRoot/Popup Canvas/Collection";
+            TouchScreen.Tap(Display.Find("UiRoot/Screen Canvas/HudDefault/Collections"));
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text("UiRoot/Popup Canvas/CollectionsList/_scrollerDelegate/scroller/cellViewCellsPrefab/CollectionItemView0/NameText") == "collection_starter", 5), "the list did not show the starter collection");
+            TouchScreen.Tap(Display.Find("UiRoot/Popup Canvas/CollectionsList/_scrollerDelegate/scroller/cellViewCellsPrefab/CollectionItemView0"));
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(collection + "/_obtainFullCollectionForRecyclateButton") != null, 5), "the starter collection was not short of an item");
+            TouchScreen.Tap(Display.Find(collection + "/_obtainFullCollectionForRecyclateButton"));
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(collection + "/_collectRewardButton") != null && FirstStart.Text(recyclate) == (held + 40).ToString(), 5), "the starter set was not bought whole");
+
+            // The colours set's red shirt, from its item: the ways to get it ask for a second press before its 30 go.
+            TouchScreen.Tap(Display.Find(collection + "/OnNextCollectionButtonClick"));
+            TouchScreen.Tap(Display.Find(collection + "/OnNextCollectionButtonClick"));
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(collection + "/_rewardSubView/_itemsContainer/_itemViewPrefab(Clone)/_textMeshProText") == "20", 5), "the colours collection did not show");
+            TouchScreen.Tap(Display.Find(collection + "/OnObtainSelectedItemButtonClick"));
+            const string buy = "UiRoot/Popup Canvas/GetContent/_obtainersContainer/BuyForResources/OnButtonClicked";
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(buy) != null, 5), "the ways to get the shirt did not show");
+            TouchScreen.Tap(Display.Find(buy));
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text("UiRoot/Popup Canvas/ContextMessages/Positive(Clone)") == "notice_recyclates_confirm", 5), "no second press was asked for");
+            Assert.Equal((held + 40).ToString(), FirstStart.Text(recyclate));
+            TouchScreen.Tap(Display.Find(buy));
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(collection + "/_collectRewardButton") != null && FirstStart.Text(recyclate) == (held + 10).ToString(), 5), "the red shirt was not bought");
+            TouchScreen.Tap(Display.Find(collection + "/OnCloseButtonClick"));
         }
     }
 }

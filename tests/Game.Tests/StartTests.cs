@@ -394,7 +394,7 @@ namespace Game.Tests
             TouchScreen.Tap(Display.Find(wardrobe + "/_obtainButton"));
             Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(content + "/_nameText") == "Basic shirt", 5), "the ways to get the shirt did not show");
             Assert.NotNull(FirstStart.Text(content + "/_obtainersContainer/FromBundle"));
-            TouchScreen.Tap(Display.Find(content + "/_obtainersContainer/BuyForResources"));
+            TouchScreen.Tap(Display.Find(content + "/_obtainersContainer/BuyForResources/OnButtonClicked"));
             Assert.True(EngineLoop.RunUntil(() => FirstStart.Text("UiRoot/Popup Canvas/ContextMessages/Neutral(Clone)") == "notice_recyclates_not_enough", 5), "no notice for wanting recyclate");
             TouchScreen.Tap(Display.Find(content + "/_closeButton"));
 
@@ -632,9 +632,6 @@ namespace Game.Tests
                 TouchScreen.Tap(Display.Find("Canvas/DanceBattleFinished/Panel/_finishButton"));
                 Assert.True(EngineLoop.RunUntil(() => FirstStart.Text("UiRoot/Screen Canvas/HudDefault/DanceBattle") != null, 45), "Main did not come back");
             }
-            // The last battle's coins have flown into the HUD's counter before the next test reads it.
-            var stats = GameObject.Find("SceneContext").GetComponent<SceneContext>().Container.Resolve<Services.CharacterStateService>().CharacterStatsModel;
-            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(FirstStart.SoftCurrency) == stats.Coins.ToString(), 10), "the battles' coins did not reach the HUD");
             const string rate = "UiRoot/Dialog Canvas/RateGameWindow";
             Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(rate + "/OnApplyRatingButtonClick") != null, 10), "no rating was asked for");
 
@@ -654,6 +651,21 @@ namespace Game.Tests
             Assert.Contains("Description: Too few songs", request);
             Assert.Contains("Game Rate: 2", request);
             TouchScreen.Tap(Display.Find(rate + "/OnCloseButtonClick"));
+
+            // Shown again as the rule shows it after its wait, five stars and the thanks' store button open the game's store page and keep the rating.
+            var main = GameObject.Find("SceneContext").GetComponent<SceneContext>().Container;
+            main.Resolve<Ui.UiManager>().Show<Ui.RateGameWindow.RateGameWindowView>();
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(rate + "/_rateGamePanel/Star5") != null, 5), "the rating did not show again");
+            TouchScreen.Tap(Display.Find(rate + "/_rateGamePanel/Star5"));
+            TouchScreen.Tap(Display.Find(rate + "/OnApplyRatingButtonClick"));
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(rate + "/_gratitudePanel") != null, 5), "a high rating did not lead to the store's thanks");
+            TouchScreen.Tap(Display.Find(rate + "/OnRateInStoreButtonClick"));
+            Assert.Equal("https://play.google.com/store/apps/details?id=" + Application.identifier, Application.OpenedUrls.Last());
+            Assert.Equal(5, main.Resolve<Services.GameRatingService>().Value);
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(rate) == null, 5), "the rating stayed open");
+            // The last battle's coins have flown into the HUD's counter before the next test reads it.
+            var stats = main.Resolve<Services.CharacterStateService>().CharacterStatsModel;
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(FirstStart.SoftCurrency) == stats.Coins.ToString(), 10), "the battles' coins did not reach the HUD");
         }
 
         [Fact]

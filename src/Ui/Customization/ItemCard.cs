@@ -209,7 +209,7 @@ namespace Ui.Customization
 
         private void OnDestroy()
         {
-            _futureSpriteHandler.Unsubscribe();
+            Unsubscribe();
         }
 
         public void Click()

@@ -1,10 +1,12 @@
-using System.Collections.Generic;
 using System.Linq;
+using Common;
+using Services.StuffObtainigService;
 using Ui.ActionMenu;
 using Ui.Base;
+using Ui.Common;
 using Ui.Utils;
 using UnityEngine;
-using UnityEngine.UI;
+using Zenject;
 
 namespace Ui.GetContent
 {
@@ -18,10 +20,10 @@ namespace Ui.GetContent
         [SerializeField] private UiTextLocalizerComponent _nameText;
         [SerializeField] private UiTextLocalizerComponent _subtitleText;
         [SerializeField] private Transform _obtainersContainer;
-        [SerializeField] private Button _obtainerButtonPrefab;
-        [SerializeField] private Button _closeButton;
+        [SerializeField] private UnityEngine.UI.Button _closeButton;
 
-        private readonly List<Button> _obtainerButtons = new List<Button>();
+        [Inject] private ButtonView.Factory _buttonViewFactory;
+        [Inject] private ResourceProvider _resourceProvider;
 
         protected override void OnViewModelReady()
         {
@@ -30,17 +32,16 @@ namespace Ui.GetContent
             _subtitleText.SetKey(ViewModel.SubtitleKey);
             foreach (var obtainer in ViewModel.Obtainers)
             {
-                var button = Instantiate(_obtainerButtonPrefab, _obtainersContainer, false);
+                // The obtainer's look, with its price as the text's argument and the obtainer's own
+                // confirmation key, which asks for a second press.
+                var look = _resourceProvider.ObtainersVisualizationData.First(x => x.ObtainerType == obtainer.ObtainerType).ButtonVisualizationData;
+                var button = _buttonViewFactory.Create(new ButtonVisualizationData(look.BackgroundImage, look.MainTextKey,
+                    obtainer.AdditionalButtonText?.Cast<object>().ToArray(), look.IconImage, look.HeaderTextKey, obtainer.PressOneMoreTimeTextKey));
                 button.name = obtainer.ObtainerType.ToString();
-                var text = button.GetComponentInChildren<Text>(true);
-                if (text != null)
-                {
-                    text.text = obtainer.ObtainerType + " " + string.Join(" ", obtainer.AdditionalButtonText ?? Enumerable.Empty<string>());
-                }
+                button.transform.SetParent(_obtainersContainer, false);
 
                 var current = obtainer;
-                button.onClick.AddListener(() => ViewModel.Obtain(current));
-                _obtainerButtons.Add(button);
+                button.ButtonClicked += () => ViewModel.Obtain(current);
             }
 
             _closeButton.onClick.AddListener(Close);
@@ -50,7 +51,6 @@ namespace Ui.GetContent
         protected override void OnBeforeClose()
         {
             ViewModel.CloseRequired -= Close;
-            _obtainerButtons.ForEach(it => it.onClick.RemoveAllListeners());
         }
     }
 }
