@@ -6,6 +6,7 @@ using Ui.Base;
 using Ui.Common;
 using Ui.Utils;
 using UnityEngine;
+using UnityEngine.UI;
 using Zenject;
 
 namespace Ui.GetContent
@@ -20,7 +21,7 @@ namespace Ui.GetContent
         [SerializeField] private UiTextLocalizerComponent _nameText;
         [SerializeField] private UiTextLocalizerComponent _subtitleText;
         [SerializeField] private Transform _obtainersContainer;
-        [SerializeField] private UnityEngine.UI.Button _closeButton;
+        [SerializeField] private Button _closeButton;
 
         [Inject] private ButtonView.Factory _buttonViewFactory;
         [Inject] private ResourceProvider _resourceProvider;
