@@ -551,13 +551,16 @@ const api = {
     'api/bundles/open': (f, a, c) => {
         if (!(c.bundles[f.bundleId] > 0)) refuse(400, 'no such bundle to open');
         c.bundles[f.bundleId]--;
-        const contents = (world.bundle_contents[f.bundleId] || []).map(it => Object.assign({ amount: 1 }, it));
         // Each item reaches the inventory as a bought one does, but one the player already holds at
         // its max_count is a duplicate and turns into its price in recyclate; then the opening shows them all.
-        const duplicate = it => owned(c, it.type, it.item_id, it.pattern_id) >= findDefinition(it.type, it.item_id).max_count;
-        const converted = contents.filter(duplicate).map(it => ({ item: it, converted: findDefinition(it.type, it.item_id).price }));
-        const added = contents.filter(it => !duplicate(it));
-        added.forEach(it => {
+        const added = [], converted = [];
+        (world.bundle_contents[f.bundleId] || []).map(it => Object.assign({ amount: 1 }, it)).forEach(it => {
+            const definition = findDefinition(it.type, it.item_id);
+            if (owned(c, it.type, it.item_id, it.pattern_id) >= definition.max_count) {
+                converted.push({ item: it, converted: definition.price });
+                return;
+            }
+            added.push(it);
             addItem(c, it.type, it.item_id, it.pattern_id, 1);
             emit(c.cid, 'event:character:item:add', { item: { type: it.type, item_id: it.item_id, pattern_id: it.pattern_id, amount: 1 } });
         });

@@ -701,6 +701,7 @@ namespace Game.Tests
             Assert.Null(FirstStart.Text(dialog));
         }
 
+        /// <summary>Walks the stand-in's tour, unless it was walked already: the city map, then the club, then home.</summary>
         internal static void WalkTheTour()
         {
             const string dialog = "UiRoot/Tutorial Canvas/TutorialDialog/_messageUiTextLocalizerComponent";
