@@ -2,7 +2,8 @@
 // game's code run. One process on 127.0.0.1:8081 serves the API (form-encoded POSTs answered with
 // {"error": null | {code, message}, "result": ...}), the static files (checksum.json and the bundles it
 // lists, which hold no art, and the avatars players upload) and socket.io. Data comes from data/*.json; each player's state is kept
-// in memory and every answer is computed from the request.
+// in memory and every answer is computed from the request. A second listener on port 80 stands in for
+// the event log's collector (event-log.example): it appends each POSTed body to event-log.txt and answers 200.
 'use strict';
 const http = require('http');
 const crypto = require('crypto');
@@ -17,6 +18,7 @@ const PORT = Number(process.env.GAME_SERVER_PORT || 8081);
 const MIN_VERSION = process.env.GAME_MIN_VERSION || '0.0.0';
 const LATEST_VERSION = process.env.GAME_LATEST_VERSION || MIN_VERSION;
 const SOFT_PER_HARD = 100;
+const EVENT_LOG_PORT = Number(process.env.EVENT_LOG_PORT || 80);
 
 const avatars = new Map();    // cid -> the PNG of the character's avatar, as uploaded
 const requests = new Map();   // pair interaction request id -> the request, until it is answered or cancelled
@@ -880,3 +882,12 @@ io.on('connection', socket => {
 });
 
 server.listen(PORT, HOST, () => console.log('game server stand-in listening on ' + HOST + ':' + PORT));
+
+http.createServer((req, res) => {
+    const chunks = [];
+    req.on('data', chunk => chunks.push(chunk));
+    req.on('end', () => {
+        if (req.method === 'POST') fs.appendFileSync(path.join(__dirname, 'event-log.txt'), Buffer.concat(chunks).toString('utf8') + '\n');
+        res.end();
+    });
+}).listen(EVENT_LOG_PORT, HOST, () => console.log('event log collector stand-in listening on ' + HOST + ':' + EVENT_LOG_PORT));

@@ -16,11 +16,22 @@ namespace Game.Tests
     /// <summary>Starts the server stand-in when nothing answers, as .ci/run and the README do.</summary>
     public static class GameServer
     {
+        public static string Folder
+        {
+            get
+            {
+                var root = AppContext.BaseDirectory;
+                while (!File.Exists(Path.Combine(root, "Game.sln"))) root = Path.GetDirectoryName(root);
+                return Path.Combine(root, "stubs", "GameServer");
+            }
+        }
+
+        /// <summary>What the event log's collector stand-in has received.</summary>
+        public static string EventLog => Path.Combine(Folder, "event-log.txt");
+
         public static void Ensure()
         {
-            var root = AppContext.BaseDirectory;
-            while (!File.Exists(Path.Combine(root, "Game.sln"))) root = Path.GetDirectoryName(root);
-            using var process = Process.Start(new ProcessStartInfo("bash", Path.Combine(root, "stubs", "GameServer", "ensure.sh")) { UseShellExecute = false });
+            using var process = Process.Start(new ProcessStartInfo("bash", Path.Combine(Folder, "ensure.sh")) { UseShellExecute = false });
             process.WaitForExit();
             if (process.ExitCode != 0) throw new InvalidOperationException("the game server stand-in did not start");
         }
@@ -38,10 +49,12 @@ namespace Game.Tests
         public readonly bool ReachedHud;
         public readonly string SoftAtHud;
         public readonly string HardAtHud;
+        public readonly long EventLogBefore;
 
         public FirstStart()
         {
             GameServer.Ensure();
+            EventLogBefore = File.Exists(GameServer.EventLog) ? new FileInfo(GameServer.EventLog).Length : 0;
             EngineLoop.Reset();
             EngineLoop.FixedStep = null;
             Application.logMessageReceived += (message, stack, type) =>
@@ -108,6 +121,21 @@ namespace Game.Tests
             const string name = "UiRoot/Popup Canvas/Profile/_nameText";
             Assert.True(EngineLoop.RunUntil(() => !string.IsNullOrEmpty(FirstStart.Text(name)), 10), "the profile did not show the name");
             TouchScreen.Tap(Display.Find("UiRoot/Popup Canvas/Profile/OnCloseButtonClick"));
+
+            // The start's events reach the event log's collector, and the sent packs leave the data folder.
+            var packs = Path.Combine(_start.DataFolder, "MellemexEventLogger");
+            const string startEvent = "\"task_name\":\"InitUserTask\"";
+            Assert.True(EngineLoop.RunUntil(() => CollectedSinceStart().Contains(startEvent)
+                && !Directory.GetFiles(packs, "*", SearchOption.AllDirectories).Any(pack => File.ReadAllText(pack).Contains(startEvent)), 25),
+                "the start's events did not reach the collector");
+        }
+
+        private string CollectedSinceStart()
+        {
+            if (!File.Exists(GameServer.EventLog)) return "";
+            using var log = new FileStream(GameServer.EventLog, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
+            log.Seek(_start.EventLogBefore, SeekOrigin.Begin);
+            return new StreamReader(log).ReadToEnd();
         }
 
         [Fact]
