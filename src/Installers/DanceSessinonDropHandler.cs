@@ -21,6 +21,8 @@ namespace Installers
         {            
             if (_sceneInitQueueData.DanceSessionDropped)
             {
+                // The drop is shown once; later returns to Main don't show it again.
+                _sceneInitQueueData.DanceSessionDropped = false;
                 // Only the rating is filled in; other reward fields keep their defaults, so the
                 // window shows just the loss.
                 var rewards = new Services.Network.Responses.MultiplayerService.CharacterLevelChangedResponse.Rewards

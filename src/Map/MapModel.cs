@@ -62,6 +62,11 @@ namespace Map
 
             _characters.Remove(id);
             AvatarRemoved(character);
+            // Another character's model ends with its leaving; the own one goes on to the next location.
+            if (!(character is MyPlayerCharacterViewModel))
+            {
+                character.Destroy();
+            }
         }
 
         public void RemoveAllCharacters()

@@ -57,6 +57,10 @@ namespace Game.Tests
             Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(reward + "/_congratulationTextLocalizerComponent") == "The dance battle was left unfinished.", 60), "the battle left did not show its cost");
             Assert.Equal("-10", FirstStart.Text(reward + "/_rewardSubView/_itemsContainer/_itemViewPrefab(Clone)/_textMeshProText"));
             TouchScreen.Tap(Display.Find(reward + "/OnCloseButtonClick"));
+
+            // The next battle, played to its end, brings Main back without the dropped one's cost.
+            StartTests.PlayABattleLeftToItself();
+            Assert.False(EngineLoop.RunUntil(() => FirstStart.Text(reward + "/_congratulationTextLocalizerComponent") == "The dance battle was left unfinished.", 5), "the dropped battle's cost showed again");
         }
 
         [Fact]

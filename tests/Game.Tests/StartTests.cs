@@ -424,7 +424,11 @@ namespace Game.Tests
             Assert.NotNull(FirstStart.Text(content + "/_obtainersContainer/FromBundle"));
             TouchScreen.Tap(Display.Find(content + "/_obtainersContainer/BuyForResources/OnButtonClicked"));
             Assert.True(EngineLoop.RunUntil(() => FirstStart.Text("UiRoot/Popup Canvas/ContextMessages/Neutral(Clone)") == "notice_recyclates_not_enough", 5), "no notice for wanting recyclate");
-            TouchScreen.Tap(Display.Find(content + "/_closeButton"));
+            // After the refusal the window takes another choice: the shop's boxes, and once the shop is closed the window goes too.
+            TouchScreen.Tap(Display.Find(content + "/_obtainersContainer/FromBundle/OnButtonClicked"));
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text("UiRoot/Popup Canvas/Shop/OnCloseButtonClick") != null, 5), "the choice after a refused one did not open the shop");
+            TouchScreen.Tap(Display.Find("UiRoot/Popup Canvas/Shop/OnCloseButtonClick"));
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(content) == null, 5), "the ways to get the shirt stayed open");
 
             // Applying it asks to get it first.
             Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(wardrobe + "/OnApplyButtonPressed") != null, 5), "the wardrobe did not come back");
@@ -651,15 +655,7 @@ namespace Game.Tests
             // The tour's dialog hides the dialogs' layer, where the rating shows, until it is walked.
             WalkTheTour();
             // Battles left to themselves until the fourth; Main asks for a rating when it comes back after it.
-            while (Dances() <= 3)
-            {
-                TouchScreen.Tap(Display.Find("UiRoot/Screen Canvas/HudDefault/DanceBattle"));
-                Assert.True(EngineLoop.RunUntil(() => FirstStart.Text("UiRoot/Popup Canvas/StartDanceBattle/OnFindMatchButtonClick") != null, 5), "the battle window did not open");
-                TouchScreen.Tap(Display.Find("UiRoot/Popup Canvas/StartDanceBattle/OnFindMatchButtonClick"));
-                Assert.True(EngineLoop.RunUntil(() => FirstStart.Text("Canvas/DanceBattleFinished/Panel/_finishButton") != null, 40), "the battle did not finish");
-                TouchScreen.Tap(Display.Find("Canvas/DanceBattleFinished/Panel/_finishButton"));
-                Assert.True(EngineLoop.RunUntil(() => FirstStart.Text("UiRoot/Screen Canvas/HudDefault/DanceBattle") != null, 45), "Main did not come back");
-            }
+            while (Dances() <= 3) PlayABattleLeftToItself();
             const string rate = "UiRoot/Dialog Canvas/RateGameWindow";
             Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(rate + "/OnApplyRatingButtonClick") != null, 10), "no rating was asked for");
 
@@ -694,6 +690,17 @@ namespace Game.Tests
             // The last battle's coins have flown into the HUD's counter before the next test reads it.
             var stats = main.Resolve<Services.CharacterStateService>().CharacterStatsModel;
             Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(FirstStart.SoftCurrency) == stats.Coins.ToString(), 10), "the battles' coins did not reach the HUD");
+        }
+
+        /// <summary>A battle from the HUD, left to itself to its end, and back to Main.</summary>
+        public static void PlayABattleLeftToItself()
+        {
+            TouchScreen.Tap(Display.Find("UiRoot/Screen Canvas/HudDefault/DanceBattle"));
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text("UiRoot/Popup Canvas/StartDanceBattle/OnFindMatchButtonClick") != null, 5), "the battle window did not open");
+            TouchScreen.Tap(Display.Find("UiRoot/Popup Canvas/StartDanceBattle/OnFindMatchButtonClick"));
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text("Canvas/DanceBattleFinished/Panel/_finishButton") != null, 40), "the battle did not finish");
+            TouchScreen.Tap(Display.Find("Canvas/DanceBattleFinished/Panel/_finishButton"));
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text("UiRoot/Screen Canvas/HudDefault/DanceBattle") != null, 45), "Main did not come back");
         }
 
         [Fact]
@@ -1005,6 +1012,10 @@ namespace Game.Tests
             Assert.True(EngineLoop.RunUntil(() => Notification("") == null, 15), "an earlier notification stayed");
             var other = new OtherPlayer();
             var avatar = other.VisitHomeOf(me);
+            // The visitor goes and comes back; the copy of it that left takes no part in what follows.
+            other.Call("api/location/multiplayer/visit", ("locType", "home"), ("locId", "-1"));
+            Assert.True(EngineLoop.RunUntil(() => !Display.TryFind(avatar, out _), 5), "the visitor did not leave");
+            other.VisitHomeOf(me);
             // The visitor steps away from the door, where the player stands.
             other.Call("api/location/multiplayer/move", ("coords[x]", "4"), ("coords[y]", "1"));
             Assert.True(EngineLoop.RunUntil(() => main.Resolve<Map.MapModel>().GetCharacterById(other.Cid).TargetGridPosition.Value == new Vector2Int(4, 1), 5), "the visitor did not step away");
@@ -1030,6 +1041,8 @@ namespace Game.Tests
             Assert.True(EngineLoop.RunUntil(() => Notification("Wants to hug you") != null, 5), "the visitor's request did not show");
             TouchScreen.Tap(Display.Find(Notification("Wants to hug you") + "/OnAcceptButtonPressed"));
             Assert.True(EngineLoop.RunUntil(() => started.Contains((other.Cid, me)), 10), "the hug the player accepted did not start");
+            EngineLoop.RunFor(1);
+            Assert.Single(started, (other.Cid, me));
             TouchScreen.Drag(Display.Find(Notification("Said yes")), new Vector2(-150, 0));
             other.Call("api/location/multiplayer/visit", ("locType", "home"), ("locId", "-1"));
             Assert.True(EngineLoop.RunUntil(() => !Display.TryFind(avatar, out _), 5), "the visitor did not leave");

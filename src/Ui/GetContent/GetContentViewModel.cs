@@ -34,11 +34,8 @@ namespace Ui.GetContent
 
         public void Obtain(IObtainer obtainer)
         {
-            if (_obtaining != null)
-            {
-                return;
-            }
-
+            // Each choice is handed on, also while an earlier one has not reported: a refused one never does.
+            Release();
             _obtaining = obtainer;
             obtainer.Processed += OnProcessed;
             obtainer.Canceled += OnCanceled;
