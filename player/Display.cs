@@ -87,7 +87,8 @@ namespace Player
             throw new ArgumentException("no input field at " + pathAndText);
         }
 
-        /// <summary>Every active object under a canvas that shows text, an image or takes a touch, by path.</summary>
+        /// <summary>Every active object under a canvas that shows text, an image or takes a touch, and every
+        /// object on the map that takes a touch, by path.</summary>
         public static string Describe()
         {
             var output = new StringBuilder();
@@ -119,6 +120,11 @@ namespace Player
                 var slider = Get<Slider>(node);
                 if (slider != null) shown.Append(" [slider ").Append(slider.value.ToString("0.00", System.Globalization.CultureInfo.InvariantCulture)).Append(']');
                 if (shown.Length > 0) output.Append(path).Append(shown).Append('\n');
+            }
+            // On the map, what takes a touch: the characters, the furniture, the map itself.
+            else if (node.GetComponents<Component>().Any(c => (c is UnityEngine.EventSystems.IPointerDownHandler || c is UnityEngine.EventSystems.IPointerClickHandler) && !(c is Selectable)))
+            {
+                output.Append(path).Append(" [touch]\n");
             }
             var seen = new System.Collections.Generic.Dictionary<string, int>();
             foreach (var child in ActiveChildren(node).ToList())

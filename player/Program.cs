@@ -97,6 +97,11 @@ namespace Player
                             float.Parse(words[words.Length - 2], CultureInfo.InvariantCulture),
                             float.Parse(words[words.Length - 1], CultureInfo.InvariantCulture)));
                         return true;
+                    case "scroll":
+                        var scrollWords = rest.Split(' ');
+                        TouchScreen.Scroll(Display.Find(string.Join(" ", scrollWords, 0, scrollWords.Length - 1)),
+                            float.Parse(scrollWords[scrollWords.Length - 1], CultureInfo.InvariantCulture));
+                        return true;
                     case "type":
                         Display.Type(rest);
                         return true;

@@ -200,6 +200,14 @@ namespace UnityEngine.EventSystems
             Up(target, data, false);
         }
 
+        /// <summary>The mouse wheel or a trackpad over the object: one scroll by the delta.</summary>
+        public static void Scroll(GameObject target, float deltaY)
+        {
+            var data = NewPointer(target, null);
+            data.scrollDelta = new Vector2(0, deltaY);
+            ExecuteEvents.ExecuteHierarchy<IScrollHandler>(target, data, (h, d) => h.OnScroll((PointerEventData)d));
+        }
+
         /// <summary>Where the object shows on the screen: through the main camera for world objects, its own position for UI.</summary>
         public static Vector2 ScreenPositionOf(GameObject target)
         {

@@ -63,7 +63,8 @@ namespace UnityEngine.UI
     {
     }
 
-    public class Selectable : UIBehaviour
+    /// <summary>Takes the presses on it itself, as uGUI's does, so that its click is not taken by an object around it.</summary>
+    public class Selectable : UIBehaviour, IPointerDownHandler, IPointerUpHandler
     {
         [SerializeField] private Graphic m_TargetGraphic;
         private bool _interactable = true;
@@ -74,6 +75,10 @@ namespace UnityEngine.UI
 
         /// <summary>Whether a touch reaches it: interactable and active.</summary>
         public bool IsInteractable() => _interactable && isActiveAndEnabled;
+
+        public virtual void OnPointerDown(PointerEventData eventData) { }
+
+        public virtual void OnPointerUp(PointerEventData eventData) { }
     }
 
     public class Button : Selectable, IPointerClickHandler
@@ -119,7 +124,7 @@ namespace UnityEngine.UI
 
     /// <summary>A drag across the slider's width moves it from its least to its greatest value; a press
     /// alone leaves it where it is.</summary>
-    public class Slider : Selectable, IPointerDownHandler, IDragHandler
+    public class Slider : Selectable, IDragHandler
     {
         [Serializable]
         public class SliderEvent : UnityEvent<float> { }
@@ -141,8 +146,6 @@ namespace UnityEngine.UI
                 onValueChanged.Invoke(clamped);
             }
         }
-
-        public void OnPointerDown(PointerEventData eventData) { }
 
         public void OnDrag(PointerEventData eventData)
         {

@@ -91,6 +91,8 @@ namespace UnityEngine
         {
             if (QuitRequested) return;
             foreach (var b in Snapshot()) if (b._gameObject != null && b._gameObject.IsLive) SendMessage(b, "OnApplicationQuit");
+            // As Unity does on quitting, the preferences are written to disk.
+            PlayerPrefs.Save();
             QuitRequested = true;
         }
 

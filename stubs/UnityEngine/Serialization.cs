@@ -123,18 +123,25 @@ namespace UnityEngine
         }
 
         /// <summary>A view added to a blank placeholder prefab gets what the prefab's inspector wiring
-        /// gave it: a button, named after each public handler (On...Click, Clicked, Pressed), that calls it.</summary>
+        /// gave it: for each public handler (On...Click, Clicked, Pressed), the view's own button of that
+        /// name (`_changeNameButton` for OnChangeNameButtonClick) calls it, or else a new button named after it.</summary>
         internal static void WireHandlers(Component component)
         {
             if (!(component is MonoBehaviour)) return;
             foreach (var method in component.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public))
             {
                 if (method.GetParameters().Length != 0 || method.IsSpecialName || method.ReturnType != typeof(void) || !method.Name.StartsWith("On")) continue;
-                if (!method.Name.EndsWith("Click") && !method.Name.EndsWith("Clicked") && !method.Name.EndsWith("Pressed")) continue;
-                if (component.transform.Find(method.Name) != null) continue;
-                var child = new GameObject(method.Name) { _placeholder = true };
-                AttachQuietly(child, component.gameObject);
-                WireHandler(component, method.Name, child);
+                var suffix = new[] { "Clicked", "Click", "Pressed" }.FirstOrDefault(method.Name.EndsWith);
+                if (suffix == null || component.transform.Find(method.Name) != null) continue;
+                var core = method.Name.Substring(2, method.Name.Length - 2 - suffix.Length);
+                var field = core.Length == 0 ? null : SerializedFields(component.GetType()).FirstOrDefault(f => f.Name == "_" + char.ToLowerInvariant(core[0]) + core.Substring(1));
+                var own = field?.GetValue(component) switch { GameObject go => go, Component c when !(c is Transform) || c is RectTransform => c.gameObject, _ => null };
+                if (own == null || own == component.gameObject)
+                {
+                    own = new GameObject(method.Name) { _placeholder = true };
+                    AttachQuietly(own, component.gameObject);
+                }
+                WireHandler(component, method.Name, own);
             }
         }
 

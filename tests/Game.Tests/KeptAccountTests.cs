@@ -83,7 +83,7 @@ namespace Game.Tests
                 TouchScreen.Tap(Display.Find("UiRoot/Popup Canvas/YesNoDialog/OnYesButtonClick"));
                 Assert.True(EngineLoop.RunUntil(() => Display.TryFind(opening + "/_bundleOpeningAnimationPrefab(Clone)/CardsContainerRectTransform/_bundleOpenerCardContainerPrefab#2", out _), 10), "the box did not open");
                 TouchScreen.Tap(Display.Find(opening + "/SkipAnimationButton"));
-                TouchScreen.Tap(Display.Find(opening + "/OnOpenAllButtonPressed"));
+                TouchScreen.Tap(Display.Find(opening + "/_openAllButton"));
                 if (box > 0)
                     Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(opening + "/_cardsFlyInFinishContainer/_bundleOpenerCardContainerPrefab#2/_duplicateCounterTextMeshProText") == "x40", 5), "the duplicate jeans did not show as recyclate");
                 TouchScreen.Tap(Display.Find(opening + "/OnCloseButtonPressed"));
@@ -104,7 +104,7 @@ namespace Game.Tests
             TouchScreen.Tap(Display.Find(collection + "/OnNextCollectionButtonClick"));
             TouchScreen.Tap(Display.Find(collection + "/OnNextCollectionButtonClick"));
             Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(collection + "/_rewardSubView/_itemsContainer/_itemViewPrefab(Clone)/_textMeshProText") == "20", 5), "the colours collection did not show");
-            TouchScreen.Tap(Display.Find(collection + "/OnObtainSelectedItemButtonClick"));
+            TouchScreen.Tap(Display.Find(collection + "/_obtainSelectedItemButton"));
             const string buy = "UiRoot/Popup Canvas/GetContent/_obtainersContainer/BuyForResources/OnButtonClicked";
             Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(buy) != null, 5), "the ways to get the shirt did not show");
             TouchScreen.Tap(Display.Find(buy));

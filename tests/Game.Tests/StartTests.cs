@@ -39,7 +39,7 @@ namespace Game.Tests
 
     /// <summary>One first start of the game, as the player runs it: the Zero scene, the welcome
     /// screen's start button, then the Main scene up to the HUD.</summary>
-    public sealed class FirstStart
+    public class FirstStart
     {
         public const string SoftCurrency = "UiRoot/Screen Canvas/HudDefault/_softCurrencyTextMeshProText";
         public const string HardCurrency = "UiRoot/Screen Canvas/HudDefault/_hardCurrencyTextMeshProText";
@@ -51,7 +51,12 @@ namespace Game.Tests
         public readonly string HardAtHud;
         public readonly long EventLogBefore;
 
-        public FirstStart()
+        public FirstStart() : this(null)
+        {
+        }
+
+        /// <summary>A first start whose player picks the gender button of that name on the welcome screen.</summary>
+        protected FirstStart(string gender)
         {
             GameServer.Ensure();
             EventLogBefore = File.Exists(GameServer.EventLog) ? new FileInfo(GameServer.EventLog).Length : 0;
@@ -65,6 +70,7 @@ namespace Game.Tests
             const string start = "Canvas/Welcome/OnStartGameButtonClicked";
             // The welcome screen blocks input until the presets arrive.
             Welcomed = EngineLoop.RunUntil(() => Text(start) != null && Text("Canvas/Welcome/_inputBlocker") == null, 60);
+            if (Welcomed && gender != null) TouchScreen.Tap(Display.Find("Canvas/Welcome/_genderSelector/_placeholder/" + gender + "/Button"));
             if (Welcomed) TouchScreen.Tap(Display.Find(start));
             ReachedHud = EngineLoop.RunUntil(() => Text(SoftCurrency) != null, 90);
             // The first quest's welcome dialog is said goodbye to, as a player does; left open, the next window would close it
@@ -95,6 +101,32 @@ namespace Game.Tests
             {
                 return null;
             }
+        }
+    }
+
+    /// <summary>A first start where the player picks the male character.</summary>
+    public sealed class MaleFirstStart : FirstStart
+    {
+        public MaleFirstStart() : base("Male")
+        {
+        }
+    }
+
+    public class MaleStartTests : IClassFixture<MaleFirstStart>
+    {
+        private readonly MaleFirstStart _start;
+
+        public MaleStartTests(MaleFirstStart start)
+        {
+            _start = start;
+        }
+
+        [Fact]
+        public void AMaleCharacterPickedOnTheWelcomeScreenIsCreated()
+        {
+            Assert.True(_start.ReachedHud, "the HUD did not show");
+            var me = GameObject.Find("SceneContext").GetComponent<SceneContext>().Container.Resolve<Services.CharacterStateService>();
+            Assert.Equal(Map.Objects.Characters.CharacterGender.Male, me.MyCharacterViewModel.Gender);
         }
     }
 
@@ -242,6 +274,54 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void FurnitureHeldIsMovedAndStoredAndPlacedAgainFromTheInterior()
+        {
+            Assert.True(_start.ReachedHud);
+            var map = GameObject.Find("SceneContext").GetComponent<SceneContext>().Container.Resolve<Map.MapModel>();
+            Map.Objects.Static.StaticObjectModel Table() => map.GetAllObjects().SingleOrDefault(o => o.Definition.Id == "table");
+            string Menu(Map.Objects.Static.StaticObjectModel table) => "MapView/MapObject View " + table.Id + " (table)/MenuCanvas(Clone)/StaticObject_Move/_buttonsContainer/_actionButtonContainerPrefab(Clone)";
+            var before = Table();
+            var view = "MapView/MapObject View " + before.Id + " (table)";
+
+            // Held, the table shows its menu: a drag takes it along, and the menu's last button keeps it there at the server.
+            TouchScreen.Hold(Display.Find(view), 1f);
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(Menu(before) + "#4/MenuButtonView/OnClick") != null, 5), "the table's menu did not show");
+            var cell = (before.IsoX, before.IsoY);
+            TouchScreen.Drag(Display.Find(view), new Vector2(100, -50));
+            TouchScreen.Tap(Display.Find(Menu(before) + "#4/MenuButtonView/OnClick"));
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(Menu(before)) == null, 5), "the menu stayed");
+            ReloadHome();
+            var moved = Table();
+            Assert.NotEqual(cell, (moved.IsoX, moved.IsoY));
+
+            // Its second button puts it in stock, from where the interior places it again.
+            TouchScreen.Hold(Display.Find("MapView/MapObject View " + moved.Id + " (table)"), 1f);
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(Menu(moved) + "#2/MenuButtonView/OnClick") != null, 5), "the table's menu did not show again");
+            TouchScreen.Tap(Display.Find(Menu(moved) + "#2/MenuButtonView/OnClick"));
+            Assert.True(EngineLoop.RunUntil(() => Table() == null, 5), "the table was not stored");
+            const string interior = "UiRoot/Popup Canvas/Interior";
+            TouchScreen.Tap(Display.Find("UiRoot/Screen Canvas/HudDefault/InteriorEdit"));
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(interior + "/_cardsScrollView/m_Content/InteriorItemView") != null, 5), "the interior did not list the objects");
+            TouchScreen.Tap(Display.Find(interior + "/_cardsScrollView/m_Content").GetComponentsInChildren<Ui.Customization.ItemCard>().Single(card => card.Item.ItemId == "table" && card.Item.ColorPattern.Id == "default").gameObject);
+            TouchScreen.Tap(Display.Find(interior + "/_fromStockButton"));
+            Assert.True(EngineLoop.RunUntil(() => Table() != null && FirstStart.Text(Menu(Table()) + "#4/MenuButtonView/OnClick") != null, 5), "the stored table was not offered for placing");
+            TouchScreen.Tap(Display.Find(Menu(Table()) + "#4/MenuButtonView/OnClick"));
+            Assert.True(EngineLoop.RunUntil(() => Table() != null && Table().Id != moved.Id && FirstStart.Text(Menu(Table())) == null, 5), "the table was not placed");
+            ReloadHome();
+            Assert.NotNull(Table());
+        }
+
+        /// <summary>The player goes to the club and back home, which the game loads from the server.</summary>
+        private static void ReloadHome()
+        {
+            var locations = GameObject.Find("SceneContext").GetComponent<SceneContext>().Container.Resolve<Services.Location.LocationService>();
+            TouchScreen.Tap(Display.Find("UiRoot/Screen Canvas/HudDefault/Club"));
+            Assert.True(EngineLoop.RunUntil(() => locations.CurrentLocationSpecifier.Type == "club" && !locations.IsLoading, 10), "the club did not load");
+            TouchScreen.Tap(Display.Find("UiRoot/Screen Canvas/HudDefault/Home"));
+            Assert.True(EngineLoop.RunUntil(() => locations.CurrentLocationSpecifier.Type == "home" && !locations.IsLoading && GameObject.Find("MapView").transform.childCount > 2, 10), "the player did not get home");
+        }
+
+        [Fact]
         public void GameBindingsAreInjectedAndItsFactoriesAndPoolsWork()
         {
             Assert.True(_start.ReachedHud);
@@ -303,6 +383,14 @@ namespace Game.Tests
             conversation.WriteMessage("second note");
             Assert.True(EngineLoop.RunUntil(() => refreshes > 0, 10), "the conversation was not refreshed");
             Assert.Equal(unviewed + 1, conversation.UnviewedChatMessagesCount.Value);
+
+            // The chat's conversations list shows it in a row: its interlocutor, the last words they wrote (none in a note to self)
+            // and how many are unviewed.
+            TouchScreen.Tap(Display.Find("UiRoot/Popup Canvas/Chat/_conversationsButton"));
+            var name = main.Resolve<Services.CharacterStateService>().CharacterStatsModel.Name;
+            Assert.True(EngineLoop.RunUntil(() => Display.Find("UiRoot/Popup Canvas/Chat/_conversationsContainer").GetComponentsInChildren<UnityEngine.UI.Text>()
+                .Any(row => row.text == name + ":  (" + (unviewed + 1) + ")"), 5), "the conversation's row did not show its text");
+            TouchScreen.Tap(Display.Find("UiRoot/Popup Canvas/Chat/_globalButton"));
         }
 
         [Fact]
@@ -393,8 +481,8 @@ namespace Game.Tests
 
             // The club's tab lists its events; joining one pays its price and closes the window.
             TouchScreen.Tap(Display.Find(events + "/_locationTypeSelector/_placeholder/LocationTypeSelectorButton#2/Button"));
-            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(events + "/_eventsScrollView/m_Content/_eventViewPrefab(Clone)/OnJoinEventButtonClick") != null, 5), "the club's events did not show");
-            TouchScreen.Tap(Display.Find(events + "/_eventsScrollView/m_Content/_eventViewPrefab(Clone)/OnJoinEventButtonClick"));
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(events + "/_eventsScrollView/m_Content/_eventViewPrefab(Clone)/_joinEventButton") != null, 5), "the club's events did not show");
+            TouchScreen.Tap(Display.Find(events + "/_eventsScrollView/m_Content/_eventViewPrefab(Clone)/_joinEventButton"));
             Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(events) == null, 5), "the events window stayed open");
             Assert.True(EngineLoop.RunUntil(() => int.Parse(FirstStart.Text(FirstStart.SoftCurrency)) < soft, 5), "the join price was not charged");
 
@@ -435,7 +523,7 @@ namespace Game.Tests
             TouchScreen.Tap(Display.Find(wardrobe + "/OnApplyButtonPressed"));
             Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(dialog) != null, 5), "no dialog for a pattern not owned");
             Assert.Equal("dialog_title_save_appearance_unavailable", Display.Find(dialog + "/_titleText").GetComponents<Ui.Utils.UiTextLocalizerComponent>()[0].LocalizationKey);
-            TouchScreen.Tap(Display.Find(dialog + "/OnNoButtonClick"));
+            TouchScreen.Tap(Display.Find(dialog + "/_noButton"));
 
             // The owned pattern is saved and the wardrobe closes.
             TouchScreen.Tap(Display.Find(wardrobe + "/_itemPatternSelector/_placeholder/ItemPatternButton/Button"));
@@ -516,7 +604,7 @@ namespace Game.Tests
             string party = null;
             Assert.True(EngineLoop.RunUntil(() => (party = Enumerable.Range(1, 8).Select(n => events + "/_eventsScrollView/m_Content/_eventViewPrefab(Clone)" + (n == 1 ? "" : "#" + n))
                 .FirstOrDefault(item => FirstStart.Text(item + "/_nameText") == "Short party")) != null, 5), "the other player's event was not listed");
-            TouchScreen.Tap(Display.Find(party + "/OnJoinEventButtonClick"));
+            TouchScreen.Tap(Display.Find(party + "/_joinEventButton"));
 
             // Its end pays a hundred experience, a level's worth: both rewards show.
             const string reward = "UiRoot/Popup Canvas/Reward";
@@ -599,7 +687,7 @@ namespace Game.Tests
             var cards = row.GetComponentsInChildren<Ui.Shop.BundleOpening.BundleOpenerCardContainer>();
             Assert.Equal(2, cards.Length);
             Assert.All(cards, card => Assert.True(card.Covered.Value));
-            TouchScreen.Tap(Display.Find("UiRoot/Popup Canvas/BundleOpeningUI/OnOpenAllButtonPressed"));
+            TouchScreen.Tap(Display.Find("UiRoot/Popup Canvas/BundleOpeningUI/_openAllButton"));
             Assert.True(EngineLoop.RunUntil(() => cards.All(card => !card.Covered.Value), 5), "opening all left a card covered");
             TouchScreen.Tap(Display.Find("UiRoot/Popup Canvas/BundleOpeningUI/OnCloseButtonPressed"));
             TouchScreen.Tap(Display.Find("UiRoot/Popup Canvas/Shop/OnCloseButtonClick"));
@@ -657,19 +745,19 @@ namespace Game.Tests
             // Battles left to themselves until the fourth; Main asks for a rating when it comes back after it.
             while (Dances() <= 3) PlayABattleLeftToItself();
             const string rate = "UiRoot/Dialog Canvas/RateGameWindow";
-            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(rate + "/OnApplyRatingButtonClick") != null, 10), "no rating was asked for");
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(rate + "/_rateGamePanel/OnApplyRatingButtonClick") != null, 10), "no rating was asked for");
 
             // Five stars thank the player and offer the store; back on the stars, two ask for a comment, which goes to support with the rating.
             TouchScreen.Tap(Display.Find(rate + "/_rateGamePanel/Star5"));
-            TouchScreen.Tap(Display.Find(rate + "/OnApplyRatingButtonClick"));
+            TouchScreen.Tap(Display.Find(rate + "/_rateGamePanel/OnApplyRatingButtonClick"));
             Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(rate + "/_gratitudePanel") != null && FirstStart.Text(rate + "/_commentaryPanel") == null, 5), "a high rating did not lead to the store's thanks");
-            TouchScreen.Tap(Display.Find(rate + "/OnBackToRatePanelButtonClick"));
+            TouchScreen.Tap(Display.Find(rate + "/_gratitudePanel/OnBackToRatePanelButtonClick"));
             var sent = ZendeskSDK.ZDKRequestProvider.CreatedRequests.Count;
             TouchScreen.Tap(Display.Find(rate + "/_rateGamePanel/Star2"));
-            TouchScreen.Tap(Display.Find(rate + "/OnApplyRatingButtonClick"));
+            TouchScreen.Tap(Display.Find(rate + "/_rateGamePanel/OnApplyRatingButtonClick"));
             Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(rate + "/_commentaryPanel") != null, 5), "a low rating did not ask for a comment");
             Display.Type(rate + "/_commentaryPanel/CommentaryInputField Too few songs");
-            TouchScreen.Tap(Display.Find(rate + "/OnSendCommentaryButtonClick"));
+            TouchScreen.Tap(Display.Find(rate + "/_commentaryPanel/OnSendCommentaryButtonClick"));
             Assert.Equal(sent + 1, ZendeskSDK.ZDKRequestProvider.CreatedRequests.Count);
             var request = ZendeskSDK.ZDKRequestProvider.CreatedRequests.Last().Description;
             Assert.Contains("Description: Too few songs", request);
@@ -681,9 +769,9 @@ namespace Game.Tests
             main.Resolve<Ui.UiManager>().Show<Ui.RateGameWindow.RateGameWindowView>();
             Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(rate + "/_rateGamePanel/Star5") != null, 5), "the rating did not show again");
             TouchScreen.Tap(Display.Find(rate + "/_rateGamePanel/Star5"));
-            TouchScreen.Tap(Display.Find(rate + "/OnApplyRatingButtonClick"));
+            TouchScreen.Tap(Display.Find(rate + "/_rateGamePanel/OnApplyRatingButtonClick"));
             Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(rate + "/_gratitudePanel") != null, 5), "a high rating did not lead to the store's thanks");
-            TouchScreen.Tap(Display.Find(rate + "/OnRateInStoreButtonClick"));
+            TouchScreen.Tap(Display.Find(rate + "/_gratitudePanel/OnRateInStoreButtonClick"));
             Assert.Equal("https://play.google.com/store/apps/details?id=" + Application.identifier, Application.OpenedUrls.Last());
             Assert.Equal(5, main.Resolve<Services.GameRatingService>().Value);
             Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(rate) == null, 5), "the rating stayed open");
@@ -879,7 +967,7 @@ namespace Game.Tests
             // Another player's ring comes in a box that holds the starter set's clothes.
             new OtherPlayer().Call("api/gifts/send_paid_gift", ("gift_id", "ring"), ("target_id", me.ToString()));
             Assert.True(EngineLoop.RunUntil(() => Notification("A ring for you") != null, 5), "the ring was not notified");
-            TouchScreen.Tap(Display.Find(Notification("A ring for you") + "/OnAcceptButtonPressed"));
+            TouchScreen.Tap(Display.Find(Notification("A ring for you") + "/_yesButton/OnAcceptButtonPressed"));
             const string box = "UiRoot/Popup Canvas/Shop/_giftsScrollView/m_Content/_giftCardViewPrefab";
             Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(box + "/_nameText") == "Ring box", 5), "the gifts shop did not hold the ring's box");
             TouchScreen.Tap(Display.Find(box + "/OnOpenButtonClicked"));
@@ -1039,7 +1127,7 @@ namespace Game.Tests
             EngineLoop.RunFor(2);
             other.Call("api/interactions/pair_request", ("cid", me.ToString()), ("id", "hug"));
             Assert.True(EngineLoop.RunUntil(() => Notification("Wants to hug you") != null, 5), "the visitor's request did not show");
-            TouchScreen.Tap(Display.Find(Notification("Wants to hug you") + "/OnAcceptButtonPressed"));
+            TouchScreen.Tap(Display.Find(Notification("Wants to hug you") + "/_yesButton/OnAcceptButtonPressed"));
             Assert.True(EngineLoop.RunUntil(() => started.Contains((other.Cid, me)), 10), "the hug the player accepted did not start");
             EngineLoop.RunFor(1);
             Assert.Single(started, (other.Cid, me));
@@ -1064,7 +1152,7 @@ namespace Game.Tests
             Assert.Null(Notification("", 4));
 
             // A rejected request is answered and leaves, and the fourth takes its place.
-            TouchScreen.Tap(Display.Find(Notification("") + "/OnRejectButtonPressed"));
+            TouchScreen.Tap(Display.Find(Notification("") + "/_noButton/OnRejectButtonPressed"));
             Assert.True(EngineLoop.RunUntil(() => answers.Count == 1, 5), "the rejection was not sent");
             Assert.True(EngineLoop.RunUntil(() => Notification("", 3) != null, 5), "the queued request did not show");
             // A short swipe leaves it; one far enough to the left takes it away.
@@ -1087,7 +1175,7 @@ namespace Game.Tests
             Assert.True(EngineLoop.RunUntil(() => Notification("A teddy bear for you", 2) != null, 5), "the gifts were not notified");
 
             // Accepting opens the gifts shop, which holds both big boxes; one opens, and the next one after it.
-            TouchScreen.Tap(Display.Find(Notification("A teddy bear for you") + "/OnAcceptButtonPressed"));
+            TouchScreen.Tap(Display.Find(Notification("A teddy bear for you") + "/_yesButton/OnAcceptButtonPressed"));
             const string box = "UiRoot/Popup Canvas/Shop/_giftsScrollView/m_Content/_giftCardViewPrefab";
             Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(box + "/_nameText") == "Big box" && FirstStart.Text(box + "/_quantityText") == "2", 5), "the gifts shop did not hold the boxes");
             TouchScreen.Tap(Display.Find(box + "/OnOpenButtonClicked"));
@@ -1153,7 +1241,7 @@ namespace Game.Tests
             TouchScreen.Tap(Display.Find("UiRoot/Screen Canvas/HudDefault/Office"));
             Assert.True(EngineLoop.RunUntil(() => FirstStart.Text("UiRoot/Popup Canvas/Office/_departmentsScrollView/m_Content/DepartmentCardView/OnClick") != null, 5), "the office did not list its departments");
             TouchScreen.Tap(Display.Find("UiRoot/Popup Canvas/Office/_departmentsScrollView/m_Content/DepartmentCardView/OnClick"));
-            TouchScreen.Tap(Display.Find("UiRoot/Popup Canvas/Office/OnManageButtonClick"));
+            TouchScreen.Tap(Display.Find("UiRoot/Popup Canvas/Office/_manageButton"));
             Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(department + "/_buttonText") == "Start", 5), "the department did not offer to start its task");
             var soft = int.Parse(FirstStart.Text(FirstStart.SoftCurrency));
             var hard = int.Parse(FirstStart.Text(FirstStart.HardCurrency));
@@ -1214,8 +1302,8 @@ namespace Game.Tests
             const string rename = "UiRoot/Popup Canvas/PlayerName";
             const string confirm = rename + "/On\u0421onfirmButtonClick";
             TouchScreen.Tap(Display.Find("UiRoot/Screen Canvas/HudDefault/Profile"));
-            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text("UiRoot/Popup Canvas/Profile/OnChangeNameButtonClick") != null, 5), "the profile did not show");
-            TouchScreen.Tap(Display.Find("UiRoot/Popup Canvas/Profile/OnChangeNameButtonClick"));
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text("UiRoot/Popup Canvas/Profile/_changeNameButton") != null, 5), "the profile did not show");
+            TouchScreen.Tap(Display.Find("UiRoot/Popup Canvas/Profile/_changeNameButton"));
             Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(confirm) != null, 5), "the rename window did not show");
 
             Display.Type(rename + "/_nameInputField");
@@ -1227,23 +1315,21 @@ namespace Game.Tests
             Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(rename) == null, 5), "the name was not taken");
             TouchScreen.Tap(Display.Find("UiRoot/Screen Canvas/HudDefault/Profile"));
             Assert.True(EngineLoop.RunUntil(() => FirstStart.Text("UiRoot/Popup Canvas/Profile/_nameText") == "Nova", 5), "the profile did not show the new name");
+            Assert.Null(FirstStart.Text("UiRoot/Popup Canvas/Profile/_changeNameButton"));
             TouchScreen.Tap(Display.Find("UiRoot/Popup Canvas/Profile/OnCloseButtonClick"));
         }
 
         [Fact]
-        public void TheLeaderboardShowsItsRequirementsAndPaysItsRewardOnce()
+        public void TheLeaderboardShowsItsRequirementsAndNoSeasonResultWhileTheSeasonRuns()
         {
             Assert.True(_start.ReachedHud);
             const string board = "UiRoot/Popup Canvas/Leaderboard";
-            // The character's coins as the server last pushed them (the HUD may still be counting an earlier fly-in).
-            var soft = GameObject.Find("SceneContext").GetComponent<SceneContext>().Container.Resolve<Services.CharacterStateService>().CharacterStatsModel.Coins;
             TouchScreen.Tap(Display.Find("UiRoot/Screen Canvas/HudDefault/LeaderBoard"));
             Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(board + "/_requirementsView/_questName") == "First steps", 5), "the requirements did not show");
             Assert.Equal("50", FirstStart.Text(board + "/_requirementsView/_minRating"));
 
-            TouchScreen.Tap(Display.Find(board + "/_leaderboardTotal/_getRewardButton"));
-            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(FirstStart.SoftCurrency) == (soft + 50).ToString(), 5), "the reward was not paid");
-            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(board + "/_leaderboardTotal/_getRewardButton") == null, 5), "the reward could be taken again");
+            // The season's result, with its reward, shows only once the season is over.
+            Assert.Null(FirstStart.Text(board + "/_leaderboardTotal"));
             TouchScreen.Tap(Display.Find(board + "/_closeButton"));
         }
 
@@ -1255,12 +1341,15 @@ namespace Game.Tests
             const string dialog = "UiRoot/Popup Canvas/YesNoDialog";
             var bought = 0;
 
-            // Too dear: the not-enough dialog, and declining it buys nothing.
+            // Too dear: the not-enough alert, whose one button opens the shop's bucks; closing the shop short of them buys nothing.
             buy.BuyForHardCurrency(100000, () => bought++);
             Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(dialog) != null, 5), "no dialog for want of money");
             Assert.Equal("dialog_title_not_enough_hard", Display.Find(dialog + "/_titleText").GetComponents<Ui.Utils.UiTextLocalizerComponent>()[0].LocalizationKey);
-            TouchScreen.Tap(Display.Find(dialog + "/OnNoButtonClick"));
-            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(dialog) == null, 5), "the dialog did not close");
+            Assert.Null(FirstStart.Text(dialog + "/_noButton"));
+            Assert.Null(FirstStart.Text(dialog + "/_closeButton"));
+            TouchScreen.Tap(Display.Find(dialog + "/OnYesButtonClick"));
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(dialog) == null && FirstStart.Text("UiRoot/Popup Canvas/Shop/OnCloseButtonClick") != null, 5), "the shop did not open");
+            TouchScreen.Tap(Display.Find("UiRoot/Popup Canvas/Shop/OnCloseButtonClick"));
 
             // Affordable with an ask: the answer yes buys.
             buy.BuyForSoftCurrency(10, () => bought++, new Ui.YesNoDialog.YesNoDialogViewOptions.KeySet("ask_title", "ask_text", "ask_yes", "ask_no"));
