@@ -4,9 +4,10 @@ namespace Isometric
 {
     /// <summary>
     /// Converts between iso grid coordinates (x, y along the cell axes, z up) and Unity space. One
-    /// step along an axis moves MapCellSize sideways and half that upwards, so cell (0, 0) is the
-    /// bottom corner of the map, (0, height) the left, (width, 0) the right and (width, height)
-    /// the top. Unity z grows with x + y, so cells further back sort behind.
+    /// step along an axis moves MapCellSize sideways and half that downwards, so cell (0, 0) is the
+    /// top corner of the map, (0, height) the left, (width, 0) the right and (width, height) the
+    /// bottom, as the camera's map rect takes them. Unity z falls as x + y grows, so cells further
+    /// back, higher on the screen, sort behind.
     /// </summary>
     public class IsometricProjector
     {
@@ -25,8 +26,8 @@ namespace Isometric
         {
             return new Vector3(
                 (iso.x - iso.y) * _halfWidth,
-                (iso.x + iso.y) * _halfHeight + iso.z * 2f * _halfHeight,
-                (iso.x + iso.y) * DepthPerCell);
+                -(iso.x + iso.y) * _halfHeight + iso.z * 2f * _halfHeight,
+                -(iso.x + iso.y) * DepthPerCell);
         }
 
         /// <summary>
@@ -42,9 +43,9 @@ namespace Isometric
         public void ScreenToIso(float unityX, float unityY, out float isoX, out float isoY)
         {
             var across = unityX / _halfWidth;
-            var up = unityY / _halfHeight;
-            isoX = (up + across) / 2f;
-            isoY = (up - across) / 2f;
+            var down = -unityY / _halfHeight;
+            isoX = (down + across) / 2f;
+            isoY = (down - across) / 2f;
         }
     }
 }

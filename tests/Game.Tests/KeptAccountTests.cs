@@ -94,7 +94,7 @@ namespace Game.Tests
             // The starter set lacks its jeans, which the whole set's button buys for their 40.
             const string collection = "UiRoot/Popup Canvas/Collection";
             TouchScreen.Tap(Display.Find("UiRoot/Screen Canvas/HudDefault/Collections"));
-            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text("UiRoot/Popup Canvas/CollectionsList/_scrollerDelegate/scroller/cellViewCellsPrefab/CollectionItemView0/NameText") == "collection_starter", 5), "the list did not show the starter collection");
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text("UiRoot/Popup Canvas/CollectionsList/_scrollerDelegate/scroller/cellViewCellsPrefab/CollectionItemView0/NameText") == "Starter set", 5), "the list did not show the starter collection");
             TouchScreen.Tap(Display.Find("UiRoot/Popup Canvas/CollectionsList/_scrollerDelegate/scroller/cellViewCellsPrefab/CollectionItemView0"));
             Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(collection + "/_obtainFullCollectionForRecyclateButton") != null, 5), "the starter collection was not short of an item");
             TouchScreen.Tap(Display.Find(collection + "/_obtainFullCollectionForRecyclateButton"));
@@ -108,7 +108,7 @@ namespace Game.Tests
             const string buy = "UiRoot/Popup Canvas/GetContent/_obtainersContainer/BuyForResources/OnButtonClicked";
             Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(buy) != null, 5), "the ways to get the shirt did not show");
             TouchScreen.Tap(Display.Find(buy));
-            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text("UiRoot/Popup Canvas/ContextMessages/Positive(Clone)") == "notice_recyclates_confirm", 5), "no second press was asked for");
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text("UiRoot/Popup Canvas/ContextMessages/Positive(Clone)") == "Press once more to pay in recyclate.", 5), "no second press was asked for");
             Assert.Equal((held + 40).ToString(), FirstStart.Text(recyclate));
             TouchScreen.Tap(Display.Find(buy));
             Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(collection + "/_collectRewardButton") != null && FirstStart.Text(recyclate) == (held + 10).ToString(), 5), "the red shirt was not bought");

@@ -287,7 +287,7 @@ namespace Game.Tests
             TouchScreen.Hold(Display.Find(view), 1f);
             Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(Menu(before) + "#4/MenuButtonView/OnClick") != null, 5), "the table's menu did not show");
             var cell = (before.IsoX, before.IsoY);
-            TouchScreen.Drag(Display.Find(view), new Vector2(100, -50));
+            TouchScreen.Drag(Display.Find(view), new Vector2(0, -200));
             TouchScreen.Tap(Display.Find(Menu(before) + "#4/MenuButtonView/OnClick"));
             Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(Menu(before)) == null, 5), "the menu stayed");
             ReloadHome();
@@ -341,6 +341,46 @@ namespace Game.Tests
             pool.Despawn(card);
             Assert.Equal(inactive, pool.NumInactive);
             Assert.Same(card, pool.Spawn());
+        }
+
+        [Fact]
+        public void TappedFreeCellsWalkTheCharacterThereAndTheCameraFollowsAndTheOffMapSendsNothing()
+        {
+            Assert.True(_start.ReachedHud);
+            var main = GameObject.Find("SceneContext").GetComponent<SceneContext>().Container;
+            var locations = main.Resolve<Services.Location.LocationService>();
+            var me = main.Resolve<Services.CharacterStateService>().MyCharacterViewModel;
+            var camera = main.Resolve<Isometric.IsometricCameraComponent>();
+            var projector = main.Resolve<Isometric.IsometricProjector>();
+            // Where a cell's middle shows on the screen now.
+            Vector2 Screen(float x, float y) => Camera.main.WorldToScreenPoint(projector.IsoToUnity(new Vector3(x + 0.5f, y + 0.5f)));
+            // A tap on a cell that shows on the screen.
+            void TapCell(float x, float y)
+            {
+                var point = Screen(x, y);
+                Assert.True(point.x >= 0 && point.x < UnityEngine.Screen.width && point.y >= 0 && point.y < UnityEngine.Screen.height, $"cell ({x}, {y}) is off the screen at {point}");
+                TouchScreen.Tap(Display.Find("InputHandler"), point);
+            }
+            TouchScreen.Tap(Display.Find("UiRoot/Screen Canvas/HudDefault/Club"));
+            Assert.True(EngineLoop.RunUntil(() => locations.CurrentLocationSpecifier.Type == "club" && !locations.IsLoading, 10), "the club did not load");
+
+            // Down the map, around the club's table; the camera follows the character near the screen's edge.
+            var before = camera.TargetPosition;
+            TapCell(6, 6);
+            Assert.True(EngineLoop.RunUntil(() => me.GetPosition() == new Vector3(6, 6) && !me.IsWalking.Value, 15), "the character did not walk to the first cell");
+            Assert.NotEqual(before, camera.TargetPosition);
+
+            // A second cell, tapped where it shows with the camera moved.
+            TapCell(5, 3);
+            Assert.True(EngineLoop.RunUntil(() => me.GetPosition() == new Vector3(5, 3) && !me.IsWalking.Value, 15), "the character did not walk to the second cell");
+
+            // Beyond the map's top corner nothing is asked for.
+            TapCell(-2, -2);
+            EngineLoop.RunFor(1);
+            Assert.Equal(new Vector3(5, 3), me.GetPosition());
+            Assert.Equal(new Vector2Int(5, 3), me.TargetGridPosition.Value);
+            TouchScreen.Tap(Display.Find("UiRoot/Screen Canvas/HudDefault/Home"));
+            Assert.True(EngineLoop.RunUntil(() => locations.CurrentLocationSpecifier.Type == "home" && !locations.IsLoading, 10), "the player did not get home");
         }
 
         [Fact]
@@ -511,7 +551,7 @@ namespace Game.Tests
             Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(content + "/_nameText") == "Basic shirt", 5), "the ways to get the shirt did not show");
             Assert.NotNull(FirstStart.Text(content + "/_obtainersContainer/FromBundle"));
             TouchScreen.Tap(Display.Find(content + "/_obtainersContainer/BuyForResources/OnButtonClicked"));
-            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text("UiRoot/Popup Canvas/ContextMessages/Neutral(Clone)") == "notice_recyclates_not_enough", 5), "no notice for wanting recyclate");
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text("UiRoot/Popup Canvas/ContextMessages/Neutral(Clone)") == "Not enough recyclate.", 5), "no notice for wanting recyclate");
             // After the refusal the window takes another choice: the shop's boxes, and once the shop is closed the window goes too.
             TouchScreen.Tap(Display.Find(content + "/_obtainersContainer/FromBundle/OnButtonClicked"));
             Assert.True(EngineLoop.RunUntil(() => FirstStart.Text("UiRoot/Popup Canvas/Shop/OnCloseButtonClick") != null, 5), "the choice after a refused one did not open the shop");
@@ -572,7 +612,7 @@ namespace Game.Tests
             // The one sofa is already in the home.
             TouchScreen.Tap(Display.Find(interior + "/_cardsScrollView/m_Content/InteriorItemView"));
             TouchScreen.Tap(Display.Find(interior + "/_fromStockButton"));
-            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text("UiRoot/Popup Canvas/ContextMessages/Neutral(Clone)") == "notice_out_of_stock", 5), "no out-of-stock notice");
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text("UiRoot/Popup Canvas/ContextMessages/Neutral(Clone)") == "None left in stock.", 5), "no out-of-stock notice");
 
             // A floor replaces the one laid, and the panel closes.
             TouchScreen.Tap(Display.Find(interior + "/_categorySelector/_placeholder/CategorySelectorButtonView#2/Button"));
@@ -906,7 +946,7 @@ namespace Game.Tests
             const string collection = "UiRoot/Popup Canvas/Collection";
             const string reward = collection + "/_rewardSubView/_itemsContainer/_itemViewPrefab(Clone)/_textMeshProText";
             TouchScreen.Tap(Display.Find("UiRoot/Screen Canvas/HudDefault/Collections"));
-            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(list + "/NameText") == "collection_starter", 5), "the list did not show the starter collection");
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(list + "/NameText") == "Starter set", 5), "the list did not show the starter collection");
 
             // The starter set pays 50 coins; the next, the home set, pays 5 bucks.
             TouchScreen.Tap(Display.Find(list));
@@ -926,21 +966,21 @@ namespace Game.Tests
             const string list = "UiRoot/Popup Canvas/CollectionsList";
             const string first = list + "/_scrollerDelegate/scroller/cellViewCellsPrefab/CollectionItemView0/NameText";
             TouchScreen.Tap(Display.Find("UiRoot/Screen Canvas/HudDefault/Collections"));
-            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(first) == "collection_starter", 5), "the list did not show the starter collection first");
-            Display.Type(list + "/_searchInputField home");
-            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(first) == "collection_home", 5), "the search did not find the home collection");
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(first) == "Starter set", 5), "the list did not show the starter collection first");
+            Display.Type(list + "/_searchInputField Home");
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(first) == "Home set", 5), "the search did not find the home collection");
             // The home set's reward was taken at the start: it is completed, and the uncompleted filter leaves it out.
             TouchScreen.Tap(Display.Find(list + "/_filterMenu/Uncompleted"));
-            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(first) != "collection_home", 5), "the uncompleted filter kept the completed collection");
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(first) != "Home set", 5), "the uncompleted filter kept the completed collection");
             // The list closes with a collection it opened.
             TouchScreen.Tap(Display.Find(list + "/_filterMenu/All"));
             Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(first) != null, 5), "the list did not come back whole");
             // Sorted by the pieces collected: the colours set, whose red shirt the player lacks, comes first with the increase and after the starter set with the decrease.
             const string second = list + "/_scrollerDelegate/scroller/cellViewCellsPrefab/CollectionItemView1/NameText";
             TouchScreen.Tap(Display.Find(list + "/_filterMenu/Increase"));
-            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(first) == "collection_colours" && FirstStart.Text(second) == "collection_starter", 5), "the increase did not put the fewest collected first");
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(first) == "Colours set" && FirstStart.Text(second) == "Starter set", 5), "the increase did not put the fewest collected first");
             TouchScreen.Tap(Display.Find(list + "/_filterMenu/Decrease"));
-            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(first) == "collection_starter" && FirstStart.Text(second) == "collection_colours", 5), "the decrease did not put the most collected first");
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(first) == "Starter set" && FirstStart.Text(second) == "Colours set", 5), "the decrease did not put the most collected first");
             TouchScreen.Tap(Display.Find(list + "/_scrollerDelegate/scroller/cellViewCellsPrefab/CollectionItemView0"));
             Assert.True(EngineLoop.RunUntil(() => FirstStart.Text("UiRoot/Popup Canvas/Collection/OnCloseButtonClick") != null, 5), "the collection did not open");
             TouchScreen.Tap(Display.Find("UiRoot/Popup Canvas/Collection/OnCloseButtonClick"));
@@ -955,13 +995,13 @@ namespace Game.Tests
             const string starter = "UiRoot/Popup Canvas/CollectionsList/_scrollerDelegate/scroller/cellViewCellsPrefab/CollectionItemView0";
             const string collection = "UiRoot/Popup Canvas/Collection";
             TouchScreen.Tap(Display.Find("UiRoot/Screen Canvas/HudDefault/Collections"));
-            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(starter + "/NameText") == "collection_starter", 5), "the list did not show the starter collection");
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(starter + "/NameText") == "Starter set", 5), "the list did not show the starter collection");
             TouchScreen.Tap(Display.Find(starter));
 
             // The starter set's missing piece costs more recyclate than the player has.
             Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(collection + "/_obtainFullCollectionForRecyclateButton") != null, 5), "the starter collection was not short of an item");
             TouchScreen.Tap(Display.Find(collection + "/_obtainFullCollectionForRecyclateButton"));
-            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text("UiRoot/Popup Canvas/ContextMessages/Neutral(Clone)") == "notice_recyclates_not_enough", 5), "no notice for wanting recyclate");
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text("UiRoot/Popup Canvas/ContextMessages/Neutral(Clone)") == "Not enough recyclate.", 5), "no notice for wanting recyclate");
             TouchScreen.Tap(Display.Find(collection + "/OnCloseButtonClick"));
 
             // Another player's ring comes in a box that holds the starter set's clothes.
@@ -979,7 +1019,7 @@ namespace Game.Tests
             // The full collection pays its reward once.
             var soft = int.Parse(FirstStart.Text(FirstStart.SoftCurrency));
             TouchScreen.Tap(Display.Find("UiRoot/Screen Canvas/HudDefault/Collections"));
-            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(starter + "/NameText") == "collection_starter", 5), "the list did not show again");
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(starter + "/NameText") == "Starter set", 5), "the list did not show again");
             TouchScreen.Tap(Display.Find(starter));
             Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(collection + "/_collectRewardButton") != null, 5), "the full collection did not offer its reward");
             TouchScreen.Tap(Display.Find(collection + "/_collectRewardButton"));
@@ -1308,7 +1348,7 @@ namespace Game.Tests
 
             Display.Type(rename + "/_nameInputField");
             TouchScreen.Tap(Display.Find(confirm));
-            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text("UiRoot/Popup Canvas/ContextMessages/Neutral(Clone)") == "notice_name_unacceptable", 5), "an empty name was not refused");
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text("UiRoot/Popup Canvas/ContextMessages/Neutral(Clone)") == "This name can't be used.", 5), "an empty name was not refused");
 
             Display.Type(rename + "/_nameInputField Nova");
             TouchScreen.Tap(Display.Find(confirm));
