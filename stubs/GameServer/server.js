@@ -196,19 +196,26 @@ function tasksUpdate(c, dep, o) {
 // ---- dance ---------------------------------------------------------------------------------
 function emitRound(c) {
     const d = world.dance;
-    emit(c.cid, 'event:timeline:created', { bot_score: d.bot_timeline.length * 10, round: c.dance.round, timeline: d.timeline, bot_timeline: d.bot_timeline, bot_charisma_multi: 1, player_charisma_multi: 1 + c.charisma / 100 });
+    emit(c.cid, 'event:timeline:created', { bot_score: botScore(), round: c.dance.round, timeline: d.timeline, bot_timeline: d.bot_timeline, bot_charisma_multi: 1, player_charisma_multi: 1 + c.charisma / 100 });
+}
+
+// The bot's round, scored by the same rules as a player's, with the points' window as wide as the battle scene's.
+function botScore() {
+    const rows = scoreDanceTest(world.dance.timeline, world.dance.bot_timeline, 1, world.dance.delta);
+    return rows.length ? rows[rows.length - 1].track_score_after : 0;
 }
 
 // Scores a recorded round as the dance rules do: each action point has a window as wide as the
-// smallest gap between points, centred on it; the first input inside a window is rated by where it
+// given delta or else the smallest gap between points, centred on it; the first input inside a window is rated by where it
 // falls (the accuracy bands, in percent of the window) and must name the point's action; a point
 // that nobody touched fails when its window ends. One row per scored point, in order.
-function scoreDanceTest(timeline, input, difficulty) {
+function scoreDanceTest(timeline, input, difficulty, windowWidth) {
     const byTime = new Map();
     timeline.flatMap(s => s.timeline).sort((x, y) => x.time - y.time).forEach(p => { if (!byTime.has(p.time)) byTime.set(p.time, { ...p, judged: false }); });
     const points = Array.from(byTime.values());
     let delta = Number.MAX_SAFE_INTEGER;
     for (let i = 1; i < points.length; i++) delta = Math.min(delta, points[i].time - points[i - 1].time);
+    if (windowWidth) delta = windowWidth;
     const half = delta * 0.5, tiers = world.dance.multi, rows = [];
     let score = 0, multi = 1, failed = false;
     const rate = (p, time, id, band) => {
@@ -303,8 +310,9 @@ const api = {
     'api/character/create': (f, a) => myState(a.cid === null ? createCharacter(a, Number(f.sex), f.preset) : characters.get(a.cid)),
     'api/character/name': (f, a, c) => {
         if (!f.name || !f.name.trim()) refuse(400, 'empty name');
+        // The name given at creation is not a rename: only a named character's change uses the one rename up.
+        if (c.name) c.is_name_changed = 1;
         c.name = f.name.trim();
-        c.is_name_changed = 1;
         return { ok: true };
     },
     'api/character/get': f => indexed(f, 'cids').map(Number).filter(id => characters.has(id)).map(id => publicState(characters.get(id))),
@@ -342,6 +350,8 @@ const api = {
         if (start < 0) refuse(400, 'no picture');
         avatars.set(c.cid, raw.subarray(start, text.indexOf('\r\n--', start)));
         c.avatar = 'http://static.local:8081/avatars/' + c.cid + '.png';
+        // Whoever holds the old picture fetches the new one.
+        sockets.forEach((_, cid) => emit(cid, 'event:character:avatar:update', { cid: c.cid, avatar: c.avatar }));
         return { ok: true };
     },
     'api/character/buy_soft_money': (f, a, c) => {
@@ -512,15 +522,17 @@ const api = {
     'api/events/create': (f, a, c) => {
         if (!f.title || !f.title.trim()) refuse(400, 'empty title');
         if (c.event_id !== null) refuse(400, 'already in an event');
-        const soft = Number(f['price[soft_currency]'] || 0), hard = Number(f['price[hard_currency]'] || 0);
+        const { soft, hard } = eventPrice(c, f);
         if (!charge(c, soft, hard)) refuse(402, 'not enough money');
+        // The duration comes in minutes, as the pricing table lists them.
         const ev = { id: nextId++, owner_id: c.cid, owner_name: c.name, title: f.title, members_type: f.members_type, type: f.type, duration: Number(f.duration),
-            is_active: true, created_ts: now(), updated_ts: now(), end_ts: now() + Number(f.duration), level_limit: Number(f.level_limit), stats: { charisma: 0 },
+            is_active: true, created_ts: now(), updated_ts: now(), end_ts: now() + Math.round(Number(f.duration) * 60), level_limit: Number(f.level_limit), stats: { charisma: 0 },
             loc_type: f.loc_type, loc_id: nextId++, players: 1, max_players: Number(f.seats), locationName: f.loc_type, boosted: f.boosted === '1',
             visibility: f.visibility, join_price: Math.ceil(soft / 2), start_count: 2, create_price: soft, participants: [{ cid: c.cid, join_ts: now() }] };
         events.push(ev);
         c.event_id = ev.id;
-        sockets.forEach((_, cid) => emit(cid, 'event:event:create', eventAnswer(ev)));
+        // The owner's client counts the owner in itself when it hears of its new event; the others are told of the owner.
+        sockets.forEach((_, cid) => emit(cid, 'event:event:create', Object.assign(eventAnswer(ev), cid === c.cid ? { players: 0 } : {})));
         return { ok: true };
     },
     'api/events/join': (f, a, c) => {
@@ -531,7 +543,8 @@ const api = {
             ev.participants.push({ cid: c.cid, join_ts: now() });
             c.event_id = ev.id;
         }
-        ev.participants.forEach(p => emit(p.cid, 'event:event:join', { eventId: ev.id, character: characterInfo(c) }));
+        // Every client counts the players of each event it lists.
+        sockets.forEach((_, cid) => emit(cid, 'event:event:join', { eventId: ev.id, character: characterInfo(c) }));
         return { ok: true };
     },
     'api/events/leave': (f, a, c) => {
@@ -661,16 +674,20 @@ const api = {
     },
 
     'api/interactions/single': (f, a, c) => {
+        payInteraction(c, f.id);
         const loc = resolveLocation(c, c.location.type, c.location.instance_id);
         emitToLocation(loc, 'event:interaction:single:create', { id: nextId++, sender_id: c.cid, target_id: c.cid, interaction_id: f.id });
         return { ok: true };
     },
     'api/interactions/pair': (f, a, c) => {
+        payInteraction(c, f.id);
         const loc = resolveLocation(c, c.location.type, c.location.instance_id);
         emitToLocation(loc, 'event:interaction:pair:create', { id: nextId++, sender_id: c.cid, target_id: Number(f.cid), interaction_id: f.id });
         return { ok: true };
     },
     'api/interactions/pair_request': (f, a, c) => {
+        // A priced interaction is paid when it is accepted; one the asker can't pay is refused at once.
+        if (c.soft < interactionPrice(f.id)) refuse(402, 'not enough soft currency');
         const request = { id: nextId++, sender_id: c.cid, target_id: Number(f.cid), interaction_id: f.id };
         requests.set(request.id, request);
         // Both sides hear it: the sender's client shows its waiting notice, the target's asks to accept.
@@ -691,7 +708,8 @@ const api = {
         requests.delete(request.id);
         emit(request.sender_id, f.reply === '1' ? 'event:interaction:request:accept' : 'event:interaction:request:reject', request);
         emit(c.cid, 'event:interaction:request:deleted', request);
-        // An accepted request becomes the pair interaction everyone in the place sees.
+        // An accepted request becomes the pair interaction everyone in the place sees, paid by the one who asked.
+        if (f.reply === '1' && !charge(characters.get(request.sender_id), interactionPrice(request.interaction_id), 0)) refuse(402, 'the asker can no longer pay');
         if (f.reply === '1') emitToLocation(resolveLocation(c, c.location.type, c.location.instance_id), 'event:interaction:pair:create', request);
         return { ok: true };
     },
@@ -713,14 +731,14 @@ const api = {
             emitRound(c);
             return { ok: true };
         }
-        const botTotal = world.dance.rounds * world.dance.bot_timeline.length * 10;
-        const win = c.dance.total > botTotal;
+        const win = c.dance.total > world.dance.rounds * botScore();
+        const outcome = win ? 'win' : 'lose';
         c.dance_count++;
-        emit(c.cid, 'event:round:result', { round: c.dance.round, result: c.dance.total, win_type: win ? 'win' : 'lose' });
-        emit(c.cid, 'event:dance:battle:reward', { experience: win ? 20 : 5, money: { soft_currency: win ? 30 : 5, hard_currency: 0, recycles: 0 } });
-        reward(c, { experience: win ? 20 : 5, money: { soft_currency: win ? 30 : 5, hard_currency: 0, recycles: 0 } });
-        if (win) {
-            c.dance_rating += 10;
+        emit(c.cid, 'event:round:result', { round: c.dance.round, result: c.dance.total, win_type: outcome });
+        emit(c.cid, 'event:dance:battle:reward', world.dance.reward[outcome]);
+        reward(c, world.dance.reward[outcome]);
+        if (world.dance.rating[outcome]) {
+            c.dance_rating = Math.max(0, c.dance_rating + world.dance.rating[outcome]);
             emit(c.cid, 'event:dance:rating:update', { dance_rating: c.dance_rating });
         }
         c.dance = null;
@@ -729,8 +747,8 @@ const api = {
     'api/dance/test': f => scoreDanceTest(JSON.parse(f.timeline), JSON.parse(f.user_actions), Number(f.difficulty_mp)),
     'api/dance/reset': (f, a, c) => {
         c.dance = null;
-        c.dance_rating = Math.max(0, c.dance_rating - 10);
-        return { type: c.location.type, instance_id: c.location.instance_id, rating: -10 };
+        c.dance_rating = Math.max(0, c.dance_rating + world.dance.rating.dropped);
+        return { type: c.location.type, instance_id: c.location.instance_id, rating: world.dance.rating.dropped };
     }
 };
 
@@ -744,8 +762,23 @@ setInterval(() => events.filter(e => e.is_active && e.end_ts <= now()).forEach(e
         reward(c, world.event_reward);
     });
 }), 1000);
+// An event's price from the pricing table, as the client's create window works it out: the type's coins times
+// the member type's, duration's, required level's, place's and creator's level's multipliers and the seats, up
+// to a multiple of 50; bucks for a boost and for VIP seats.
+function eventPrice(c, f) {
+    const table = world.event_pricing, type = table.event_types.find(t => t.type === f.type) || refuse(404, 'no such event type');
+    const multiplier = (list, match) => (list.find(match) || { multiplier: 1 }).multiplier;
+    const required = Number(f.level_limit);
+    const levelMultiplier = Math.round((Math.atan((c.level - required) / c.level + required + 2) - 0.5) * 1000) / 1000;
+    const ownLevelMultiplier = Math.round((Math.fround(c.level / 3) + 1.8 - Math.atan(c.level + 0.1)) * 100) / 100;
+    const soft = Math.round(type.soft_price * multiplier(table.member_types, m => m.type === f.members_type) * multiplier(type.time_price, t => t.duration === Number(f.duration))
+        * levelMultiplier * multiplier(type.loc_multiplier, l => l.type === f.loc_type) * ownLevelMultiplier * Number(f.seats));
+    return { soft: Math.ceil(soft / 50) * 50, hard: (f.boosted === '1' ? table.boosted : 0) + (f.visibility === 'vip' ? type.vip * Number(f.seats) : 0) };
+}
+function interactionPrice(id) { return (world.interactions.find(i => i.iid === id) || {}).price || 0; }
+function payInteraction(c, id) { if (!charge(c, interactionPrice(id), 0)) refuse(402, 'not enough soft currency'); }
 function leaveEvent(c, ev) {
-    ev.participants.forEach(p => emit(p.cid, 'event:event:leave', { eventId: ev.id, end_ts: ev.end_ts, uid: c.uid, cid: c.cid }));
+    sockets.forEach((_, cid) => emit(cid, 'event:event:leave', { eventId: ev.id, end_ts: ev.end_ts, uid: c.uid, cid: c.cid }));
     remove(ev.participants, p => p.cid === c.cid);
     c.event_id = null;
 }

@@ -58,6 +58,11 @@ namespace Game.Tests
             Assert.Equal("-10", FirstStart.Text(reward + "/_rewardSubView/_itemsContainer/_itemViewPrefab(Clone)/_textMeshProText"));
             TouchScreen.Tap(Display.Find(reward + "/OnCloseButtonClick"));
 
+            // The name the first start gave was no rename: this session still offers one.
+            TouchScreen.Tap(Display.Find("UiRoot/Screen Canvas/HudDefault/Profile"));
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text("UiRoot/Popup Canvas/Profile/_changeNameButton") != null, 5), "the second session offered no rename");
+            TouchScreen.Tap(Display.Find("UiRoot/Popup Canvas/Profile/OnCloseButtonClick"));
+
             // The next battle, played to its end, brings Main back without the dropped one's cost.
             StartTests.PlayABattleLeftToItself();
             Assert.False(EngineLoop.RunUntil(() => FirstStart.Text(reward + "/_congratulationTextLocalizerComponent") == "The dance battle was left unfinished.", 5), "the dropped battle's cost showed again");

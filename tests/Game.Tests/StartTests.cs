@@ -50,6 +50,7 @@ namespace Game.Tests
         public readonly string SoftAtHud;
         public readonly string HardAtHud;
         public readonly long EventLogBefore;
+        public readonly int PresetsShown;
 
         public FirstStart() : this(null)
         {
@@ -71,6 +72,12 @@ namespace Game.Tests
             // The welcome screen blocks input until the presets arrive.
             Welcomed = EngineLoop.RunUntil(() => Text(start) != null && Text("Canvas/Welcome/_inputBlocker") == null, 60);
             if (Welcomed && gender != null) TouchScreen.Tap(Display.Find("Canvas/Welcome/_genderSelector/_placeholder/" + gender + "/Button"));
+            if (Welcomed)
+            {
+                // The gender's presets replace the other's at the frame's end.
+                EngineLoop.RunFrame();
+                PresetsShown = Display.Find("Canvas/Welcome/_presetSelector/_placeholder").transform.childCount;
+            }
             if (Welcomed) TouchScreen.Tap(Display.Find(start));
             ReachedHud = EngineLoop.RunUntil(() => Text(SoftCurrency) != null, 90);
             // The first quest's welcome dialog is said goodbye to, as a player does; left open, the next window would close it
@@ -127,6 +134,7 @@ namespace Game.Tests
             Assert.True(_start.ReachedHud, "the HUD did not show");
             var me = GameObject.Find("SceneContext").GetComponent<SceneContext>().Container.Resolve<Services.CharacterStateService>();
             Assert.Equal(Map.Objects.Characters.CharacterGender.Male, me.MyCharacterViewModel.Gender);
+            Assert.Equal(2, _start.PresetsShown);
         }
     }
 
@@ -146,6 +154,7 @@ namespace Game.Tests
             Assert.True(_start.ReachedHud, "the HUD did not show");
             Assert.Equal("500", _start.SoftAtHud);
             Assert.Equal("20", _start.HardAtHud);
+            Assert.Equal(2, _start.PresetsShown);
             Assert.Empty(_start.Exceptions);
 
             // The name the start gave the character shows in the profile the HUD opens.
@@ -566,11 +575,14 @@ namespace Game.Tests
             TouchScreen.Tap(Display.Find(dialog + "/_noButton"));
 
             // The owned pattern is saved and the wardrobe closes.
+            var updated = new List<int>();
+            ProjectContext.Instance.Container.Resolve<MultiplayerService>().AvatarImageUpdated += avatar => updated.Add(avatar.Cid);
             TouchScreen.Tap(Display.Find(wardrobe + "/_itemPatternSelector/_placeholder/ItemPatternButton/Button"));
             TouchScreen.Tap(Display.Find(wardrobe + "/OnApplyButtonPressed"));
             Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(wardrobe) == null, 5), "the wardrobe did not save and close");
-            // The saved look's picture is uploaded as the player's avatar, which the server hands to others.
+            // The saved look's picture is uploaded as the player's avatar, which the server hands to others and tells those who hold the old one.
             var me = GameObject.Find("SceneContext").GetComponent<SceneContext>().Container.Resolve<Services.CharacterStateService>().CharacterId;
+            Assert.True(EngineLoop.RunUntil(() => updated.Contains(me), 5), "the new avatar was not announced");
             var other = new OtherPlayer();
             string avatar = null;
             Assert.True(EngineLoop.RunUntil(() => !string.IsNullOrEmpty(avatar = (string)other.Call("api/character/get", ("cids[0]", me.ToString()))[0]["avatar"]), 5), "the avatar was not uploaded");
@@ -579,6 +591,15 @@ namespace Game.Tests
             // Opened again, it lists the clothes again.
             TouchScreen.Tap(Display.Find("UiRoot/Screen Canvas/HudDefault/ClothesEdit"));
             Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(wardrobe + "/_itemPatternSelector/_placeholder/ItemPatternButton#2/Button") != null, 5), "the wardrobe came back empty");
+
+            // An accessory comes as a gift, and its ways to get it say so.
+            TouchScreen.Tap(Display.Find(wardrobe + "/_categorySelector/_placeholder/CategorySelectorButtonView#2/Button"));
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(wardrobe + "/_cardsScrollView/m_Content/LookUpItemView/ItemName") == "Basic cap", 5), "the accessories did not list the cap");
+            TouchScreen.Tap(Display.Find(wardrobe + "/_cardsScrollView/m_Content/LookUpItemView"));
+            TouchScreen.Tap(Display.Find(wardrobe + "/_obtainButton"));
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(content + "/_nameText") == "Basic cap" && FirstStart.Text(content + "/_obtainersContainer/FromGift") != null, 5), "the cap's ways to get it did not list the gift");
+            TouchScreen.Tap(Display.Find(content + "/_closeButton"));
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(content) == null, 5), "the ways to get the cap stayed open");
             TouchScreen.Tap(Display.Find(wardrobe + "/OnCancelButtonPresed"));
             Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(wardrobe) == null, 5), "the wardrobe did not close");
         }
@@ -636,14 +657,14 @@ namespace Game.Tests
             Assert.True(_start.ReachedHud);
             const string events = "UiRoot/Popup Canvas/Events";
             var other = new OtherPlayer();
-            other.Call("api/events/create", ("title", "Short party"), ("type", "party"), ("duration", "8"), ("loc_type", "club"), ("seats", "5"), ("visibility", "public"),
+            other.Call("api/events/create", ("title", "Short party"), ("type", "party"), ("duration", "0.15"), ("loc_type", "club"), ("seats", "5"), ("visibility", "public"),
                 ("members_type", "all"), ("level_limit", "1"), ("price[soft_currency]", "50"));
             TouchScreen.Tap(Display.Find("UiRoot/Screen Canvas/HudDefault/Events"));
             Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(events + "/_locationTypeSelector/_placeholder/LocationTypeSelectorButton#2/Button") != null, 5), "no location tabs");
             TouchScreen.Tap(Display.Find(events + "/_locationTypeSelector/_placeholder/LocationTypeSelectorButton#2/Button"));
             string party = null;
             Assert.True(EngineLoop.RunUntil(() => (party = Enumerable.Range(1, 8).Select(n => events + "/_eventsScrollView/m_Content/_eventViewPrefab(Clone)" + (n == 1 ? "" : "#" + n))
-                .FirstOrDefault(item => FirstStart.Text(item + "/_nameText") == "Short party")) != null, 5), "the other player's event was not listed");
+                .FirstOrDefault(item => FirstStart.Text(item + "/_nameText") == "Short party")) != null, 5), "the other player's event was not listed" + Display.Describe());
             TouchScreen.Tap(Display.Find(party + "/_joinEventButton"));
 
             // Its end pays a hundred experience, a level's worth: both rewards show.
@@ -767,6 +788,9 @@ namespace Game.Tests
 
             Assert.True(EngineLoop.RunUntil(() => FirstStart.Text("Canvas/DanceBattleFinished/Panel/_finishButton") != null, 15), "the battle's result did not show");
             Assert.Equal(scored.ToString(), FirstStart.Text("Canvas/DanceBattleFinished/Panel/_playerScoreText"));
+            // The bot's score is the one it danced.
+            var bot = Display.Find("Bot").GetComponent<GameObjectContext>().Container.Resolve<DanceBattle.Score.ScoreDataModel>();
+            Assert.Equal(bot.Score.Value.ToString(), FirstStart.Text("Canvas/DanceBattleFinished/Panel/_botScoreText"));
             TouchScreen.Tap(Display.Find("Canvas/DanceBattleFinished/Panel/_finishButton"));
             // The stand-in pays 30 coins for a win and 5 for a loss; the HUD counts them in as they fly.
             var paid = new[] { (soft + 30).ToString(), (soft + 5).ToString() };
@@ -892,10 +916,24 @@ namespace Game.Tests
             Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(create + "/_eventLocationText") == "Club", 5), "the event form did not open");
 
             Display.Type(create + "/_nameInputField Big party");
+            // The durations listed are the table's minutes, and the server charges the price the window works out from the table.
+            Assert.Equal(new[] { "30", "60" }, Display.Find(create + "/_durationsCentralElementSelectionScrollView").GetComponentsInChildren<UnityEngine.UI.Text>()
+                .Select(text => text.text).Where(text => text.Length > 0 && text.All(char.IsDigit)));
+            var price = int.Parse(FirstStart.Text(create + "/_createEventButtonText").Substring("Create for ".Length));
+            var stats = GameObject.Find("SceneContext").GetComponent<SceneContext>().Container.Resolve<Services.CharacterStateService>().CharacterStatsModel;
+            var coins = stats.Coins;
             TouchScreen.Tap(Display.Find(create + "/OnCreateEventButtonClick"));
             Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(create) == null, 5), "the form stayed open");
-            Assert.True(EngineLoop.RunUntil(() => int.Parse(FirstStart.Text(FirstStart.SoftCurrency)) < soft, 5), "the event's price was not charged");
+            Assert.True(EngineLoop.RunUntil(() => stats.Coins == coins - price, 5), "the event's price was not charged");
             Assert.True(EngineLoop.RunUntil(() => locations.CurrentLocationSpecifier.Type == "club" && !locations.IsLoading, 10), "the event's location did not load");
+            // The new event counts its owner once, and another player who joins is counted too.
+            var manager = GameObject.Find("SceneContext").GetComponent<SceneContext>().Container.Resolve<Services.Events.EventManager>();
+            Assert.Equal(1, manager.CurrentEvent.PlayersCount);
+            var other = new OtherPlayer();
+            other.Call("api/events/join", ("id", manager.CurrentEvent.id.ToString()));
+            Assert.True(EngineLoop.RunUntil(() => manager.CurrentEvent.PlayersCount == 2, 5), "the joining player was not counted");
+            other.Call("api/events/leave");
+            Assert.True(EngineLoop.RunUntil(() => manager.CurrentEvent.PlayersCount == 1, 5), "the leaving player was not counted");
             Assert.Equal("Big party", LeaveCurrentEvent(locations));
         }
 
@@ -1152,7 +1190,9 @@ namespace Game.Tests
             var asked = new List<int>();
             ProjectContext.Instance.Container.Resolve<Services.Network.MultiplayerService>().InteractionRequestCreated += request => asked.Add(request.Aid);
 
-            // The player asks from the flirt page of the visitor's menu and waits; the visitor says yes.
+            // The player asks from the flirt page of the visitor's menu and waits; the visitor says yes, and the hug's 10 coins are paid.
+            var stats = main.Resolve<Services.CharacterStateService>().CharacterStatsModel;
+            var coins = stats.Coins;
             var menu = avatar + "/MenuCanvas(Clone)/OthersCharacterMenuView/_buttonsContainer/_actionButtonContainerPrefab(Clone)";
             TouchScreen.Tap(Display.Find(avatar));
             Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(menu + "#4/MenuButtonView/OnClick") != null, 5), "the other player's menu did not open");
@@ -1161,6 +1201,7 @@ namespace Game.Tests
             Assert.True(EngineLoop.RunUntil(() => Notification("Waiting for an answer") != null, 5), "the player's request did not wait for an answer");
             other.Call("api/interactions/reply", ("request_id", asked.Single().ToString()), ("reply", "1"));
             Assert.True(EngineLoop.RunUntil(() => Notification("Said yes") != null && started.Contains((me, other.Cid)), 10), "the accepted hug did not start");
+            Assert.True(EngineLoop.RunUntil(() => stats.Coins == coins - 10, 5), "the hug was not paid");
             Assert.Null(Notification("Waiting for an answer"));
 
             // The visitor asks once the first hug's animation, a second long here, has let them move again; the player accepts from the notification.
