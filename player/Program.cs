@@ -106,7 +106,7 @@ namespace Player
                         Display.Type(rest);
                         return true;
                     default:
-                        Console.Out.WriteLine("unknown command: " + parts[0]);
+                        if (!EditorCommands.Run(parts[0], rest)) Console.Out.WriteLine("unknown command: " + parts[0]);
                         return true;
                 }
             }

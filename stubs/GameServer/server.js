@@ -1,7 +1,7 @@
 // Stand-in for the game's server, which is not part of this project: a plain server that lets the
 // game's code run. One process on 127.0.0.1:8081 serves the API (form-encoded POSTs answered with
 // {"error": null | {code, message}, "result": ...}), the static files (checksum.json and the bundles it
-// lists, which hold no art, and the avatars players upload) and socket.io. Data comes from data/*.json; each player's state is kept
+// lists, which hold no art, the avatars players upload, and the location editor's layouts and object definitions) and socket.io. Data comes from data/*.json; each player's state is kept
 // in memory and every answer is computed from the request. A second listener on port 80 stands in for
 // the event log's collector (event-log.example): it appends each POSTed body to event-log.txt and answers 200.
 'use strict';
@@ -803,6 +803,7 @@ function sendGift(c, target, gift, event) {
 function bundleNames() {
     const names = new Set(['collections', 'interaction_menu', 'sounds/music', 'sounds/ambient', 'sounds/dancemusic', 'sounds/dancesounds']);
     ['subject', 'bodyPart', 'object'].forEach(t => items[t].forEach(d => { names.add(d.composite_bundle); names.add(d.preview_bundle); }));
+    world.editor_objects.forEach(d => names.add(d.composite_bundle));
     return Array.from(names);
 }
 // A bundle holds no art: it is a JSON object from asset names to the text of its text assets or
@@ -816,7 +817,7 @@ function bundleContents(name) {
             return { name: o, slots: [{ slot: d.placeholder, placeholder: d.placeholder, src }], toggle: [] };
         }) })));
     }));
-    items.object.filter(d => d.composite_bundle === name).forEach(d => {
+    items.object.concat(world.editor_objects).filter(d => d.composite_bundle === name).forEach(d => {
         contents['patterns.json'] = JSON.stringify(d.patterns.map(p => ({ pattern_id: p.pattern_id, rotations: ['regular', 'rotated', 'corner'].map(r => {
             const layer = { name: d.item_id + '_' + p.pattern_id + '_' + r, offset_x: 0, offset_y: 0, offset_z: 0 };
             contents[layer.name] = null;
@@ -849,6 +850,10 @@ function handle(req, res, raw) {
     if (req.method === 'GET') {
         if (route === 'checksum.json') return send(res, 200, checksum());
         if (bundleNames().includes(route)) return send(res, 200, bundleContents(route), 'application/octet-stream');
+        // The location editor's files: the object definitions with its respawn marker, and a location's layout as it loads one.
+        if (route === 'editor/objects.json') return send(res, 200, items.object.concat(world.editor_objects));
+        const layout = /^editor\/layouts\/(\w+)\.json$/.exec(route);
+        if (layout && world.locations[layout[1]]) return send(res, 200, locationAnswer(location(layout[1], publicInstance(layout[1]))));
         const avatar = /^avatars\/(\d+)\.png$/.exec(route);
         if (avatar && avatars.has(Number(avatar[1]))) return send(res, 200, avatars.get(Number(avatar[1])), 'image/png');
         return send(res, 404, { error: 'not found' });
