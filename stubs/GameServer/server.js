@@ -118,7 +118,11 @@ function reward(c, r) {
     c.experience += r.experience || 0;
     while (c.experience >= c.level * 100) {
         c.level++;
-        emit(c.cid, 'event:character:level:update', { cid: c.cid, uid: c.uid, level: levelOf(c), reward: {} });
+        // The level's reward from the data (the last one listed for the levels beyond), shown by the level window and paid.
+        const levelReward = world.level_rewards[Math.min(c.level - 2, world.level_rewards.length - 1)];
+        emit(c.cid, 'event:character:level:update', { cid: c.cid, uid: c.uid, level: levelOf(c), reward: levelReward });
+        c.charisma += levelReward.stats.charisma;
+        emit(c.cid, 'event:character:stats:update', { cid: c.cid, uid: c.uid, stats: { charisma: c.charisma } });
     }
     emit(c.cid, 'event:character:experience:update', { cid: c.cid, uid: c.uid, experience: c.experience, progress: c.experience % 100, next_lvl_exp: c.level * 100 });
     if (r.money) {

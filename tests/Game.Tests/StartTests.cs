@@ -671,6 +671,8 @@ namespace Game.Tests
             const string reward = "UiRoot/Popup Canvas/Reward";
             Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(reward + "/_congratulationTextLocalizerComponent") == "The event is over.", 15), "the event's reward did not show");
             Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(reward + "#2/_congratulationTextLocalizerComponent")?.StartsWith("You reached level") == true, 5), "the level reached did not show");
+            // The level window lists the level's reward.
+            Assert.NotNull(FirstStart.Text(reward + "#2/_rewardSubView/_itemsContainer/_itemViewPrefab(Clone)/_textMeshProText"));
             TouchScreen.Tap(Display.Find(reward + "#2/OnCloseButtonClick"));
             TouchScreen.Tap(Display.Find(reward + "/OnCloseButtonClick"));
             var locations = GameObject.Find("SceneContext").GetComponent<SceneContext>().Container.Resolve<Services.Location.LocationService>();
