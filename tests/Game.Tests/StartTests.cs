@@ -1142,8 +1142,17 @@ namespace Game.Tests
 
             TouchScreen.Tap(Display.Find(avatar));
             Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(avatar + "/MenuCanvas(Clone)/OthersCharacterMenuView") != null, 5), "the other player's menu did not open");
-            // The second page's gifts: the first is the paid teddy, a big box for the visitor for 100 coins.
             var menu = avatar + "/MenuCanvas(Clone)/OthersCharacterMenuView/_buttonsContainer/_actionButtonContainerPrefab(Clone)";
+            // The visitor's profile, on the menu's second page, offers no rename.
+            TouchScreen.Tap(Display.Find(menu + "#7/MenuButtonView/OnClick"));
+            var profileButton = Enumerable.Range(1, 8).Select(n => menu + (n == 1 ? "" : "#" + n) + "/MenuButtonView").First(button => FirstStart.Text(button + "/_text") == "Profile");
+            TouchScreen.Tap(Display.Find(profileButton + "/OnClick"));
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text("UiRoot/Popup Canvas/Profile/_userIdTextLocalizerComponent") == "ID: " + other.Cid, 5), "the visitor's profile did not open");
+            Assert.Null(FirstStart.Text("UiRoot/Popup Canvas/Profile/_changeNameButton"));
+            TouchScreen.Tap(Display.Find("UiRoot/Popup Canvas/Profile/OnCloseButtonClick"));
+            TouchScreen.Tap(Display.Find(avatar));
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(menu + "#7/MenuButtonView/OnClick") != null, 5), "the other player's menu did not open again");
+            // The second page's gifts: the first is the paid teddy, a big box for the visitor for 100 coins.
             var coins = main.Resolve<Services.CharacterStateService>().CharacterStatsModel.Coins;
             TouchScreen.Tap(Display.Find(menu + "#7/MenuButtonView/OnClick"));
             TouchScreen.Tap(Display.Find(menu + "/MenuButtonView/OnClick"));
