@@ -474,9 +474,18 @@ const api = {
         if (slot.status !== 3) refuse(400, 'task not finished');
         Object.assign(slot, { status: 1, started: 0 });
         reward(c, dep.tasks[Number(f.slot)].reward);
-        o.exp += 10;
+        // The department grows by the task's experience; a level reached pays the department's reward.
+        o.exp += dep.tasks[Number(f.slot)].department_exp;
+        if (o.exp >= o.level * 100 && o.level < dep.max_level) {
+            o.exp -= o.level * 100;
+            o.level++;
+            reward(c, dep.reward);
+            emit(c.cid, 'event:office:department:reward:update', { dep: dep.dep_id, reward: dep.reward, next_reward: dep.reward });
+        }
         emit(c.cid, 'event:office:department:exp:update', { new_lvl_exp: o.level * 100, exp: o.exp, level: o.level, reputation_bonus: 0, cid: c.cid, dep: dep.dep_id });
-        tasksUpdate(c, dep, o);
+        // The client marks its task done when this answer arrives; the slot's idle state reaches it after that, so the card
+        // offers the task again.
+        setTimeout(() => tasksUpdate(c, dep, o), 300);
         return { ok: true };
     },
 

@@ -1349,6 +1349,24 @@ namespace Game.Tests
 
             TouchScreen.Tap(Display.Find(department + "/OnMainButtonClicked"));
             Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(FirstStart.SoftCurrency) == (soft + 10).ToString(), 5), "the task's reward was not paid");
+
+            // The collected task starts again; its second collection grows the department, whose reward shows.
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(department + "/_buttonText") == "Start", 5), "the collected task was not offered again");
+            TouchScreen.Tap(Display.Find(department + "/OnMainButtonClicked"));
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(department + "/_buttonText") == "Boost", 5), "the task did not start again");
+            TouchScreen.Tap(Display.Find(department + "/OnMainButtonClicked"));
+            TouchScreen.Tap(Display.Find(department + "/OnMainButtonClicked"));
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(department + "/_buttonText") == "Collect", 5), "the second boost did not finish the task");
+            TouchScreen.Tap(Display.Find(department + "/OnMainButtonClicked"));
+            // It shows beside any level the player reached with it; all of them are closed.
+            const string reward = "UiRoot/Popup Canvas/Reward";
+            Assert.True(EngineLoop.RunUntil(() => Enumerable.Range(1, 3).Any(n => FirstStart.Text(reward + (n == 1 ? "" : "#" + n) + "/_congratulationTextLocalizerComponent") == "The department grew."), 5),
+                "the department's reward did not show");
+            for (var open = 0; open < 3 && FirstStart.Text(reward) != null; open++)
+            {
+                TouchScreen.Tap(Display.Find(reward + "/OnCloseButtonClick"));
+                EngineLoop.RunFrame();
+            }
             TouchScreen.Tap(Display.Find(department + "/OnCloseButtonClick"));
         }
 
