@@ -3,12 +3,11 @@
 # and the event log's collector to this machine, installs the server's packages, starts it in the background and waits for it.
 set -euo pipefail
 cd "$(dirname "$0")"
-if ! grep -q "app.local" /etc/hosts; then
-    echo "127.0.0.1 app.local static.local node.local" | { [ -w /etc/hosts ] && tee -a /etc/hosts || sudo tee -a /etc/hosts; } > /dev/null
-fi
-if ! grep -q "event-log.example" /etc/hosts; then
-    echo "127.0.0.1 event-log.example" | { [ -w /etc/hosts ] && tee -a /etc/hosts || sudo tee -a /etc/hosts; } > /dev/null
-fi
+for names in "app.local static.local node.local" "event-log.example"; do
+    if ! grep -q "${names%% *}" /etc/hosts; then
+        echo "127.0.0.1 $names" | { [ -w /etc/hosts ] && tee -a /etc/hosts || sudo tee -a /etc/hosts; } > /dev/null
+    fi
+done
 if curl -s -o /dev/null "http://static.local:8081/checksum.json"; then
     exit 0
 fi

@@ -718,11 +718,12 @@ const api = {
     },
     'api/interactions/reply': (f, a, c) => {
         const request = requests.get(Number(f.request_id)) || refuse(404, 'no such request');
+        // An accepted one is paid by the one who asked.
+        if (f.reply === '1' && !charge(characters.get(request.sender_id), interactionPrice(request.interaction_id), 0)) refuse(402, 'the asker can no longer pay');
         requests.delete(request.id);
         emit(request.sender_id, f.reply === '1' ? 'event:interaction:request:accept' : 'event:interaction:request:reject', request);
         emit(c.cid, 'event:interaction:request:deleted', request);
-        // An accepted request becomes the pair interaction everyone in the place sees, paid by the one who asked.
-        if (f.reply === '1' && !charge(characters.get(request.sender_id), interactionPrice(request.interaction_id), 0)) refuse(402, 'the asker can no longer pay');
+        // An accepted request becomes the pair interaction everyone in the place sees.
         if (f.reply === '1') emitToLocation(resolveLocation(c, c.location.type, c.location.instance_id), 'event:interaction:pair:create', request);
         return { ok: true };
     },

@@ -133,9 +133,9 @@ namespace UnityEngine
                 if (method.GetParameters().Length != 0 || method.IsSpecialName || method.ReturnType != typeof(void) || !method.Name.StartsWith("On")) continue;
                 var suffix = new[] { "Clicked", "Click", "Pressed" }.FirstOrDefault(method.Name.EndsWith);
                 if (suffix == null || component.transform.Find(method.Name) != null) continue;
-                var core = method.Name.Substring(2, method.Name.Length - 2 - suffix.Length);
-                var field = core.Length == 0 ? null : SerializedFields(component.GetType()).FirstOrDefault(f => f.Name == "_" + char.ToLowerInvariant(core[0]) + core.Substring(1));
-                var own = field?.GetValue(component) switch { GameObject go => go, Component c when !(c is Transform) || c is RectTransform => c.gameObject, _ => null };
+                var name = "_" + method.Name.Substring(2, method.Name.Length - 2 - suffix.Length);
+                var field = SerializedFields(component.GetType()).FirstOrDefault(f => string.Equals(f.Name, name, StringComparison.OrdinalIgnoreCase));
+                var own = field?.GetValue(component) switch { GameObject go => go, Component c => c.gameObject, _ => null };
                 if (own == null || own == component.gameObject)
                 {
                     own = new GameObject(method.Name) { _placeholder = true };
