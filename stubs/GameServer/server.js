@@ -262,6 +262,12 @@ function questAnswer(q) {
     return { id: q.id, def: q.def, status: q.status, started_ts: q.started_ts, event_id: null, join_price: null, create_price: null,
         stages: q.stages.map(s => ({ def: s.def, status: s.status, amount: s.amount, started_ts: s.started_ts, skip_price: s.skip_price })) };
 }
+// Advances the player's active stages of an action type whose targets hold the value (any value for a stage with none).
+function questAction(c, type, value) {
+    c.quests.filter(q => q.status === 'active').forEach(q => q.stages
+        .filter(s => s.status === 'active' && s.def.type === type && (s.def.target.length === 0 || s.def.target.includes(value)))
+        .forEach(s => advanceStage(c, q, s, 1)));
+}
 function advanceStage(c, q, s, amount) {
     s.amount = Math.min(s.def.count, s.amount + amount);
     if (s.amount >= s.def.count) s.status = 'success';
@@ -272,6 +278,36 @@ function advanceStage(c, q, s, amount) {
         emit(c.cid, 'event:quest:status:update', { id: q.id, status: q.status });
     }
 }
+
+// ---- leaderboard ---------------------------------------------------------------------------
+// A season lasts season_days. A player who meets the requirements (dance rating and quest) is in its boards,
+// ranked by rating (its group is the ten ranks about it), and at its end keeps both boards as they stood until the
+// reward of its tiers is taken.
+const board = world.leaderboard;
+let seasonEnd = now() + board.season_days * 86400;
+const entered = c => c.dance_rating >= board.dance_rating && c.finished.includes(board.quest.qid);
+function topAnswer(top, c, time) {
+    const players = Array.from(characters.values()).filter(entered).map(p => ({ name: p.name, sex: p.sex, level: p.level, win_scores: p.dance_rating, cid: p.cid, uid: p.uid }))
+        .concat(board.bots.map((b, i) => Object.assign({ cid: -1 - i, uid: -1 - i }, b)))
+        .sort((x, y) => y.win_scores - x.win_scores)
+        .map((p, i) => Object.assign({ rank: i + 1, avatar: '' }, p));
+    const group = Math.floor(Math.max(0, players.findIndex(p => p.cid === c.cid)) / 10) * 10;
+    return { players: top === 'group' ? players.slice(group, group + 10) : players.slice(0, 100),
+        requirements: entered(c) ? null : { dance_rating: board.dance_rating, quests_ids: [board.quest] },
+        rewards: top === 'group' ? board.group_rewards : board.global_rewards, time, update_ts: now() };
+}
+// The reward of the tier whose table section lists the player: the first rank at or below its own, or the highest points it reaches.
+function seasonTier(top, c, byPoints) {
+    const me = top.players.find(p => p.cid === c.cid);
+    const tier = me && top.rewards.find(r => byPoints ? r.min_points <= me.win_scores : r.rank >= me.rank);
+    return tier && tier.reward;
+}
+function endSeason() {
+    const end = Math.min(seasonEnd, now());
+    characters.forEach(c => { if (entered(c)) c.season_result = { global: topAnswer('global', c, end), group: topAnswer('group', c, end) }; });
+    seasonEnd = now() + board.season_days * 86400;
+}
+setInterval(() => { if (now() >= seasonEnd) endSeason(); }, 1000);
 
 // ---- the API -------------------------------------------------------------------------------
 class Refusal extends Error { constructor(code, message) { super(message); this.code = code; } }
@@ -395,6 +431,9 @@ const api = {
         const ev = events.find(e => e.id === c.event_id);
         if (ev && (ev.loc_type !== loc.type || ev.loc_id !== loc.id)) leaveEvent(c, ev);
         moveTo(c, loc);
+        // Going to a place or home is seen here, as the client reports no such action: stages 25 and 52.
+        questAction(c, 25, loc.type);
+        if (loc.type === 'home' && loc.id === c.cid) questAction(c, 52, '');
         return locationAnswer(loc);
     },
     'api/location/multiplayer/get_location': (f, a, c) => {
@@ -496,7 +535,12 @@ const api = {
         emit(target.cid, 'event:message:private:send', chatMessage(message));
         return { ok: true };
     },
-    'ajax/read_messages': (f, a, c) => { privateChats.filter(m => m.rcid === c.cid && m.sender_id === Number(f.rcid)).forEach(m => { m.read = true; }); return { ok: true }; },
+    'ajax/read_messages': (f, a, c) => {
+        privateChats.filter(m => m.rcid === c.cid && m.sender_id === Number(f.rcid)).forEach(m => { m.read = true; });
+        // The client reports messages read from an event's guests only (stage type 48).
+        questAction(c, 48, f.rcid);
+        return { ok: true };
+    },
     'ajax/get_user_messages': (f, a, c) => conversation(c.cid, Number(f.rcid)).map(chatMessage),
     'ajax/delete_message': (f, a, c) => {
         const ids = indexed(f, 'messageIds').map(Number);
@@ -647,9 +691,7 @@ const api = {
         return { ok: true };
     },
     'api/quests/click': (f, a, c) => {
-        c.quests.filter(q => q.status === 'active').forEach(q => q.stages
-            .filter(s => s.status === 'active' && s.def.type === Number(f.actionType) && (s.def.target.length === 0 || s.def.target.includes(f.value)))
-            .forEach(s => advanceStage(c, q, s, 1)));
+        questAction(c, Number(f.actionType), f.value);
         return { ok: true };
     },
     'api/quests/skip_stage': (f, a, c) => {
@@ -670,21 +712,16 @@ const api = {
         return { ok: true };
     },
 
-    'api/top/get': (f, a, c) => {
-        const players = Array.from(characters.values()).map(p => ({ name: p.name, sex: p.sex, level: p.level, win_scores: p.dance_rating, cid: p.cid, uid: p.uid }))
-            .concat(world.leaderboard_bots.map((b, i) => Object.assign({ cid: -1 - i, uid: -1 - i }, b)))
-            .sort((x, y) => y.win_scores - x.win_scores)
-            .slice(0, f.top === 'group' ? 10 : 100)
-            .map((p, i) => Object.assign({ rank: i + 1, avatar: '' }, p));
-        return { players, requirements: { dance_rating: 50, quests_ids: [{ qid: 'first_steps', title: 'quest_first_steps' }] }, rewards: [{ min_points: 100, rank: 1, reward: { money: { soft_currency: 100, hard_currency: 5, recycles: 0 } } }, { min_points: 50, rank: 2, reward: { money: { soft_currency: 50, hard_currency: 0, recycles: 0 } } }],
-            time: now() + 7 * 86400, update_ts: now() };
-    },
+    'api/top/get': (f, a, c) => c.season_result ? c.season_result[f.top === 'group' ? 'group' : 'global'] : topAnswer(f.top, c, seasonEnd),
     'api/top/get_reward': (f, a, c) => {
-        if (c.top_rewarded) refuse(400, 'reward already taken');
-        c.top_rewarded = true;
-        reward(c, { money: { soft_currency: 50, hard_currency: 0, recycles: 0 } });
+        const result = c.season_result || refuse(400, 'no season reward to take');
+        delete c.season_result;
+        reward(c, seasonTier(result.global, c, false));
+        reward(c, seasonTier(result.group, c, true));
         return { ok: true };
     },
+    // For tests: ends the season now, as its time running out does.
+    'api/top/end_season': () => { endSeason(); return { ok: true }; },
 
     'api/interactions/single': (f, a, c) => {
         payInteraction(c, f.id);

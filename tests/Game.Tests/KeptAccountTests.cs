@@ -119,5 +119,53 @@ namespace Game.Tests
             Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(collection + "/_collectRewardButton") != null && FirstStart.Text(recyclate) == (held + 10).ToString(), 5), "the red shirt was not bought");
             TouchScreen.Tap(Display.Find(collection + "/OnCloseButtonClick"));
         }
+
+        [Fact]
+        public void TheFirstQuestDoneByItsStagesEntersTheLeaderboardWhoseSeasonPaysItsTiersOnce()
+        {
+            Assert.True(_start.ReachedHud);
+            StartTests.WalkTheTour();
+            const string board = "UiRoot/Popup Canvas/Leaderboard";
+            const string quest = "UiRoot/Popup Canvas/Quests/_questView";
+            var me = GameObject.Find("SceneContext").GetComponent<SceneContext>().Container.Resolve<Services.CharacterStateService>();
+            TouchScreen.Tap(Display.Find("UiRoot/Screen Canvas/HudDefault/LeaderBoard"));
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(board + "/_requirementsView/_questName") == "First steps", 5), "the requirements did not show");
+            Assert.NotNull(FirstStart.Text(board + "/_requirementsView/_questButton"));
+            TouchScreen.Tap(Display.Find(board + "/_closeButton"));
+
+            // The wardrobe opened does one stage; the other's go button takes the player to the office.
+            TouchScreen.Tap(Display.Find("UiRoot/Screen Canvas/HudDefault/ClothesEdit"));
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text("UiRoot/Popup Canvas/Wardrobe/OnCancelButtonPresed") != null, 5), "the wardrobe did not open");
+            TouchScreen.Tap(Display.Find("UiRoot/Popup Canvas/Wardrobe/OnCancelButtonPresed"));
+            StartTests.OpenTheFirstQuest();
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(quest + "/StageSlot1/StageView/_counterText") == "1/1", 5), "the opened wardrobe did not do its stage");
+            TouchScreen.Tap(Display.Find(quest + "/StageSlot0/StageView/_gotoButton"));
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text("UiRoot/Popup Canvas/NpcDialog/_messageUiTextLocalizerComponent") == "Hi there.", 10), "the visit did not finish the quest");
+            TouchScreen.Tap(Display.Find("UiRoot/Popup Canvas/NpcDialog/_firstButtonsContainer/ButtonView/OnButtonClicked"));
+            TouchScreen.Tap(Display.Find(quest + "/_collectRewardButton"));
+            TouchScreen.Tap(Display.Find("UiRoot/Popup Canvas/Quests/OnCloseButtonPressed"));
+
+            // Both boards now list the player, the group's by its points' tiers.
+            TouchScreen.Tap(Display.Find("UiRoot/Screen Canvas/HudDefault/LeaderBoard"));
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(board + "/_myPlayerView/_name") == me.CharacterStatsModel.Name, 5), "the global board did not list the player");
+            TouchScreen.Tap(Display.Find(board + "/OnGroupTabClick"));
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(board + "/_content/_rewardViewPrefab(Clone)/_points") == "100" && FirstStart.Text(board + "/_myPlayerView/_name") != null, 5), "the group board did not show");
+            TouchScreen.Tap(Display.Find(board + "/_closeButton"));
+
+            // The season ends: its result pays the player's two tiers, once.
+            new StartTests.OtherPlayer().Call("api/top/end_season");
+            TouchScreen.Tap(Display.Find("UiRoot/Screen Canvas/HudDefault/LeaderBoard"));
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(board + "/_leaderboardTotal/_getRewardButton") != null, 5), "the season's result did not show");
+            var paid = new[] { "_globalRewardSubView", "_groupRewardSubView" }
+                .Sum(view => int.Parse(FirstStart.Text(board + "/_leaderboardTotal/" + view + "/_itemsContainer/_itemViewPrefab(Clone)/_textMeshProText")));
+            var soft = me.CharacterStatsModel.Coins;
+            TouchScreen.Tap(Display.Find(board + "/_leaderboardTotal/_getRewardButton"));
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(board + "/_leaderboardTotal") == null && FirstStart.Text(board + "/_myPlayerView/_name") != null, 5), "the next season's board did not follow the reward");
+            Assert.True(EngineLoop.RunUntil(() => me.CharacterStatsModel.Coins == soft + paid, 5), "the tiers' coins were not paid");
+            TouchScreen.Tap(Display.Find(board + "/_closeButton"));
+            TouchScreen.Tap(Display.Find("UiRoot/Screen Canvas/HudDefault/LeaderBoard"));
+            Assert.False(EngineLoop.RunUntil(() => FirstStart.Text(board + "/_leaderboardTotal") != null, 3), "the season's reward was offered again");
+            TouchScreen.Tap(Display.Find(board + "/_closeButton"));
+        }
     }
 }

@@ -498,8 +498,12 @@ namespace Game.Tests
         {
             Assert.True(_start.ReachedHud);
             const string quest = "UiRoot/Popup Canvas/Quests/_questView";
-            TouchScreen.Tap(Display.Find("UiRoot/Screen Canvas/HudDefault/Quests"));
-            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(quest + "/StageSlot0/StageView/_skipButton") != null, 5), "the quest's stage did not show");
+            // The first quest's wardrobe stage is done by opening it; its office stage is left to be skipped.
+            TouchScreen.Tap(Display.Find("UiRoot/Screen Canvas/HudDefault/ClothesEdit"));
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text("UiRoot/Popup Canvas/Wardrobe/OnCancelButtonPresed") != null, 5), "the wardrobe did not open");
+            TouchScreen.Tap(Display.Find("UiRoot/Popup Canvas/Wardrobe/OnCancelButtonPresed"));
+            OpenTheFirstQuest();
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(quest + "/StageSlot1/StageView/_counterText") == "1/1", 5), "the opened wardrobe did not do its stage");
             var title = FirstStart.Text(quest + "/_titleTextLocalizerComponent");
             var soft = int.Parse(FirstStart.Text(FirstStart.SoftCurrency));
             var hard = int.Parse(FirstStart.Text(FirstStart.HardCurrency));
@@ -517,6 +521,17 @@ namespace Game.Tests
             Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(quest + "/_titleTextLocalizerComponent") != title, 5), "the collected quest stayed");
             Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(FirstStart.SoftCurrency) == (soft + 30).ToString(), 5), "the reward was not paid");
             TouchScreen.Tap(Display.Find("UiRoot/Popup Canvas/Quests/OnCloseButtonPressed"));
+        }
+
+        /// <summary>Opens the quests on the first quest, whatever place the quests' order gives it.</summary>
+        internal static void OpenTheFirstQuest()
+        {
+            TouchScreen.Tap(Display.Find("UiRoot/Screen Canvas/HudDefault/Quests"));
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text("UiRoot/Popup Canvas/Quests/_questSelector/_placeholder/QuestButtonView") != null, 5), "the quests did not open");
+            var first = Display.Find("UiRoot/Popup Canvas/Quests/_questSelector/_placeholder").GetComponentsInChildren<Ui.Quests.QuestButtonView>()
+                .Single(button => button.Value.QuestData.Def.QId == "first_steps");
+            if (first.Button.interactable) TouchScreen.Tap(first.Button.gameObject);
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text("UiRoot/Popup Canvas/Quests/_questView/_titleTextLocalizerComponent") == "First steps", 5), "the first quest was not shown");
         }
 
         [Fact]
@@ -1286,7 +1301,7 @@ namespace Game.Tests
                 .Where(path => FirstStart.Text(path + "/_headerTextLocalizerComponent")?.StartsWith(header) == true).Skip(nth - 1).FirstOrDefault();
 
         /// <summary>A second player, signed in over HTTP as the client signs in, to meet the player in its places.</summary>
-        private sealed class OtherPlayer
+        internal sealed class OtherPlayer
         {
             private static readonly System.Net.Http.HttpClient Http = new System.Net.Http.HttpClient { BaseAddress = new Uri("http://127.0.0.1:8081/") };
             private readonly string _publicId;
@@ -1427,20 +1442,6 @@ namespace Game.Tests
             Assert.True(EngineLoop.RunUntil(() => FirstStart.Text("UiRoot/Popup Canvas/Profile/_nameText") == "Nova", 5), "the profile did not show the new name");
             Assert.Null(FirstStart.Text("UiRoot/Popup Canvas/Profile/_changeNameButton"));
             TouchScreen.Tap(Display.Find("UiRoot/Popup Canvas/Profile/OnCloseButtonClick"));
-        }
-
-        [Fact]
-        public void TheLeaderboardShowsItsRequirementsAndNoSeasonResultWhileTheSeasonRuns()
-        {
-            Assert.True(_start.ReachedHud);
-            const string board = "UiRoot/Popup Canvas/Leaderboard";
-            TouchScreen.Tap(Display.Find("UiRoot/Screen Canvas/HudDefault/LeaderBoard"));
-            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(board + "/_requirementsView/_questName") == "First steps", 5), "the requirements did not show");
-            Assert.Equal("50", FirstStart.Text(board + "/_requirementsView/_minRating"));
-
-            // The season's result, with its reward, shows only once the season is over.
-            Assert.Null(FirstStart.Text(board + "/_leaderboardTotal"));
-            TouchScreen.Tap(Display.Find(board + "/_closeButton"));
         }
 
         [Fact]

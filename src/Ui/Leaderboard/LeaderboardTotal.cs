@@ -43,9 +43,9 @@ namespace Ui.Leaderboard {
                 // Rank is 1-based, so rank 1 uses colour index 0.
                 _globaPlaceImage.color = _sectionColor(globalPlayer.Rank - 1);
 
-                // Picks the highest-ranked tier whose Rank does not exceed the player's rank, e.g.
-                // tiers 1, 10, 50 with rank 12 give tier 10.
-                LeaderBoardRewardData globalReward = leaderBoardDataGlobal.LeaderBoardRewardsData.OrderByDescending(x => x.Rank).FirstOrDefault(x => x.Rank <= globalPlayer.Rank);
+                // Picks the tier whose table section lists the player: the first Rank at or below the
+                // player's rank, e.g. tiers 1, 10, 50 with rank 12 give tier 50.
+                LeaderBoardRewardData globalReward = leaderBoardDataGlobal.LeaderBoardRewardsData.OrderBy(x => x.Rank).FirstOrDefault(x => x.Rank >= globalPlayer.Rank);
                 if (globalReward==null) {
                     throw new Exception("something going wrong");
                 }
@@ -62,9 +62,9 @@ namespace Ui.Leaderboard {
                 // Sorted by MinPoints descending, so index 0 is the top group and the index shown
                 // is the group number minus one.
                 var groupRewards     = leaderBoardDataGroup.LeaderBoardRewardsData.OrderByDescending(x => x.MinPoints).ToList();
-                // First throws when nothing matches, so the null check after it never fires; the
-                // comparison is strict, so points equal to MinPoints fall to a lower tier.
-                var reward           = groupRewards.First(x => x.MinPoints < groupPlayer.Points);
+                // First throws when nothing matches, so the null check after it never fires; points
+                // equal to MinPoints are in that tier, as in the table.
+                var reward           = groupRewards.First(x => x.MinPoints <= groupPlayer.Points);
                 if (reward == null) {
                     throw new Exception("something going wrong");
                 }

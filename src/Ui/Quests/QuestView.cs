@@ -200,8 +200,6 @@ namespace Ui.Quests
     /// <param name="a">Не пригождается.</param>
     private void Redraw(Quest a)
     {
-      // Redraw creates new stage views each time it runs, so it relies on the caller to have
-      // cleared the previous ones.
       _titleTextLocalizerComponent.SetKey(_quest.QuestData.Def.Title);
 
       string loclKay;
@@ -263,10 +261,12 @@ namespace Ui.Quests
         throw new ArgumentOutOfRangeException("Not enought slots");
       }
 
+      // A redraw fired by DataChanged replaces the stage views drawn before.
+      _stageViews.ForEach(it => Destroy(it.gameObject));
+      _stageViews.Clear();
+
       for (int i = 0; i < _quest.Stages.Count; i++)
       {
-        // New stage views are created here on every redraw, including those fired by DataChanged,
-        // and added to the tracked list.
         var stageView = _stageViewFactory.Create(_quest.Stages[i]);
         stageView.transform.SetParent(_stageSlots[i].transform, false);
 
