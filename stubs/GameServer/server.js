@@ -94,7 +94,8 @@ function myState(c) {
         is_name_changed: c.is_name_changed, current_location: c.location,
         event_data: ev ? { eventId: ev.id, ownerId: ev.owner_id, softPrice: ev.create_price, joinPrice: ev.join_price } : null,
         actions: c.actions,
-        collections: items.collection.map(col => ({ collection_id: col.collection_id, reward: !!c.collections[col.collection_id], collected: isCollected(c, col) })),
+        // A set's reward taken, as the client reads "collected"; a set whose items are all owned is Full only once its last item comes in play.
+        collections: items.collection.map(col => ({ collection_id: col.collection_id, reward: !!c.collections[col.collection_id], collected: !!c.collections[col.collection_id] })),
         reward_limit: { refresh: 10, current_limit: 0, max: 100, updated_ts: now() }
     });
 }
@@ -125,6 +126,10 @@ function reward(c, r) {
         emit(c.cid, 'event:character:stats:update', { cid: c.cid, uid: c.uid, stats: { charisma: c.charisma } });
     }
     emit(c.cid, 'event:character:experience:update', { cid: c.cid, uid: c.uid, experience: c.experience, progress: c.experience % 100, next_lvl_exp: c.level * 100 });
+    (r.items || []).forEach(it => {
+        addItem(c, it.type, it.item_id, it.pattern_id, 1);
+        emit(c.cid, 'event:character:item:add', { item: { type: it.type, item_id: it.item_id, pattern_id: it.pattern_id, amount: 1 } });
+    });
     if (r.money) {
         c.soft += r.money.soft_currency || 0;
         c.hard += r.money.hard_currency || 0;

@@ -105,8 +105,16 @@ namespace Game.Tests
             TouchScreen.Tap(Display.Find(collection + "/_obtainFullCollectionForRecyclateButton"));
             Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(collection + "/_collectRewardButton") != null && FirstStart.Text(recyclate) == (held + 40).ToString(), 5), "the starter set was not bought whole");
 
-            // The colours set's red shirt, from its item: the ways to get it ask for a second press before its 30 go.
+            // The home set's oak table came in the first box: the set pays its bucks and the blue sofa.
             TouchScreen.Tap(Display.Find(collection + "/OnNextCollectionButtonClick"));
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(collection + "/_collectionNameTextMeshProLocalizerComponent") == "Home set" && FirstStart.Text(collection + "/_collectRewardButton") != null, 5), "the home set filled from a box did not offer its reward");
+            var hard = int.Parse(FirstStart.Text(FirstStart.HardCurrency));
+            var blueSofa = GameObject.Find("SceneContext").GetComponent<SceneContext>().Container.Resolve<Services.Inventory.ItemInventoryService>()
+                .GetItem(Services.StuffObtainigService.ItemType.Object, new System.Collections.Generic.KeyValuePair<string, string>("sofa", "blue"));
+            TouchScreen.Tap(Display.Find(collection + "/_collectRewardButton"));
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(FirstStart.HardCurrency) == (hard + 5).ToString() && blueSofa.Obtained.Value == 1, 5), "the home set's reward was not paid");
+
+            // The colours set's red shirt, from its item: the ways to get it ask for a second press before its 30 go.
             TouchScreen.Tap(Display.Find(collection + "/OnNextCollectionButtonClick"));
             Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(collection + "/_rewardSubView/_itemsContainer/_itemViewPrefab(Clone)/_textMeshProText") == "20", 5), "the colours collection did not show");
             TouchScreen.Tap(Display.Find(collection + "/_obtainSelectedItemButton"));

@@ -650,6 +650,14 @@ namespace Game.Tests
             TouchScreen.Tap(Display.Find(interior + "/_fromStockButton"));
             Assert.True(EngineLoop.RunUntil(() => FirstStart.Text("UiRoot/Popup Canvas/ContextMessages/Neutral(Clone)") == "None left in stock.", 5), "no out-of-stock notice");
 
+            // The blue sofa is the home set's reward, and its ways to get it say so.
+            const string content = "UiRoot/Popup Canvas/GetContent";
+            TouchScreen.Tap(Display.Find(interior + "/_itemPatternSelector/_placeholder/ItemPatternButton#2/Button"));
+            TouchScreen.Tap(Display.Find(interior + "/_obtainButton"));
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(content + "/_nameText") == "Sofa" && FirstStart.Text(content + "/_obtainersContainer/ForCollection") != null, 5), "the sofa's ways to get it did not list the collection");
+            TouchScreen.Tap(Display.Find(content + "/_closeButton"));
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(content) == null, 5), "the ways to get the sofa stayed open");
+
             // A floor replaces the one laid, and the panel closes.
             TouchScreen.Tap(Display.Find(interior + "/_categorySelector/_placeholder/CategorySelectorButtonView#2/Button"));
             TouchScreen.Tap(Display.Find(interior + "/_cardsScrollView/m_Content/InteriorItemView"));
@@ -1015,27 +1023,41 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TheCollectionsListFindsACollectionByNameFiltersOutTheCompletedAndSortsByPiecesCollected()
+        public void TheCollectionsListFindsACollectionByNameFiltersByPiecesCollectedAndSortsByThem()
         {
             Assert.True(_start.ReachedHud);
             const string list = "UiRoot/Popup Canvas/CollectionsList";
             const string first = list + "/_scrollerDelegate/scroller/cellViewCellsPrefab/CollectionItemView0/NameText";
+            var main = GameObject.Find("SceneContext").GetComponent<SceneContext>().Container;
+            var localization = main.Resolve<Services.Localization.ILocalizationService>();
+            var byName = main.Resolve<Services.CollectionsService.CollectionsService>().Collections.ToDictionary(c => localization.Translate(c.NameI18N));
+            Services.CollectionsService.Collection[] Listed() => Display.Find(list + "/_scrollerDelegate/scroller").GetComponentsInChildren<TMPro.TMP_Text>()
+                .Where(text => text.name == "NameText").Select(text => byName[text.text]).ToArray();
+            // The clothes' section, which comes first and so is always in view.
+            string Clothes(IEnumerable<Services.CollectionsService.Collection> collections) =>
+                string.Join(", ", collections.Where(c => c.CollectionDefinition.CollectionType == "clothes").Select(c => c.NameI18N).OrderBy(n => n));
+            // Within a kind's section, each set has no more (or, decreasing, no fewer) pieces than the next.
+            bool SortedBy(int sign) => Listed().Zip(Listed().Skip(1)).All(pair => pair.First.CollectionDefinition.CollectionType != pair.Second.CollectionDefinition.CollectionType
+                || sign * pair.First.ItemsCollected.Value.CompareTo(pair.Second.ItemsCollected.Value) <= 0);
+
             TouchScreen.Tap(Display.Find("UiRoot/Screen Canvas/HudDefault/Collections"));
             Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(first) == "Starter set", 5), "the list did not show the starter collection first");
             Display.Type(list + "/_searchInputField Home");
-            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(first) == "Home set", 5), "the search did not find the home collection");
-            // The home set's reward was taken at the start: it is completed, and the uncompleted filter leaves it out.
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(first) == "Home set" && Listed().Length == 1, 5), "the search did not find the home collection alone");
+
+            // A set is completed by its pieces: no set starts with all of them, and a set filled in play moves across.
+            TouchScreen.Tap(Display.Find(list + "/_filterMenu/Completed"));
+            Assert.True(EngineLoop.RunUntil(() => Clothes(Listed()) == Clothes(byName.Values.Where(c => c.ItemsCollected.Value == c.ItemsCount)), 5), "the completed filter did not keep the sets with every piece");
             TouchScreen.Tap(Display.Find(list + "/_filterMenu/Uncompleted"));
-            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(first) != "Home set", 5), "the uncompleted filter kept the completed collection");
-            // The list closes with a collection it opened.
+            Assert.True(EngineLoop.RunUntil(() => Clothes(Listed()) == Clothes(byName.Values.Where(c => c.ItemsCollected.Value < c.ItemsCount)), 5), "the uncompleted filter did not keep the sets short of a piece");
             TouchScreen.Tap(Display.Find(list + "/_filterMenu/All"));
-            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(first) != null, 5), "the list did not come back whole");
-            // Sorted by the pieces collected: the colours set, whose red shirt the player lacks, comes first with the increase and after the starter set with the decrease.
-            const string second = list + "/_scrollerDelegate/scroller/cellViewCellsPrefab/CollectionItemView1/NameText";
+            Assert.True(EngineLoop.RunUntil(() => Clothes(Listed()) == Clothes(byName.Values), 5), "the list did not come back whole");
             TouchScreen.Tap(Display.Find(list + "/_filterMenu/Increase"));
-            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(first) == "Colours set" && FirstStart.Text(second) == "Starter set", 5), "the increase did not put the fewest collected first");
+            Assert.True(EngineLoop.RunUntil(() => SortedBy(1), 5), "the increase did not put the fewest collected first");
             TouchScreen.Tap(Display.Find(list + "/_filterMenu/Decrease"));
-            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(first) == "Starter set" && FirstStart.Text(second) == "Colours set", 5), "the decrease did not put the most collected first");
+            Assert.True(EngineLoop.RunUntil(() => SortedBy(-1), 5), "the decrease did not put the most collected first");
+
+            // The list closes with a collection it opened.
             TouchScreen.Tap(Display.Find(list + "/_scrollerDelegate/scroller/cellViewCellsPrefab/CollectionItemView0"));
             Assert.True(EngineLoop.RunUntil(() => FirstStart.Text("UiRoot/Popup Canvas/Collection/OnCloseButtonClick") != null, 5), "the collection did not open");
             TouchScreen.Tap(Display.Find("UiRoot/Popup Canvas/Collection/OnCloseButtonClick"));
