@@ -957,6 +957,13 @@ namespace Game.Tests
             var other = new OtherPlayer();
             other.Call("api/events/join", ("id", manager.CurrentEvent.id.ToString()));
             Assert.True(EngineLoop.RunUntil(() => manager.CurrentEvent.PlayersCount == 2, 5), "the joining player was not counted");
+            // Two messages from a guest do the daily quest's reading stage.
+            var reading = GameObject.Find("SceneContext").GetComponent<SceneContext>().Container.Resolve<Services.Quests.QuestsManager>().Quests
+                .Single(quest => quest.QuestData.Def.QId == "daily_chat").Stages.Single();
+            var me = GameObject.Find("SceneContext").GetComponent<SceneContext>().Container.Resolve<Services.CharacterStateService>().CharacterId.ToString();
+            other.Call("ajax/send_message", ("rcid", me), ("text", "Hi"));
+            other.Call("ajax/send_message", ("rcid", me), ("text", "Welcome"));
+            Assert.True(EngineLoop.RunUntil(() => reading.StageData.Status == Services.Quests.SocketEventsData.Status.Success, 5), "the guest's messages read did not do the stage");
             other.Call("api/events/leave");
             Assert.True(EngineLoop.RunUntil(() => manager.CurrentEvent.PlayersCount == 1, 5), "the leaving player was not counted");
             Assert.Equal("Big party", LeaveCurrentEvent(locations));
