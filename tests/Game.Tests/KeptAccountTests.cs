@@ -149,6 +149,8 @@ namespace Game.Tests
             Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(quest + "/StageSlot1/StageView/_counterText") == "1/1", 5), "the opened wardrobe did not do its stage");
             TouchScreen.Tap(Display.Find(quest + "/StageSlot0/StageView/_gotoButton"));
             Assert.True(EngineLoop.RunUntil(() => FirstStart.Text("UiRoot/Popup Canvas/NpcDialog/_messageUiTextLocalizerComponent") == "Hi there.", 10), "the visit did not finish the quest");
+            // The open quest was drawn again as its stage changed, with one view a stage.
+            Assert.Single(Display.Find(quest + "/StageSlot0").GetComponentsInChildren<Ui.Quests.StageView>());
             TouchScreen.Tap(Display.Find("UiRoot/Popup Canvas/NpcDialog/_firstButtonsContainer/ButtonView/OnButtonClicked"));
             TouchScreen.Tap(Display.Find(quest + "/_collectRewardButton"));
             TouchScreen.Tap(Display.Find("UiRoot/Popup Canvas/Quests/OnCloseButtonPressed"));
