@@ -286,7 +286,7 @@ function advanceStage(c, q, s, amount) {
 
 // ---- leaderboard ---------------------------------------------------------------------------
 // A season lasts season_days. A player who meets the requirements (dance rating and quest) is in its boards,
-// ranked by rating (its group is the ten ranks about it), and at its end keeps both boards as they stood until the
+// ranked by rating (its group is its ten of the ranks: 1-10, 11-20...), and at its end keeps both boards as they stood until the
 // reward of its tiers is taken.
 const board = world.leaderboard;
 let seasonEnd = now() + board.season_days * 86400;
