@@ -1044,7 +1044,7 @@ namespace Game.Tests
             string Clothes(IEnumerable<Services.CollectionsService.Collection> collections) =>
                 string.Join(", ", collections.Where(c => c.CollectionDefinition.CollectionType == "clothes").Select(c => c.NameI18N).OrderBy(n => n));
             // Within a kind's section, each set has no more (or, decreasing, no fewer) pieces than the next.
-            bool SortedBy(int sign) => Listed().Zip(Listed().Skip(1)).All(pair => pair.First.CollectionDefinition.CollectionType != pair.Second.CollectionDefinition.CollectionType
+            bool SortedBy(int sign) => Listed() is var listed && listed.Zip(listed.Skip(1)).All(pair => pair.First.CollectionDefinition.CollectionType != pair.Second.CollectionDefinition.CollectionType
                 || sign * pair.First.ItemsCollected.Value.CompareTo(pair.Second.ItemsCollected.Value) <= 0);
 
             TouchScreen.Tap(Display.Find("UiRoot/Screen Canvas/HudDefault/Collections"));
