@@ -1240,6 +1240,16 @@ namespace Game.Tests
             // The visitor steps away from the door, where the player stands.
             other.Call("api/location/multiplayer/move", ("coords[x]", "4"), ("coords[y]", "1"));
             Assert.True(EngineLoop.RunUntil(() => main.Resolve<Map.MapModel>().GetCharacterById(other.Cid).TargetGridPosition.Value == new Vector2Int(4, 1), 5), "the visitor did not step away");
+            // The player goes to the club and home again, placed at the door with the visitor where it stepped.
+            var locations = main.Resolve<Services.Location.LocationService>();
+            void GoToTheClubAndHome()
+            {
+                TouchScreen.Tap(Display.Find("UiRoot/Screen Canvas/HudDefault/Club"));
+                Assert.True(EngineLoop.RunUntil(() => locations.CurrentLocationSpecifier.Type == "club" && !locations.IsLoading, 10), "the club did not load");
+                TouchScreen.Tap(Display.Find("UiRoot/Screen Canvas/HudDefault/Home"));
+                Assert.True(EngineLoop.RunUntil(() => locations.CurrentLocationSpecifier.Type == "home" && !locations.IsLoading && Display.TryFind(avatar, out _), 10), "the player did not get home to the visitor");
+            }
+            GoToTheClubAndHome();
             var started = new List<(int, int)>();
             main.Resolve<Services.CharactersInteractions.InteractionsHandlingService>().InteractionStarted += interaction => started.Add((interaction.InitiatorId, interaction.AcceptorId));
             var asked = new List<int>();
@@ -1258,6 +1268,18 @@ namespace Game.Tests
             Assert.True(EngineLoop.RunUntil(() => Notification("Said yes") != null && started.Contains((me, other.Cid)), 10), "the accepted hug did not start");
             Assert.True(EngineLoop.RunUntil(() => stats.Coins == coins - 10, 5), "the hug was not paid");
             Assert.Null(Notification("Waiting for an answer"));
+
+            // The same trip again, and the player asks once more: it walks to the same cell beside the visitor.
+            EngineLoop.RunFor(2);
+            GoToTheClubAndHome();
+            TouchScreen.Tap(Display.Find(avatar));
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(menu + "#4/MenuButtonView/OnClick") != null, 5), "the other player's menu did not open again");
+            TouchScreen.Tap(Display.Find(menu + "#4/MenuButtonView/OnClick"));
+            TouchScreen.Tap(Display.Find(menu + "/MenuButtonView/OnClick"));
+            Assert.True(EngineLoop.RunUntil(() => asked.Count == 2, 5), "the second request was not made");
+            other.Call("api/interactions/reply", ("request_id", asked.Last().ToString()), ("reply", "1"));
+            Assert.True(EngineLoop.RunUntil(() => started.Count(pair => pair == (me, other.Cid)) == 2, 10), "the hug after the return did not start");
+            TouchScreen.Drag(Display.Find(Notification("Said yes")), new Vector2(-150, 0));
 
             // The visitor asks once the first hug's animation, a second long here, has let them move again; the player accepts from the notification.
             EngineLoop.RunFor(2);
