@@ -36,7 +36,8 @@ namespace Player
 
             while (!EngineLoop.QuitRequested)
             {
-                EngineLoop.RunFrame();
+                // In the background the game runs no frames, as on a phone.
+                if (!_inBackground) EngineLoop.RunFrame();
                 while (!EngineLoop.QuitRequested && lines.TryTake(out var line))
                 {
                     if (!Execute(line)) return 0;
@@ -55,6 +56,8 @@ namespace Player
             SceneManager.LoadSceneNow(scene);
         }
 
+        private static bool _inBackground;
+
         /// <summary>Runs one typed command; false when it asks to quit.</summary>
         public static bool Execute(string line)
         {
@@ -70,7 +73,17 @@ namespace Player
                         Application.Quit();
                         return false;
                     case "wait":
-                        EngineLoop.RunFor(float.Parse(rest, CultureInfo.InvariantCulture));
+                        if (_inBackground) Thread.Sleep(TimeSpan.FromSeconds(float.Parse(rest, CultureInfo.InvariantCulture)));
+                        else EngineLoop.RunFor(float.Parse(rest, CultureInfo.InvariantCulture));
+                        return true;
+                    case "pause":
+                        // The phone sends the game to the background, and brings it back.
+                        _inBackground = true;
+                        EngineLoop.Pause(true);
+                        return true;
+                    case "resume":
+                        _inBackground = false;
+                        EngineLoop.Pause(false);
                         return true;
                     case "screen":
                         Console.Out.Write(Display.Describe());

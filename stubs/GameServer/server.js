@@ -593,6 +593,8 @@ const api = {
             visibility: f.visibility, join_price: Math.ceil(soft / 2), start_count: 2, create_price: soft, participants: [{ cid: c.cid, join_ts: now() }] };
         events.push(ev);
         c.event_id = ev.id;
+        // The owner is put in the event's place, where its client shows it next; the players there hear it enter.
+        moveTo(c, location(ev.loc_type, ev.loc_id));
         // The owner's client counts the owner in itself when it hears of its new event; the others are told of the owner.
         sockets.forEach((_, cid) => emit(cid, 'event:event:create', Object.assign(eventAnswer(ev), cid === c.cid ? { players: 0 } : {})));
         return { ok: true };
@@ -605,12 +607,15 @@ const api = {
             ev.participants.push({ cid: c.cid, join_ts: now() });
             c.event_id = ev.id;
         }
+        moveTo(c, location(ev.loc_type, ev.loc_id));
         // Every client counts the players of each event it lists.
         sockets.forEach((_, cid) => emit(cid, 'event:event:join', { eventId: ev.id, character: characterInfo(c) }));
         return { ok: true };
     },
     'api/events/leave': (f, a, c) => {
         leaveEvent(c, events.find(e => e.id === c.event_id) || refuse(400, 'not in an event'));
+        // The client shows the home next.
+        moveTo(c, location('home', c.cid));
         return { ok: true };
     },
 
@@ -814,6 +819,11 @@ setInterval(() => events.filter(e => e.is_active && e.end_ts <= now()).forEach(e
     sockets.forEach((_, cid) => emit(cid, 'event:event:end', { eventId: ev.id, end_ts: ev.end_ts, uid: 0, cid: ev.owner_id }));
     ev.participants.map(p => characters.get(p.cid)).forEach(c => {
         c.event_id = null;
+        // Those still in its place are sent home.
+        if (c.location.type === ev.loc_type && c.location.instance_id === ev.loc_id) {
+            moveTo(c, location('home', c.cid));
+            emit(c.cid, 'event:location:character:kicked', { type: 'home', instance_id: c.cid, cid: c.cid });
+        }
         emit(c.cid, 'event:character:event:reward', world.event_reward);
         reward(c, world.event_reward);
     });

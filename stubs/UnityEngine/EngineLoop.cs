@@ -81,9 +81,11 @@ namespace UnityEngine
             RunUntil(() => Time.time >= end, seconds + 60f);
         }
 
-        /// <summary>Tells every running behaviour that the application paused or resumed.</summary>
+        /// <summary>Tells every running behaviour that the application paused or resumed. The game's clock
+        /// goes on from where it paused, as Unity caps the first frame's delta after a pause.</summary>
         public static void Pause(bool paused)
         {
+            if (!paused) _lastRealTime = Clock.Elapsed.TotalSeconds;
             foreach (var b in Snapshot()) if (b._gameObject != null && b._gameObject.IsLive) SendMessage(b, "OnApplicationPause", paused);
         }
 

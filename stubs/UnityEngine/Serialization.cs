@@ -147,9 +147,11 @@ namespace UnityEngine
 
         /// <summary>A button on the object that calls the component's method, as an inspector's OnClick entry does
         /// (its OnEndEdit entry on an input field, its OnValueChanged entry on a toggle or a slider, or with
-        /// onRelease an EventTrigger's PointerUp entry).</summary>
+        /// onRelease an EventTrigger's PointerUp entry). A button the naming rule made for that handler goes.</summary>
         public static void WireHandler(Component component, string method, GameObject button, bool onRelease = false, int argument = 0)
         {
+            var made = component.transform.Find(method);
+            if (made != null && made.gameObject._placeholder && made.gameObject != button) Object.Destroy(made.gameObject);
             if (onRelease)
             {
                 var release = button.AddComponent<InspectorReleaseCall>();

@@ -698,9 +698,9 @@ namespace Game.Tests
             Assert.NotNull(FirstStart.Text(reward + "#2/_rewardSubView/_itemsContainer/_itemViewPrefab(Clone)/_textMeshProText"));
             TouchScreen.Tap(Display.Find(reward + "#2/OnCloseButtonClick"));
             TouchScreen.Tap(Display.Find(reward + "/OnCloseButtonClick"));
+            // The event's end sent the player home from its place.
             var locations = GameObject.Find("SceneContext").GetComponent<SceneContext>().Container.Resolve<Services.Location.LocationService>();
-            TouchScreen.Tap(Display.Find("UiRoot/Screen Canvas/HudDefault/Home"));
-            Assert.True(EngineLoop.RunUntil(() => locations.CurrentLocationSpecifier.Type == "home" && !locations.IsLoading, 10), "the player did not get home");
+            Assert.True(EngineLoop.RunUntil(() => locations.CurrentLocationSpecifier.Type == "home" && !locations.IsLoading, 10), "the player was not sent home");
         }
 
         [Fact]
@@ -957,6 +957,9 @@ namespace Game.Tests
             var other = new OtherPlayer();
             other.Call("api/events/join", ("id", manager.CurrentEvent.id.ToString()));
             Assert.True(EngineLoop.RunUntil(() => manager.CurrentEvent.PlayersCount == 2, 5), "the joining player was not counted");
+            // The joining player enters the event's place, and leaves it as it leaves the event.
+            var avatar = "MapView/Avatar View (" + other.Cid + ")";
+            Assert.True(EngineLoop.RunUntil(() => Display.TryFind(avatar, out _), 5), "the joining player did not show in the event's place");
             // Two messages from a guest do the daily quest's reading stage.
             var reading = GameObject.Find("SceneContext").GetComponent<SceneContext>().Container.Resolve<Services.Quests.QuestsManager>().Quests
                 .Single(quest => quest.QuestData.Def.QId == "daily_chat").Stages.Single();
@@ -966,6 +969,7 @@ namespace Game.Tests
             Assert.True(EngineLoop.RunUntil(() => reading.StageData.Status == Services.Quests.SocketEventsData.Status.Success, 5), "the guest's messages read did not do the stage");
             other.Call("api/events/leave");
             Assert.True(EngineLoop.RunUntil(() => manager.CurrentEvent.PlayersCount == 1, 5), "the leaving player was not counted");
+            Assert.True(EngineLoop.RunUntil(() => !Display.TryFind(avatar, out _), 5), "the leaving player stayed in the event's place");
             Assert.Equal("Big party", LeaveCurrentEvent(locations));
         }
 
@@ -1006,6 +1010,24 @@ namespace Game.Tests
             UnityEngine.Debug.Log("a line for the session's log");
             var logs = Directory.GetFiles(Path.Combine(Application.persistentDataPath, "logs"));
             Assert.Contains(logs, log => File.ReadAllText(log).Contains("a line for the session's log"));
+        }
+
+        [Fact]
+        public void TheEventLogSendsItsWaitingPackWhenTheGameComesBackFromTheBackground()
+        {
+            Assert.True(_start.ReachedHud);
+            // A first return sends what waited before, so the next pack holds a few events only.
+            Program.Execute("pause");
+            Program.Execute("resume");
+            EngineLoop.RunFor(1);
+            var task = "return_" + Guid.NewGuid().ToString("N");
+            ProjectContext.Instance.Container.Resolve<Services.GrafanaService>().LogInitQueueTaskStarted(task);
+            Program.Execute("pause");
+            System.Threading.Thread.Sleep(500);
+            Assert.DoesNotContain(task, CollectedSinceStart());
+            // Back from the background, it is sent before any frame runs, so before the logger's own timer.
+            Program.Execute("resume");
+            Assert.True(System.Threading.SpinWait.SpinUntil(() => CollectedSinceStart().Contains(task), 5000), "the waiting pack was not sent on return");
         }
 
         [Fact]
@@ -1403,27 +1425,29 @@ namespace Game.Tests
             Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(department + "/_buttonText") == "Start", 5), "the department did not offer to start its task");
             var soft = int.Parse(FirstStart.Text(FirstStart.SoftCurrency));
             var hard = int.Parse(FirstStart.Text(FirstStart.HardCurrency));
+            // The button the inspector wired is the only one for its handler.
+            Assert.False(Display.TryFind(department + "/OnMainButtonClicked", out _));
 
-            TouchScreen.Tap(Display.Find(department + "/OnMainButtonClicked"));
+            TouchScreen.Tap(Display.Find(department + "/_button"));
             Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(department + "/_buttonText") == "Boost", 5), "the task did not start");
             // A boost costs bucks, and asks for a second press first.
-            TouchScreen.Tap(Display.Find(department + "/OnMainButtonClicked"));
+            TouchScreen.Tap(Display.Find(department + "/_button"));
             Assert.Equal(hard.ToString(), FirstStart.Text(FirstStart.HardCurrency));
-            TouchScreen.Tap(Display.Find(department + "/OnMainButtonClicked"));
+            TouchScreen.Tap(Display.Find(department + "/_button"));
             Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(department + "/_buttonText") == "Collect", 5), "the boost did not finish the task");
             Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(FirstStart.HardCurrency) == (hard - 1).ToString(), 5), "the boost was not charged");
 
-            TouchScreen.Tap(Display.Find(department + "/OnMainButtonClicked"));
+            TouchScreen.Tap(Display.Find(department + "/_button"));
             Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(FirstStart.SoftCurrency) == (soft + 10).ToString(), 5), "the task's reward was not paid");
 
             // The collected task starts again; its second collection grows the department, whose reward shows.
             Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(department + "/_buttonText") == "Start", 5), "the collected task was not offered again");
-            TouchScreen.Tap(Display.Find(department + "/OnMainButtonClicked"));
+            TouchScreen.Tap(Display.Find(department + "/_button"));
             Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(department + "/_buttonText") == "Boost", 5), "the task did not start again");
-            TouchScreen.Tap(Display.Find(department + "/OnMainButtonClicked"));
-            TouchScreen.Tap(Display.Find(department + "/OnMainButtonClicked"));
+            TouchScreen.Tap(Display.Find(department + "/_button"));
+            TouchScreen.Tap(Display.Find(department + "/_button"));
             Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(department + "/_buttonText") == "Collect", 5), "the second boost did not finish the task");
-            TouchScreen.Tap(Display.Find(department + "/OnMainButtonClicked"));
+            TouchScreen.Tap(Display.Find(department + "/_button"));
             // It shows beside any level the player reached with it; all of them are closed.
             const string reward = "UiRoot/Popup Canvas/Reward";
             Assert.True(EngineLoop.RunUntil(() => Enumerable.Range(1, 3).Any(n => FirstStart.Text(reward + (n == 1 ? "" : "#" + n) + "/_congratulationTextLocalizerComponent") == "The department grew."), 5),

@@ -145,8 +145,8 @@ namespace Services.Location
 			// The own character is placed at the respawn point, which becomes its walk target, and
 			// added before any other character.
 			_characterStateService.MyCharacterViewModel.SetPosition(data.Location.respawn.x, data.Location.respawn.y, 0f);
-			_characterStateService.MyCharacterViewModel.TargetGridPosition.Value = new Vector2Int(data.Location.respawn.x, data.Location.respawn.y);
 			_mapModel.AddCharacter(_characterStateService.MyCharacterViewModel);
+			_characterStateService.MyCharacterViewModel.TargetGridPosition.Value = new Vector2Int(data.Location.respawn.x, data.Location.respawn.y);
 
 			// Trim is turned off while the target is set and turned on again afterwards.
 			_camera.Trim = false;
