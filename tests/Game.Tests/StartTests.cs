@@ -573,7 +573,9 @@ namespace Game.Tests
             TouchScreen.Tap(Display.Find(wardrobe + "/_itemPatternSelector/_placeholder/ItemPatternButton#2/Button"));
             TouchScreen.Tap(Display.Find(wardrobe + "/_obtainButton"));
             Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(content + "/_nameText") == "Basic shirt", 5), "the ways to get the shirt did not show");
-            Assert.NotNull(FirstStart.Text(content + "/_obtainersContainer/FromBundle"));
+            // Each way reads as its button says, the purchase with its price.
+            Assert.Equal("Buy for 30 recyclate", FirstStart.Text(content + "/_obtainersContainer/BuyForResources/_textTextMeshProLocalizerComponent"));
+            Assert.Equal("Open a box", FirstStart.Text(content + "/_obtainersContainer/FromBundle/_textTextMeshProLocalizerComponent"));
             TouchScreen.Tap(Display.Find(content + "/_obtainersContainer/BuyForResources/OnButtonClicked"));
             Assert.True(EngineLoop.RunUntil(() => FirstStart.Text("UiRoot/Popup Canvas/ContextMessages/Neutral(Clone)") == "Not enough recyclate.", 5), "no notice for wanting recyclate");
             // After the refusal the window takes another choice: the shop's boxes, and once the shop is closed the window goes too.
