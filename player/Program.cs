@@ -73,8 +73,9 @@ namespace Player
                         Application.Quit();
                         return false;
                     case "wait":
-                        if (_inBackground) Thread.Sleep(TimeSpan.FromSeconds(float.Parse(rest, CultureInfo.InvariantCulture)));
-                        else EngineLoop.RunFor(float.Parse(rest, CultureInfo.InvariantCulture));
+                        var seconds = float.Parse(rest, CultureInfo.InvariantCulture);
+                        if (_inBackground) Thread.Sleep(TimeSpan.FromSeconds(seconds));
+                        else EngineLoop.RunFor(seconds);
                         return true;
                     case "pause":
                         // The phone sends the game to the background, and brings it back.

@@ -153,6 +153,9 @@ namespace Game.Tests
             Assert.Single(Display.Find(quest + "/StageSlot0").GetComponentsInChildren<Ui.Quests.StageView>());
             TouchScreen.Tap(Display.Find("UiRoot/Popup Canvas/NpcDialog/_firstButtonsContainer/ButtonView/OnButtonClicked"));
             TouchScreen.Tap(Display.Find(quest + "/_collectRewardButton"));
+            // The board is asked for once the server has the quest done.
+            var quests = GameObject.Find("SceneContext").GetComponent<SceneContext>().Container.Resolve<Services.Quests.QuestsManager>();
+            Assert.True(EngineLoop.RunUntil(() => quests.Quests.All(held => held.QuestData.Def.QId != "first_steps"), 5), "the quest's reward was not taken");
             TouchScreen.Tap(Display.Find("UiRoot/Popup Canvas/Quests/OnCloseButtonPressed"));
 
             // Both boards now list the player, the group's by its points' tiers.

@@ -1283,10 +1283,14 @@ namespace Game.Tests
             var stats = main.Resolve<Services.CharacterStateService>().CharacterStatsModel;
             var coins = stats.Coins;
             var menu = avatar + "/MenuCanvas(Clone)/OthersCharacterMenuView/_buttonsContainer/_actionButtonContainerPrefab(Clone)";
-            TouchScreen.Tap(Display.Find(avatar));
-            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(menu + "#4/MenuButtonView/OnClick") != null, 5), "the other player's menu did not open");
-            TouchScreen.Tap(Display.Find(menu + "#4/MenuButtonView/OnClick"));
-            TouchScreen.Tap(Display.Find(menu + "/MenuButtonView/OnClick"));
+            void AskForAHug()
+            {
+                TouchScreen.Tap(Display.Find(avatar));
+                Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(menu + "#4/MenuButtonView/OnClick") != null, 5), "the other player's menu did not open");
+                TouchScreen.Tap(Display.Find(menu + "#4/MenuButtonView/OnClick"));
+                TouchScreen.Tap(Display.Find(menu + "/MenuButtonView/OnClick"));
+            }
+            AskForAHug();
             Assert.True(EngineLoop.RunUntil(() => Notification("Waiting for an answer") != null, 5), "the player's request did not wait for an answer");
             other.Call("api/interactions/reply", ("request_id", asked.Single().ToString()), ("reply", "1"));
             Assert.True(EngineLoop.RunUntil(() => Notification("Said yes") != null && started.Contains((me, other.Cid)), 10), "the accepted hug did not start");
@@ -1296,10 +1300,7 @@ namespace Game.Tests
             // The same trip again, and the player asks once more: it walks to the same cell beside the visitor.
             EngineLoop.RunFor(2);
             GoToTheClubAndHome();
-            TouchScreen.Tap(Display.Find(avatar));
-            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(menu + "#4/MenuButtonView/OnClick") != null, 5), "the other player's menu did not open again");
-            TouchScreen.Tap(Display.Find(menu + "#4/MenuButtonView/OnClick"));
-            TouchScreen.Tap(Display.Find(menu + "/MenuButtonView/OnClick"));
+            AskForAHug();
             Assert.True(EngineLoop.RunUntil(() => asked.Count == 2, 5), "the second request was not made");
             other.Call("api/interactions/reply", ("request_id", asked.Last().ToString()), ("reply", "1"));
             Assert.True(EngineLoop.RunUntil(() => started.Count(pair => pair == (me, other.Cid)) == 2, 10), "the hug after the return did not start");

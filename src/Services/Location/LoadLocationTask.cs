@@ -142,10 +142,11 @@ namespace Services.Location
 			_obstacleMapModel.SetSize(data.Location.grid_size_x, data.Location.grid_size_y);
 			_obstacleMapModel.SpawnPoint = new Vector2Int(data.Location.respawn.x, data.Location.respawn.y);
 
-			// The own character is placed at the respawn point, which becomes its walk target, and
-			// added before any other character.
+			// The own character is placed at the respawn point and added before any other
+			// character.
 			_characterStateService.MyCharacterViewModel.SetPosition(data.Location.respawn.x, data.Location.respawn.y, 0f);
 			_mapModel.AddCharacter(_characterStateService.MyCharacterViewModel);
+			// The respawn cell becomes its walk target, so a walk to its last target is not dropped.
 			_characterStateService.MyCharacterViewModel.TargetGridPosition.Value = new Vector2Int(data.Location.respawn.x, data.Location.respawn.y);
 
 			// Trim is turned off while the target is set and turned on again afterwards.
