@@ -1261,10 +1261,7 @@ namespace Game.Tests
             other.Call("api/location/multiplayer/visit", ("locType", "home"), ("locId", "-1"));
             Assert.True(EngineLoop.RunUntil(() => !Display.TryFind(avatar, out _), 5), "the visitor did not leave");
             other.VisitHomeOf(me);
-            // The visitor steps away from the door, where the player stands.
-            other.Call("api/location/multiplayer/move", ("coords[x]", "4"), ("coords[y]", "1"));
-            Assert.True(EngineLoop.RunUntil(() => main.Resolve<Map.MapModel>().GetCharacterById(other.Cid).TargetGridPosition.Value == new Vector2Int(4, 1), 5), "the visitor did not step away");
-            // The player goes to the club and home again, placed at the door with the visitor where it stepped.
+            // The player goes to the club and home again, placed at the door beside the visitor, so the cell it walks to must be one on the map.
             var locations = main.Resolve<Services.Location.LocationService>();
             void GoToTheClubAndHome()
             {

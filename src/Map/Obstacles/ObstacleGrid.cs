@@ -44,8 +44,11 @@ namespace Map.Obstacles
                         continue;
                     }
 
-                    // This index is computed without a bounds check. An x value past the row edge
-                    // wraps into the next row and is not caught here.
+                    if (ix < 0 || ix >= _width || iy < 0 || iy >= _height)
+                    {
+                        return false;
+                    }
+
                     var i = GetIndexByCoords(ix, iy);
                     try
                     {
