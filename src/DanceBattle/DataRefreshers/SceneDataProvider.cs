@@ -105,15 +105,16 @@ namespace DanceBattle.DataRefreshers
             // round starts. TurnVsync inverts the flag on Android.
             TurnVsync(true);
 
-            // This handler is never removed, so each finished round adds one more subscription to
-            // the same getter.
+            // The handler removes itself when it runs, so each finished round holds one
+            // subscription to the getter.
             _lastRoundDataGetter.Data += LastRoundDataGetterOnData;
             _lastRoundDataGetter.SetParams(_playerDancer.Input, _playerDancer.Scores);
         }
 
         private void LastRoundDataGetterOnData(BattleResultsData battleResultsData)
         {
-            // The bot score comes from the first round data and is not refreshed by later rounds.
+            _lastRoundDataGetter.Data -= LastRoundDataGetterOnData;
+            // The bot score comes from the data of the current round.
             _roundResultsDataStorage.AddRoundResult(new RoundResultData(battleResultsData.PlayerScore, _botScore));
             _danceBattleFinishedSignal.Fire(battleResultsData);
         }
@@ -173,6 +174,7 @@ namespace DanceBattle.DataRefreshers
         /// </summary>
         private void InitRound(Networking.Data.RoundData.RoundData roundData)
         {
+            _botScore = roundData.BotScore;
             var danceActionPoint = new List<DanceActionPointData>();
 
             //Берем все точки длительность которых в совокупности равны длительности музыки
