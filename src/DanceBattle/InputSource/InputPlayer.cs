@@ -65,7 +65,7 @@ namespace DanceBattle.InputSource
             
             // Assumes the list is sorted by Time; an early entry later in the list waits behind
             // the head.
-            var evt = _inputEvents.FirstOrDefault();
+            var evt = _inputEvents?.FirstOrDefault();
             if (evt != null)
             {
                 if (_timeService.CurrentTime < evt.Time)
