@@ -88,8 +88,8 @@ namespace DanceBattle.Test
         private MultiplayerService _multiplayerService;
 
         /// <summary>
-        /// Appended by the score calculator's test event handler and never cleared in the shown
-        /// code, so it grows across rounds.
+        /// Appended by the score calculator's test event handler and cleared after each round
+        /// result is logged.
         /// </summary>
         public List<TestData> PointHitDatas = new List<TestData>();
         public List<InputEvent> InputEvents = new List<InputEvent>();
@@ -142,7 +142,7 @@ namespace DanceBattle.Test
                 new SampleData {Timeline = _timeLine.Points.Select(x => x.DanceActionPointData).ToList()}
             };
             danceTestConfig.Input = InputEvents;
-            danceTestConfig.Results = PointHitDatas;
+            danceTestConfig.Results = PointHitDatas.ToList();
             danceTestConfig.ComplexityMulti = _scoreDataModel.ComplexityMulti.Value;
 
             // WriteAllText replaces an existing file, while the server file below is appended to.
@@ -151,11 +151,12 @@ namespace DanceBattle.Test
             filePath = Path.Combine(Application.persistentDataPath, "BattleResult_Server" + date + ".log");
             File.AppendAllText(filePath, JsonConvert.SerializeObject(danceRoundResultResponse, Formatting.Indented));
             
-            // Input is reset per round, but PointHitDatas is not.
+            // Input and PointHitDatas are reset per round.
             InputEvents.Clear();
+            PointHitDatas.Clear();
 
-            // Last() throws if no hit was recorded during the round.
-            if (danceTestConfig.Results.Last().SumScore != danceRoundResultResponse.Result)
+            // The comparison is skipped if no hit was recorded during the round.
+            if (danceTestConfig.Results.Any() && danceTestConfig.Results.Last().SumScore != danceRoundResultResponse.Result)
             {
                 Debug.LogError("Different score on client and server sides");
             }
