@@ -73,10 +73,11 @@ namespace DataGetters.LastRoundDataGetter
     {
       _multiplayerService.DanceRoundResultReceived -= MultiplayerServiceOnDanceRoundResultReceived;
       _waitingForResult = false;
-      // Anything other than "win" clears the rating wait. The "lose" clause after the OR adds
-      // nothing, since "lose" already fails the first test.
-      if (result.WinType != "win" || result.WinType == "lose" && _characterDataProvider.InitialRating == 0)
+      // A result that is neither "win" nor "lose", or a loss from a zero initial rating, clears the
+      // rating wait.
+      if (result.WinType != "win" && result.WinType != "lose" || result.WinType == "lose" && _characterDataProvider.InitialRating == 0)
       {
+        _multiplayerService.DanceRatingChanged -= MultiplayerServiceOnDanceRatingChanged;
         _waitngForRating = false;
       }
 
@@ -96,6 +97,10 @@ namespace DataGetters.LastRoundDataGetter
     private IEnumerator WaitASecond()
     {
       yield return new WaitForSeconds(1f);
+      if (!_waitngForRating)
+      {
+        yield break;
+      }
       // After the timeout a late rating message is ignored and _rating stays 0.
       _multiplayerService.DanceRatingChanged -= MultiplayerServiceOnDanceRatingChanged;
       _waitngForRating = false;
