@@ -41,6 +41,12 @@ namespace Initialization
         {
             urlLoader.Completed -= LoaderOnCompleted;
             urlLoader.Failed -= LoaderOnFailed;
+
+            if (urlLoader.Response.HasError)
+            {
+                Cancel(string.Format("Failed to get character: {0}", urlLoader.Response.error.message));
+                return;
+            }
             
             // A null result means no character yet; the task waits for the welcome screen to raise
             // the signal.
@@ -107,21 +113,21 @@ namespace Initialization
         }
 
         /// <summary>
-        /// A failed name request only logs; the task then never completes nor fails.
+        /// A failed name request fails the task.
         /// </summary>
         private void OnSetCharacterNameFailed(UrlLoader<OkResponse> loader, string error) {
             loader.Completed -= OnSetCharacterNameComplited;
             loader.Failed -= OnSetCharacterNameFailed;
-            Debug.LogErrorFormat("Setting name failed: {0}", error);
+            Cancel(string.Format("Setting name failed: {0}", error));
         }
 
         private void OnSetCharacterNameComplited(UrlLoader<OkResponse> loader) {
             loader.Completed -= OnSetCharacterNameComplited;
             loader.Failed -= OnSetCharacterNameFailed;
             var response = loader.Response;
-            // As on failure, a server error here leaves the task pending.
+            // As on failure, a server error here fails the task.
             if (response.HasError) {
-                Debug.LogErrorFormat("Setting name failed: {0}", response.error.message);
+                Cancel(string.Format("Setting name failed: {0}", response.error.message));
                 return;
             }
 
