@@ -59,11 +59,14 @@ namespace Initialization
                 }
             }
 
-            // With no config for this type the task returns without completing or failing, so it
-            // stays pending.
+            // With no config for this type the task logs an error and completes with an empty
+            // checkpoint list, so no steps run.
             if (_tutorialStorage.TutorialConfigs.All(x => x.Key != _tutorialType))
             {
                 Debug.LogError(string.Format("[InitTutorialServiceTask] No configs specified for {0} key.", _tutorialType));
+                _tutorialService.Init(new System.Collections.Generic.List<Checkpoint>(),_tutorCheckpointData.Checkpoint,
+                    _tutorStateFile, string.Empty);
+                InvokeCompleted();
                 return;
             }
             var config = _tutorialStorage.TutorialConfigs.FirstOrDefault(x => x.Key == _tutorialType);
