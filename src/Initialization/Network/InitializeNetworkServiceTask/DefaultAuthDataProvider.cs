@@ -47,8 +47,13 @@ namespace Initialization.Network.InitializeNetworkServiceTask
 
             // Callbacks are combined with +=, so a second call before the first request finishes
             // delivers the new pair to both callers.
+            var requestPending = _pairReceivedAction != null;
             _pairReceivedAction += pairReceivedAction;
             _cancelAction += CancelAction;
+            if (requestPending)
+            {
+                return;
+            }
             var loader = _networkService.CreateKeyPair();
             loader.Completed += OnKeyPairCreated;
             loader.Failed += OnKeyPairFailed;
@@ -75,7 +80,10 @@ namespace Initialization.Network.InitializeNetworkServiceTask
             // Written before the callback, so the next launch reads the pair from disk even if the
             // callback throws.
             _filesystemService.WritePersistentFile(KEYPAIR_FILE, bytes, false);
-            _pairReceivedAction(loader.Response.result);
+            var received = _pairReceivedAction;
+            _pairReceivedAction = null;
+            _cancelAction = null;
+            received(loader.Response.result);
         }
 
         private void OnKeyPairFailed(UrlLoader<CreateKeyPairResponse> loader, string error)
@@ -84,7 +92,10 @@ namespace Initialization.Network.InitializeNetworkServiceTask
             loader.Failed -= OnKeyPairFailed;
             
             Debug.LogErrorFormat("Error creating keypair: {0}", error);
-            _cancelAction();
+            var cancel = _cancelAction;
+            _pairReceivedAction = null;
+            _cancelAction = null;
+            cancel();
         }
     }
 }
