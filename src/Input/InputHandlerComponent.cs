@@ -241,7 +241,7 @@ namespace Input
 
         public void OnEndDrag(PointerEventData eventData)
         {
-	        if(_inputLocker.IsLocked)
+	        if(_inputLocker.IsLocked && !_dragging)
 				return;
 			
             _dragging = false;
