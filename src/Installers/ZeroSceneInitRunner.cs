@@ -90,9 +90,9 @@ namespace Installers
             childContainer.Bind<IViewOptions>().FromInstance(yesNoDialogViewOptions);
             var instance = childContainer.InstantiatePrefabForComponent<YesNoDialogView>(_yesNoDialogViewPrefab);
             instance.gameObject.transform.SetParent(parent);
-            // Setting it as first sibling puts the dialog first in the parent's draw order; scale
+            // Setting it as last sibling draws the dialog above the parent's other children; scale
             // and position are reset because SetParent keeps world values.
-            instance.gameObject.transform.SetAsFirstSibling();
+            instance.gameObject.transform.SetAsLastSibling();
             instance.gameObject.transform.localScale = Vector3.one;
             instance.gameObject.transform.localPosition = Vector3.zero;
             instance.SetViewOptions(yesNoDialogViewOptions);
