@@ -360,6 +360,12 @@ namespace Map.Objects.Characters
         /// </summary>
         private void UpdateDisplayData()
         {
+            if (DataFuture != null)
+            {
+                DataFuture.Completed -= OnSkinSetComplete;
+                DataFuture.Cancelled -= OnSkinSetCancel;
+            }
+
             DataFuture = _skinService.GetDisplayData(
                              Gender,
                              Body.GetAll().Select(it => (ILookupPart) it)
