@@ -101,6 +101,13 @@ namespace Map.Objects.Characters.Animation
                 played.Add(animations.End);
             }
 
+            if (played.Count == 0)
+            {
+                if (notify)
+                    NotifyWhenAnimationComplete(0);
+                return;
+            }
+
             PlaySimpleAnimations(notify, played.ToArray());
         }
 
