@@ -43,6 +43,11 @@ namespace Map.Objects.Characters
 
         protected override void OnDestroy()
         {
+            if (IsFollowing)
+            {
+                StopFollowing();
+            }
+
             Unsubscribe();
         }
 
@@ -214,6 +219,8 @@ namespace Map.Objects.Characters
             if (r == currentCell)
             {
                 _interactionsHandlingService.Start(_pendingInteractionData);
+                StopFollowing();
+                return;
             }
 
             // The flag is raised only around this call, so the target-change handlers can tell a
