@@ -104,21 +104,21 @@ namespace Map.Objects.Static
 
                 size = new Vector2(_viewingOptions.MapCellSize * sprite.pixelsPerUnit, textureWidth);
 
-                // A slice that would start before pixel 0 is shortened and moved to start there.
-                if (x < 0)
+                // A slice that would start before the rectangle's left edge is shortened and moved to start there.
+                if (x < sprite.rect.xMin)
                 {
-                    size = new Vector2(x + size.x, size.y);
-                    x = 0;
+                    size = new Vector2(x - sprite.rect.xMin + size.x, size.y);
+                    x = sprite.rect.xMin;
                 }
 
                 position.x = x;
                 position.y = y;
             }
 
-            // No slice may run past the texture's right edge.
-            if (position.x + size.x > textureHeight)
+            // No slice may run past the rectangle's right edge.
+            if (position.x + size.x > sprite.rect.xMax)
             {
-                size.x = textureHeight - position.x;
+                size.x = sprite.rect.xMax - position.x;
             }
 
             var rect = new Rect(position, size);
