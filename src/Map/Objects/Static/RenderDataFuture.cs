@@ -113,13 +113,16 @@ namespace Map.Objects.Static
         }
 
         /// <summary>
-        /// Only detaches; this future then never completes or cancels, and subscribers never hear
+        /// Detaches, then marks this future cancelled and raises Cancelled so subscribers hear
         /// back.
         /// </summary>
         private void OnRotationCanleled(IFuture<ValuePair<Definitions.StaticObjectRotationDefinition, bool>> defFlipFuture)
         {
             defFlipFuture.Completed -= OnRotationCompleted;
             defFlipFuture.Cancelled -= OnRotationCanleled;
+
+            IsCancelled = true;
+            Cancelled(this);
         }
 
         private void OnComplete(IFuture<RenderData> future)
