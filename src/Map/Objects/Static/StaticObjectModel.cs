@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using DG.Tweening;
 using Input;
 using Isometric;
@@ -32,7 +33,7 @@ namespace Map.Objects.Static
             private DefinitionService _defs;
 
             /// <summary>
-            /// Coordinates arrive as strings; float.Parse uses the current culture and throws on
+            /// Coordinates arrive as strings; float.Parse uses the invariant culture and throws on
             /// malformed text.
             /// </summary>
             public StaticObjectModel Create(VisitLocationResponse.MapObjectState data)
@@ -50,8 +51,8 @@ namespace Map.Objects.Static
                     id, definition, pattern, rotation,
                 });
 
-                result.IsoX = float.Parse(data.x);
-                result.IsoY = float.Parse(data.y);
+                result.IsoX = float.Parse(data.x, CultureInfo.InvariantCulture);
+                result.IsoY = float.Parse(data.y, CultureInfo.InvariantCulture);
 
                 return result;
             }
@@ -251,8 +252,8 @@ namespace Map.Objects.Static
         }
         
         /// <summary>
-        /// Replaces any earlier future without unsubscribing, so an older load may still raise
-        /// RenderDataChanged after a newer one.
+        /// Replaces any earlier future without unsubscribing; an older load's result is ignored
+        /// once a newer one has been requested.
         /// </summary>
         public void RequestRenderData()
         {
@@ -343,15 +344,18 @@ namespace Map.Objects.Static
         
         private void OnRenderDataCompleted(IFuture<RenderData> obj)
         {
-            DataFuture.Completed -= OnRenderDataCompleted;
-            DataFuture.Cancelled -= OnRenderDataCancelled;
-            RenderDataChanged(DataFuture.Result);
+            var future = (RenderDataFuture) obj;
+            future.Completed -= OnRenderDataCompleted;
+            future.Cancelled -= OnRenderDataCancelled;
+            if (!ReferenceEquals(future, _renderDataFuture)) return;
+            RenderDataChanged(future.Result);
         }
 
         private void OnRenderDataCancelled(IFuture<RenderData> obj)
         {
-            DataFuture.Completed -= OnRenderDataCompleted;
-            DataFuture.Cancelled -= OnRenderDataCancelled;
+            var future = (RenderDataFuture) obj;
+            future.Completed -= OnRenderDataCompleted;
+            future.Cancelled -= OnRenderDataCancelled;
             Debug.LogError($"Failed to render {Definition.Id} {Id}");
         }
         
