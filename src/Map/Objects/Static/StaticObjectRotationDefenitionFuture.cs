@@ -81,7 +81,7 @@ namespace Map.Objects.Static
             // it, fall back to Regular.
             if (data.Any(x => x.GetRotationDefinition(_rotation.Name) != null))
             {
-                rotationDefinition = data.Select(x => x.GetRotationDefinition(_rotation.Name)).First();
+                rotationDefinition = data.Select(x => x.GetRotationDefinition(_rotation.Name)).First(x => x != null);
                 noData = false;
             }
             else
