@@ -151,7 +151,7 @@ namespace Mellemex.EventLog {
             // picked up by the next send.
             ids.ForEach((id) => { _pendingIds.Remove(id); });
 
-            if (www.isNetworkError==true) {
+            if (www.isNetworkError==true || www.isHttpError==true) {
                 if (AllowConsoleOutput)
                     Debug.LogError($"[MellemexEventLogger] Failed to send data: {www.error}");
 
