@@ -43,11 +43,10 @@ namespace Npc {
 			public string Id;
 
 			/// <summary>
-			/// Used as the default when the JSON has no idle_animations. With Newtonsoft's default
-			/// object handling, a present list may be added to these defaults rather than replacing
-			/// them.
+			/// Used as the default when the JSON has no idle_animations. A present list replaces
+			/// these defaults.
 			/// </summary>
-			[JsonProperty("idle_animations")]
+			[JsonProperty("idle_animations", ObjectCreationHandling = ObjectCreationHandling.Replace)]
 			public List<string> IdleAnimations = new List<string> {
 				"idle_shake_the_dust",
 				"idle_shifted_pose_1",
