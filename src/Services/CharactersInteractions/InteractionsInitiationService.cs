@@ -111,6 +111,7 @@ namespace Services.CharactersInteractions
 
         protected override void Uninit()
         {
+            _avaliableInteractions.Clear();
         }
 
         public IEnumerable<InteractionDefinition> AvaliableInteractions => _avaliableInteractions;
