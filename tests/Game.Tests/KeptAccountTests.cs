@@ -126,6 +126,20 @@ namespace Game.Tests
             TouchScreen.Tap(Display.Find(buy));
             Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(collection + "/_collectRewardButton") != null && FirstStart.Text(recyclate) == (held + 10).ToString(), 5), "the red shirt was not bought");
             TouchScreen.Tap(Display.Find(collection + "/OnCloseButtonClick"));
+
+            // The next start finds the colours set filled, its reward still to take.
+            EngineLoop.Reset();
+            Program.Start(_start.DataFolder, "Zero");
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(FirstStart.SoftCurrency) != null, 60), "the game did not start again");
+            var soft = int.Parse(FirstStart.Text(FirstStart.SoftCurrency));
+            TouchScreen.Tap(Display.Find("UiRoot/Screen Canvas/HudDefault/Collections"));
+            string colours = null;
+            Assert.True(EngineLoop.RunUntil(() => (colours = Enumerable.Range(0, 3).Select(n => "UiRoot/Popup Canvas/CollectionsList/_scrollerDelegate/scroller/cellViewCellsPrefab/CollectionItemView" + n)
+                .FirstOrDefault(item => FirstStart.Text(item + "/NameText") == "Colours set")) != null, 5), "the list did not show the colours set");
+            TouchScreen.Tap(Display.Find(colours));
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(collection + "/_collectRewardButton") != null, 5), "the filled set offered no reward at the next start");
+            TouchScreen.Tap(Display.Find(collection + "/_collectRewardButton"));
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(FirstStart.SoftCurrency) == (soft + 20).ToString(), 5), "the colours set's reward was not paid");
         }
 
         [Fact]

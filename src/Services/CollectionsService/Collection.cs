@@ -42,7 +42,7 @@ namespace Services.CollectionsService
 
       // A collection starts as Completed only when its reward was already collected; any
       // unobtained item below forces it back to InProgress.
-      var collectionStatus = (collected ? CollectionStatus.Completed : CollectionStatus.InProgress);
+      var collectionStatus = (collected ? CollectionStatus.Completed : CollectionStatus.Full);
 
       var obtained = 0;
       var price = 0;
@@ -74,8 +74,8 @@ namespace Services.CollectionsService
       ItemsCollected = new ObservedValue<int>(obtained);
       Price = new ObservedValue<int>(price);
       Processing = new ObservedValue<bool>(false);
-      // With every item obtained and no reward collected the status stays InProgress here, so
-      // Obtained starts false until a status change.
+      // With every item obtained and no reward collected the status is Full here, so
+      // Obtained starts true.
       Obtained = new ObservedValue<bool>(CollectionState.Value == CollectionStatus.Full ||
                                          CollectionState.Value == CollectionStatus.Completed);
       NameI18N = CollectionDefinition.NameI18N;
@@ -208,6 +208,8 @@ namespace Services.CollectionsService
         return;
       }
 
+      Processing.Value = true;
+
       var loader = _networkService.GetCollectionReward(CollectionDefinition.Id);
       loader.Completed += OnRewardLoaderCompleted;
       loader.Failed += OnRewardLoaderFailed;
@@ -264,9 +266,8 @@ namespace Services.CollectionsService
 
     private void OnItemPriceChanged()
     {
-      // Sums over all items, obtained ones included, so after a price change this total can differ
-      // from the missing-only sum built in the constructor.
-      Price.Value = _items.Sum(it => it.Price.Value);
+      // Sums over the missing items only, matching the sum built in the constructor.
+      Price.Value = _items.Where(it => !it.Obtained.Value).Sum(it => it.Price.Value);
     }
 
     private void OnItemObtained(ICollectionItem item)
