@@ -26,8 +26,8 @@ namespace Services.CollectionsService
       CollectionItemData collectionItemData)
     {
       _stuffObtainigService = stuffObtainigService;
-      // The first interaction definition is used whatever the item data says.
-      _interactionDefinition = definitionService.InteractionDefinitions.First();
+      // The interaction definition is the one whose id the item data names.
+      _interactionDefinition = definitionService.InteractionDefinitions.First(d => d.Id == collectionItemData.Id);
 
       NameI18N = _interactionDefinition.I18NKey;
       Obtained =
