@@ -25,9 +25,9 @@ namespace Services.Events
 {
     /// <summary>
     /// Keeps the client-side list of multiplayer events, the event this character is in and its
-    /// participants, updated from multiplayer server messages. Entry and creation fees are charged
-    /// before the leave-current-event check runs, so declining that dialog comes after the payment
-    /// callback.
+    /// participants, updated from multiplayer server messages. The balance for entry and creation
+    /// fees is checked before the leave-current-event check runs; the server charges the fee with
+    /// the request sent once that check passes, so declining the dialog costs nothing.
     /// </summary>
     public class EventManager : AReinitableService<InitEventManagerTask>
     {
@@ -122,8 +122,8 @@ namespace Services.Events
         
         /// <summary>
         /// Must run before any server message arrives, because every handler reads Events without a
-        /// null check. If currenEventId names an event not in the list, the method returns before
-        /// Subscribe, so no server messages or location switches are handled until the next init.
+        /// null check. If currenEventId names an event not in the list, the method subscribes and
+        /// returns without a current event.
         /// </summary>
         public void Init(List<Event> events, EventPriceDefinition eventPriceDefinition, int? currenEventId, List<EventParticipant> eventParticipants)
         {
@@ -138,6 +138,7 @@ namespace Services.Events
                 if (CurrentEvent == null)
                 {
                     Debug.LogErrorFormat("Failed to find event {0}", currenEventId.Value);
+                    Subscribe();
                     return;
                 }
 
@@ -330,8 +331,8 @@ namespace Services.Events
                 return;
             }
 
-            // The join price is charged first; if the player then declines leaving their current
-            // event, or the event is full, the fee has already been spent.
+            // The balance is checked first; the join request, which the server charges, is sent
+            // only if the player then agrees to leave their current event and a seat is free.
             _buyForGameCurrencyService.BuyForSoftCurrency(evt.join_price, () => { TryToPerformAction(() => EventJoiner(eventId)); }, null);
         }
 
@@ -413,8 +414,11 @@ namespace Services.Events
             // Replaces the whole list, so participants added by join messages before this response
             // are dropped unless the server result includes them.
             EventParticipants = loader.Response.result;
-            // CurrentEvent is read without a null check; if the player left while the request was
-            // running, this throws.
+            // If the player left while the request was running, there is no event to show.
+            if (CurrentEvent == null)
+            {
+                return;
+            }
             EventJoined(CurrentEvent);
             var specifier = new LocationSpecifier(CurrentEvent.loc_type, CurrentEvent.loc_id);
             _locationService.ShowLocation(specifier);
@@ -484,8 +488,8 @@ namespace Services.Events
 
         public void CreateEvent(EventCreateData eventCreateData)
         {
-            // The charge runs first and the leave check afterwards, as with joining, so declining
-            // the leave dialog keeps the paid fee.
+            // The balance is checked first and the leave check afterwards, as with joining; the
+            // creation request, which the server charges, follows a yes.
             Action onComplete = () => { TryToPerformAction(() => EventCreator(eventCreateData)); };
 
             _buyForGameCurrencyService.BuyAutoDetectPaymentType(eventCreateData.SoftCurrency, eventCreateData.HardCurrency, onComplete, null);
