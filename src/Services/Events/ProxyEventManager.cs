@@ -65,11 +65,14 @@ namespace Services.Events
         {
             _events = new List<GetEventsResponse.Event>();
             _isNeedRefiltering = true;
-            // Each Init call adds another subscription, so after a reinit Init runs again and
-            // subscribes once more; timers and handlers pile up with every reinit.
+            // Each Init call drops the previous subscriptions and timer before adding new ones,
+            // so a reinit runs Init again without piling up handlers.
+            _eventManager.Reinited -= Init;
             _eventManager.Reinited += Init;
             InitializeRefilteringTimer();
+            _characterStateService.CharacterStatsModel.CharacterLevelChanged -= OnCharacterLevelChanged;
             _characterStateService.CharacterStatsModel.CharacterLevelChanged += OnCharacterLevelChanged;
+            _viewedEventsService.EventMarkedAsViewed -= OnEventMarkedAsViewed;
             _viewedEventsService.EventMarkedAsViewed += OnEventMarkedAsViewed;
         }
 
@@ -159,6 +162,13 @@ namespace Services.Events
 
         private void InitializeRefilteringTimer()
         {
+            if (_refilteringTimer != null)
+            {
+                _refilteringTimer.Elapsed -= RefilteringCooldownPassed;
+                _refilteringTimer.Stop();
+                _refilteringTimer.Dispose();
+            }
+
             _refilteringTimer = new Timer();
             _refilteringTimer.Elapsed += RefilteringCooldownPassed;
             // 30 minutes is 1,800,000 ms; AutoReset is left at its default, so the timer keeps
