@@ -190,7 +190,16 @@ namespace Services.Lobbies
             }
             // Takes the player list from the fresh response, since the stored lobby can come from
             // an older list.
-            _targetedLobbyForJoin.players = loader.Response.result.Find(x => x.locId == _targetedLobbyForJoin.locId).players;
+            GetLobbiesResponse.Lobby freshLobby = _targetedLobbyForJoin == null
+                ? null
+                : loader.Response.result.Find(x => x.locId == _targetedLobbyForJoin.locId);
+            if (freshLobby == null)
+            {
+                Debug.LogError("failed to update lobby info: lobby not found");
+                _targetedLobbyForJoin = null;
+                return;
+            }
+            _targetedLobbyForJoin.players = freshLobby.players;
             // An empty lobby skips the character request and reports an empty participant list.
             if (_targetedLobbyForJoin.players.Count == 0)
             {
