@@ -98,6 +98,13 @@ namespace Services.Location
 		{
 			Debug.LogError("[LoadLocationTask] Cancelled");
 
+			if (_future != null)
+			{
+				_future.Completed -= OnFutureCompleted;
+				_future.Cancelled -= OnFutureCancelled;
+				_future = null;
+			}
+
 			IsCancelled = true;
 			Cancelled.Invoke(this);
 		}
