@@ -45,6 +45,7 @@ namespace Services.Location
         private Dictionary<string, LocationMetaData> _locationsMetaData;
         private string _locationType;
         private LocationSpecifier _specifierToSwitch;
+        private LocationSpecifier _previousLocationSpecifier;
         private bool _editMode;
 
         public Interruptable LocationSwitcher { get; private set; }
@@ -313,13 +314,15 @@ namespace Services.Location
         private void SwitchLocationInternal(LocationSpecifier specifier)
         {
             // The current specifier is set before loading, so it already names the target while
-            // loading and stays set if loading fails.
+            // loading; the previous one is restored if loading fails.
+            _previousLocationSpecifier = CurrentLocationSpecifier;
             CurrentLocationSpecifier = specifier;
             LoadLocationInternal(() => _networkService.VisitLocation(specifier));
         }
 
         private void ShowLocationInternal(LocationSpecifier specifier)
         {
+            _previousLocationSpecifier = CurrentLocationSpecifier;
             CurrentLocationSpecifier = specifier;
             LoadLocationInternal(() => _networkService.ShowLocation(specifier));
         }
@@ -364,6 +367,7 @@ namespace Services.Location
         private void OnTaskCancelled(IAsyncTask task)
         {
             StopLoading(task);
+            CurrentLocationSpecifier = _previousLocationSpecifier;
             LocationFailedToLoad();
         }
 
