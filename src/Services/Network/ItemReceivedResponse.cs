@@ -46,7 +46,7 @@ namespace Services.Network
 
 			/// <summary>
 			/// Summing the three hashes keeps equal items on equal hashes; a null ItemDefId or
-			/// Pattern throws here, is logged, and rethrown.
+			/// Pattern contributes zero to the sum.
 			/// </summary>
 			public override int GetHashCode()
 			{
@@ -54,8 +54,8 @@ namespace Services.Network
 				{
 					int hash = 1;
 					hash += ItemType.GetHashCode();
-					hash += ItemDefId.GetHashCode();
-					hash += Pattern.GetHashCode();
+					hash += ItemDefId?.GetHashCode() ?? 0;
+					hash += Pattern?.GetHashCode() ?? 0;
 					return hash;
 				}
 				catch(Exception e)
