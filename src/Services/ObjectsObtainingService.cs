@@ -187,6 +187,8 @@ namespace Services
 
 		private void OnObjectSetted(Services.Network.Responses.MultiplayerService.ObjectSetResponse response)
 		{
+			if (_obtainedObjectViewModel == null)
+				return;
 			StaticObjectModel createdModel = _staticObjectModelFactory.Create(new VisitLocationResponse.MapObjectState
 			{
 				id = response.objectData.id,
@@ -197,7 +199,7 @@ namespace Services
 				y = _obtainedObjectViewModel.IsoY.ToString(CultureInfo.InvariantCulture)
 			});
 
-			// A second confirmation finds no reserved object and only adds a model.
+			// The reserved object, if still on the map, gives way to the confirmed one.
 			if (_mapModel.ContainsObjectWithId(StaticObjectModel.RESERVED_ID))
 			{
 				_mapModel.RemoveObject(
@@ -207,6 +209,7 @@ namespace Services
 			_mapModel.AddObject(createdModel);
 			_obtainedObjectViewModel.RelocationApplied -= OnRelocationApplied;
 			_obtainedObjectViewModel.RelocationCanceled -= OnRelocationCanceled;
+			_obtainedObjectViewModel = null;
 
 			EndedObjectHandling();
 		}
