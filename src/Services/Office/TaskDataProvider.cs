@@ -93,6 +93,11 @@ namespace Services.Office
 			// Each call to the setter lands here, so leaving InProgress stops any running watcher.
 			if (TaskStatus == TaskStatus.InProgress)
 			{
+				// A watcher already running gives way, so one task never has two.
+				if (_coroutine != null)
+				{
+					_defaultMonoBehaviour.StopCoroutine(_coroutine);
+				}
 				_coroutine = _defaultMonoBehaviour.StartCoroutine(TaskMonitor());
 			}
 			else
@@ -253,9 +258,10 @@ namespace Services.Office
 
 		public void Reinit(GetTasksResponse.Task taskValue)
 		{
-			// Replaces data without calling CheckForMonitoring, so the watcher state is not
-			// updated from the new status.
+			// Replaces data and lets CheckForMonitoring start or stop the watcher for the new
+			// status.
 			TaskData = taskValue;
+			CheckForMonitoring();
 			DataChanged();
 		}
 
