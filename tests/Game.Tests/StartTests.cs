@@ -1350,6 +1350,8 @@ namespace Game.Tests
             Assert.True(_start.ReachedHud);
             var me = GameObject.Find("SceneContext").GetComponent<SceneContext>().Container.Resolve<Services.CharacterStateService>().CharacterId;
             const string opening = "UiRoot/Popup Canvas/BundleOpeningUI";
+            // Other tests' notices, a quest stage's half done among them, leave room for both gifts first.
+            Assert.True(EngineLoop.RunUntil(() => Notification("") == null, 15), "an earlier notification stayed");
             var other = new OtherPlayer();
             for (var teddy = 0; teddy < 2; teddy++) other.Call("api/gifts/send_paid_gift", ("gift_id", "teddy"), ("target_id", me.ToString()));
             Assert.True(EngineLoop.RunUntil(() => Notification("A teddy bear for you", 2) != null, 5), "the gifts were not notified");

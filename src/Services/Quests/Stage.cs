@@ -180,10 +180,10 @@ namespace Services.Quests
 
             if (StageData.Counter != stageStateChanged.CounterValue)
             {
-                // Half notice fires only when the counter crosses the midpoint of MaxCounterValue.
+                // Half notice fires only when the counter reaches or crosses the midpoint of MaxCounterValue.
                 // With a max of 10 the midpoint is 5: going from 4 to 6 notifies, going from 5 to
                 // 6 does not.
-                if (StageData.Counter < StageData.Def.MaxCounterValue / 2 && stageStateChanged.CounterValue > StageData.Def.MaxCounterValue / 2 && StageData.Status != SocketEventsData.Status.Success)
+                if (StageData.Counter < StageData.Def.MaxCounterValue / 2 && stageStateChanged.CounterValue >= StageData.Def.MaxCounterValue / 2 && StageData.Status != SocketEventsData.Status.Success)
                 {
                     _questsNotificator.Notify(_quest, QuestsNotificator.QuestNotificationType.StageHalf);
                 }
