@@ -44,10 +44,9 @@ namespace Services.Resource
         public override bool Equals(object obj)
         {
             var query = obj as ResourceBatchQuery;
-            // Equality compares only the hash, so two different queries whose strings collide
-            // count as equal.
+            // Equality checks the hash first, then the bundle and each name in order.
             if (query != null)
-                return _hash == query._hash;
+                return _hash == query._hash && BundleName == query.BundleName && ResourceNames.SequenceEqual(query.ResourceNames);
             return base.Equals(obj);
         }
 
