@@ -55,6 +55,12 @@ namespace Services.Resource
                     assetsExtractionFuture.Cancelled += OnAssetsCancelled;
                     OnAssetsCompleted(assetsExtractionFuture);
                 }
+                else if (assetsExtractionFuture.IsCancelled)
+                {
+                    assetsExtractionFuture.Completed += OnAssetsCompleted;
+                    assetsExtractionFuture.Cancelled += OnAssetsCancelled;
+                    OnAssetsCancelled(assetsExtractionFuture);
+                }
                 else
                 {
                     assetsExtractionFuture.Completed += OnAssetsCompleted;
@@ -83,6 +89,10 @@ namespace Services.Resource
             if (assetsExtractionFuture.IsCompleted)
             {
                 OnAssetsCompleted(assetsExtractionFuture);
+            }
+            else if (assetsExtractionFuture.IsCancelled)
+            {
+                OnAssetsCancelled(assetsExtractionFuture);
             }
         }
 
