@@ -25,7 +25,7 @@ namespace Services.Skinning
         private readonly IEnumerable<KeyValuePair<AttachmentKey, SkinAssetKey>> _skinMap;
         private readonly SkinFactory _factory;
         /// <summary>
-        /// Keyed by asset key. ToDictionary throws if two map entries point to the same asset key.
+        /// Keyed by asset key. Map entries that point to the same asset key share one future.
         /// </summary>
         private readonly Dictionary<SkinAssetKey, IFuture<Sprite>> _spriteFutures;
 
@@ -40,6 +40,7 @@ namespace Services.Skinning
             //Create asset futures
             _spriteFutures = _skinMap
                 .Select(pair => pair.Value)
+                .Distinct()
                 .ToDictionary(
                     key => key,
                     key => _resources.Load<Sprite>(key.BundlePath, key.ResourceName));
