@@ -26,11 +26,9 @@ namespace Services.Sound
         public event Action<string, SoundInfo> AudioClipEnded = new Action<string, SoundInfo>((a, b) => { });
 
         /// <summary>
-        /// Holds the layer and loop flag of the most recent pending load; a second Play before the
-        /// first clip loads overwrites them, so both loads play on the last requested layer.
+        /// Holds the layer and loop flag of each pending load, in request order for each clip.
         /// </summary>
-        private string _cachedlayer;
-        private bool _cachedLoop;
+        private readonly Dictionary<IFuture<AudioClip>, Queue<KeyValuePair<string, bool>>> _pendingLoads = new Dictionary<IFuture<AudioClip>, Queue<KeyValuePair<string, bool>>>();
         /// <summary>
         /// Every SoundType used with Play or LoadClipFuture must appear here, or the lookup throws
         /// KeyNotFoundException.
@@ -168,8 +166,13 @@ namespace Services.Sound
             }
             else
             {
-                _cachedlayer = layer;
-                _cachedLoop = loop;
+                Queue<KeyValuePair<string, bool>> pending;
+                if (!_pendingLoads.TryGetValue(clipFuture, out pending))
+                {
+                    pending = new Queue<KeyValuePair<string, bool>>();
+                    _pendingLoads[clipFuture] = pending;
+                }
+                pending.Enqueue(new KeyValuePair<string, bool>(layer, loop));
                 clipFuture.Completed += OnAudioClipLoadCompleted;
                 clipFuture.Cancelled += OnAudioClipLoadCanceled;
             }
@@ -225,13 +228,26 @@ namespace Services.Sound
             audioFuture.Completed -= OnAudioClipLoadCompleted;
             audioFuture.Cancelled -= OnAudioClipLoadCanceled;
 
-            OnPlayAudioClip(_cachedlayer, _cachedLoop, audioFuture.Result);
+            var request = TakePendingLoad(audioFuture);
+            OnPlayAudioClip(request.Key, request.Value, audioFuture.Result);
+        }
+
+        private KeyValuePair<string, bool> TakePendingLoad(IFuture<AudioClip> audioFuture)
+        {
+            var pending = _pendingLoads[audioFuture];
+            var request = pending.Dequeue();
+            if (pending.Count == 0)
+            {
+                _pendingLoads.Remove(audioFuture);
+            }
+            return request;
         }
 
         private void OnAudioClipLoadCanceled(IFuture<AudioClip> audioFuture)
         {
             audioFuture.Completed -= OnAudioClipLoadCompleted;
             audioFuture.Cancelled -= OnAudioClipLoadCanceled;
+            TakePendingLoad(audioFuture);
             Debug.LogError("Can't load audio clip");
         }
 
@@ -253,9 +269,12 @@ namespace Services.Sound
         public void Stop(string layer)
         {
             var audioSource = _audioSources[layer];
-            // Raises AudioClipEnded before stopping; throws if nothing was ever played on this
-            // layer, since the last sound id is indexed directly.
-            AudioClipEnded?.Invoke(layer, _lastPlayedSoundIds[layer]);
+            // Raises AudioClipEnded before stopping, when something was played on this layer.
+            SoundInfo soundInfo;
+            if (_lastPlayedSoundIds.TryGetValue(layer, out soundInfo))
+            {
+                AudioClipEnded?.Invoke(layer, soundInfo);
+            }
             audioSource.Stop();
         }
 
