@@ -563,6 +563,8 @@ namespace Game.Tests
         public void TheWardrobeShowsHowToGetAPatternNotOwnedAndSavesAnOwnedOne()
         {
             Assert.True(_start.ReachedHud);
+            // Until the tour's last step is done, the wardrobe lists only what the player owns.
+            WalkTheTour();
             const string wardrobe = "UiRoot/Popup Canvas/Wardrobe";
             const string dialog = "UiRoot/Popup Canvas/YesNoDialog";
             TouchScreen.Tap(Display.Find("UiRoot/Screen Canvas/HudDefault/ClothesEdit"));
@@ -643,6 +645,8 @@ namespace Game.Tests
         public void TheInteriorRefusesAnObjectOutOfStockAndLaysAnOwnedFloorAndWalls()
         {
             Assert.True(_start.ReachedHud);
+            // Until the tour's last step is done, the interior lists only what the player owns.
+            WalkTheTour();
             const string interior = "UiRoot/Popup Canvas/Interior";
             TouchScreen.Tap(Display.Find("UiRoot/Screen Canvas/HudDefault/InteriorEdit"));
             Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(interior + "/_cardsScrollView/m_Content/InteriorItemView") != null, 5), "the interior did not list the objects");

@@ -29,7 +29,8 @@ namespace Services.Tutorial
         /// This is also true before Init when _currentIndex is -1 and the list holds one or no
         /// checkpoints; with _checkpoints still null it throws.
         /// </summary>
-        public bool IsTutorialComplited => _currentIndex >= _checkpoints.Count - 1;
+        public bool IsTutorialComplited => _currentIndex >= _checkpoints.Count - 1
+            && (_currentIndex == -1 || _checkpoints[_currentIndex].IsCompleted);
         
         private List<Checkpoint> _checkpoints;
 
