@@ -70,8 +70,8 @@ namespace Services
 
         private void OnBundleOpened(BundleOpeningResponse response)
         {
-            // Each opened bundle lowers the count by one; nothing stops it from going below zero.
-            UpdateUnviewedGiftCardsCount(Value - 1);
+            // Each opened bundle lowers the count by one, never below zero.
+            UpdateUnviewedGiftCardsCount(Math.Max(0, Value - 1));
         }
 
         private void OnBundleReceived(BundleReceivedResponse response)
