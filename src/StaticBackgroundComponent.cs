@@ -80,5 +80,6 @@ public class StaticBackgroundComponent : MonoBehaviour
         }
 
         _camera.ZoomChanged -= OnZoomChanged;
+        _locationService.LocationLoaded -= OnLocationLoaded;
     }
 }
