@@ -27,9 +27,9 @@ public static class TransformExtensions
     {
         var children = transform.GetChildren();
         var childrenForTrash = new List<Transform>();
-        // The loop starts at maxAllowedChildrenCount - 1, so only maxAllowedChildrenCount - 1
-        // children are kept. A limit of 3 keeps indices 0 and 1.
-        for (int i = (maxAllowedChildrenCount - 1); i < children.Count; i++)
+        // The loop starts at maxAllowedChildrenCount, so maxAllowedChildrenCount
+        // children are kept. A limit of 3 keeps indices 0, 1 and 2.
+        for (int i = maxAllowedChildrenCount; i < children.Count; i++)
         {
             childrenForTrash.Add(children[i]);
         }
