@@ -104,9 +104,8 @@ namespace Ui.CharacterInfo
 
         public void Redraw()
         {            
-            // The avatar comes from the state service's character id, not from the view model's
-            // Id.
-            _avatarImage.sprite = _characterAvatarImageProvider.GetAvatar(_characterStateService.CharacterId);
+            // The avatar comes from the view model's Id.
+            _avatarImage.sprite = _characterAvatarImageProvider.GetAvatar(_viewModel.Id);
             
             // The text is set even when the change is zero; the object is then hidden.
             _ratingChangeNumberText.text = _viewModel.RatingChangedNumber.ToString();
@@ -125,7 +124,7 @@ namespace Ui.CharacterInfo
                 {
                     _ratingChangedDirectionImage.material = _ratingChangedUpDirectionMaterial;
                     
-                    _ratingChangedDirectionImage.gameObject.transform.localRotation = new Quaternion(0, 0, 0, 0);
+                    _ratingChangedDirectionImage.gameObject.transform.localRotation = Quaternion.identity;
                 }
                 else
                 {
