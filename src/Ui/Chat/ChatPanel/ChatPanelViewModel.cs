@@ -47,10 +47,15 @@ namespace Ui.Chat.ChatPanel
         }
 
         /// <summary>
-        /// Assumes view options with a MessageFlow were set; otherwise MessageFlow throws here.
+        /// Unsubscribes from the current flow when view options with a MessageFlow were set.
         /// </summary>
         protected override void OnBeforeViewClosed()
         {
+            if (_viewOptions == null || _viewOptions.MessageFlow == null)
+            {
+                return;
+            }
+
             MessageFlow.MessageAdded -= OnMessageAdded;
             MessageFlow.RefreshNeeded -= OnRefreshNeeded;
         }
