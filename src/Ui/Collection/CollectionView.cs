@@ -53,6 +53,9 @@ namespace Ui.Collection
 
         private bool _statsFlyInAnimationInProgress;
         private IFuture<Sprite> _futureSprite;
+        private IFuture<Sprite> _itemPreviewFutureSprite;
+        private Services.CollectionsService.Collection _priceSubscribedCollection;
+        private bool _closedSignalFired;
         
         /// <summary>
         /// Reference screen height the camera sizing below is scaled against.
@@ -69,12 +72,14 @@ namespace Ui.Collection
 
         public void OnBackButtonClick()
         {
+            _closedSignalFired = true;
             ViewModel._CollectionViewClosedSignal.Fire(CollectionViewClosedType.Back);
             Close();
         }
 
         public void OnCloseButtonClick()
         {
+            _closedSignalFired = true;
             ViewModel._CollectionViewClosedSignal.Fire(CollectionViewClosedType.Close);
             Close();
         }
@@ -100,7 +105,7 @@ namespace Ui.Collection
         }
 
         /// <summary>
-        /// The reward request is always sent, but the fly-in animation starts only once. The redraw
+        /// The reward request is always sent, but the fly-in animation starts only once while it runs. The redraw
         /// waits for AnimationEnded, so the flag stops a second click from subscribing
         /// OnAnimationEnded twice.
         /// </summary>
@@ -147,9 +152,10 @@ namespace Ui.Collection
             ViewModel.SelectedCollectionItemChanged += SelectedCollectionItemOnChanged;
             ViewModel.SelectedCollectionItemObtainedChanged += SelectedCollectionItemObtainedOnChanged;
             // Subscribed to the Price of the collection selected now. If the selection later
-            // changes, this handler stays on the old collection's Price, and OnBeforeClose
-            // unsubscribes from whichever collection is selected then.
-            ViewModel.SelectedCollection.Price.Changed += SelectedCollectionPriceChanged;
+            // changes, OnSelectedCollectionChanged moves this handler to the new collection's Price,
+            // and OnBeforeClose unsubscribes from it.
+            _priceSubscribedCollection = ViewModel.SelectedCollection;
+            _priceSubscribedCollection.Price.Changed += SelectedCollectionPriceChanged;
             
             // The first draw is done by hand, because SelectedCollectionChanged only fires on
             // later changes.
@@ -180,10 +186,13 @@ namespace Ui.Collection
             _itemSelector.Value.Changed -= ItemSelectorValueOnChanged;
             ViewModel.SelectedCollectionItemChanged -= SelectedCollectionItemOnChanged;
             ViewModel.SelectedCollectionItemObtainedChanged -= SelectedCollectionItemObtainedOnChanged;
-            ViewModel.SelectedCollection.Price.Changed -= SelectedCollectionPriceChanged;
-            // Fires Back even after the Back or Close handlers have already fired their own type,
-            // so listeners can receive this signal twice for one close.
-            ViewModel._CollectionViewClosedSignal.Fire(CollectionViewClosedType.Back);
+            _priceSubscribedCollection.Price.Changed -= SelectedCollectionPriceChanged;
+            // Fires Back only when the Back or Close handlers have not already fired their own type.
+            if (!_closedSignalFired)
+            {
+                ViewModel._CollectionViewClosedSignal.Fire(CollectionViewClosedType.Back);
+            }
+            _closedSignalFired = false;
             
             _swipeDetector.UpSwipe -= _itemSelector.SelectNext;
             _swipeDetector.DownSwipe -= _itemSelector.SelectPrevious;
@@ -191,6 +200,9 @@ namespace Ui.Collection
 
         private void OnSelectedCollectionChanged(Services.CollectionsService.Collection collection)
         {
+            _priceSubscribedCollection.Price.Changed -= SelectedCollectionPriceChanged;
+            _priceSubscribedCollection = collection;
+            _priceSubscribedCollection.Price.Changed += SelectedCollectionPriceChanged;
             Redraw(collection);
         }
 
@@ -284,12 +296,13 @@ namespace Ui.Collection
 
         /// <summary>
         /// The same _futureSprite field serves both item and collection previews, so a later load
-        /// replaces the reference. An earlier load that is still pending keeps its handlers and can
-        /// still set its image when it finishes.
+        /// replaces the reference. An earlier load that is still pending keeps its handlers but no
+        /// longer sets its image when it finishes.
         /// </summary>
         private void SetPreviewImage(string imageBundlePath, string previewImageName)
         {
             _futureSprite = ViewModel.ResourcesService.Load<UnityEngine.Sprite>(imageBundlePath, previewImageName);
+            _itemPreviewFutureSprite = _futureSprite;
     
             // A load that is already finished or already cancelled will not raise its events
             // again, so both cases are handled here before subscribing.
@@ -316,7 +329,10 @@ namespace Ui.Collection
         {
             futureSprite.Completed -= OnSettingPreviewSuccess;
             futureSprite.Cancelled -= OnSettingPreviewFail;
-            _itemPreviewImage.sprite = futureSprite.Result;
+            if (futureSprite == _itemPreviewFutureSprite)
+            {
+                _itemPreviewImage.sprite = futureSprite.Result;
+            }
         }
 
         private void OnSettingPreviewFail(IFuture<UnityEngine.Sprite> futureSprite)
@@ -392,6 +408,7 @@ namespace Ui.Collection
         private void OnAnimationEnded()
         {
             ViewModel.AnimationEnded -= OnAnimationEnded;
+            _statsFlyInAnimationInProgress = false;
             Redraw(ViewModel.SelectedCollection);
         }
 
