@@ -14,8 +14,7 @@ namespace Ui.ColorSelector
         public class Pool : MonoMemoryPool<Customization.IItem, ItemPatternButtonView>
         {
             /// <summary>
-            /// Colorless patterns keep the image colours from the button's previous use in the
-            /// pool.
+            /// Colorless patterns show the image colours the button had when it was created.
             /// </summary>
             protected override void Reinitialize(Customization.IItem item, ItemPatternButtonView itemView)
             {
@@ -24,6 +23,11 @@ namespace Ui.ColorSelector
                 {
                     itemView._innerImage.color = itemView.Value.ColorPattern.Colors.PrimaryColor;
                     itemView._outerImage.color = itemView.Value.ColorPattern.Colors.SecondaryColor;
+                }
+                else
+                {
+                    itemView._innerImage.color = itemView._defaultInnerColor;
+                    itemView._outerImage.color = itemView._defaultOuterColor;
                 }
 
                 itemView.SetLock(item.Obtained.Value);
@@ -38,6 +42,8 @@ namespace Ui.ColorSelector
             {
                 // Stores the original parent so ReturnToPool can put the button back there.
                 item.ParentGroup = item.transform.parent;
+                item._defaultInnerColor = item._innerImage.color;
+                item._defaultOuterColor = item._outerImage.color;
                 
             }
 
@@ -56,6 +62,9 @@ namespace Ui.ColorSelector
         [SerializeField] private Image _innerImage;
         [SerializeField] private Image _lockImage;
         [SerializeField] private GameObject _noveltyImage;
+
+        private Color _defaultInnerColor;
+        private Color _defaultOuterColor;
 
         protected Transform ParentGroup;
 
