@@ -96,10 +96,9 @@ namespace Ui.Customization
             var element = ViewModel.ItemViewFactory.Spawn(item);
             
             element.transform.SetAsLastSibling();
-            // Each card is subscribed twice here and must be unsubscribed twice in ClearContent
+            // Each card is subscribed here and must be unsubscribed in ClearContent
             // before despawning, or pooled cards keep stale handlers.
             element.Clicked += OnItemSelected;
-            element.Clicked += ViewModel.OnItemSelected;
             element.transform.SetParent(_cardsScrollView.content.transform);
             // Reset scale after reparenting so the card keeps unit scale under the content object.
             element.gameObject.GetComponent<RectTransform>().localScale = Vector3.one;
@@ -113,7 +112,6 @@ namespace Ui.Customization
             foreach (var cardItem in _cards)
             {
                 cardItem.Clicked -= OnItemSelected;
-                cardItem.Clicked -= ViewModel.OnItemSelected;
             }
             _cards.ForEach(it => ViewModel.ItemViewFactory.Despawn(it));
             _cards.Clear();
@@ -154,6 +152,9 @@ namespace Ui.Customization
             }
 
             UpdateRightCard(item);
+            // The view model takes the item last, so the pattern selector above still sees the
+            // previous item and selects the new one's pattern.
+            ViewModel.OnItemSelected(item);
         }
         
         public void TryToObtain()
