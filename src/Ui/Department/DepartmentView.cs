@@ -225,7 +225,11 @@ namespace Ui.Department
                 // Started only while the component is enabled; the handle lets the other state
                 // stop it.
                 if(enabled)
+                {
+                    if(_coroutine != null)
+                        StopCoroutine(_coroutine);
                     _coroutine = StartCoroutine(BoostPriceUpdating());
+                }
             }
             else
             {
