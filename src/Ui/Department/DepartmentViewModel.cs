@@ -222,8 +222,7 @@ namespace Ui.Department
         }
 
         /// <summary>
-        /// Runs start or collect straight away. The status read is the card's, but the action goes
-        /// to the selected task.
+        /// Runs start or collect straight away. Both the status read and the action are the card's.
         /// </summary>
         public void TaskAutoActoion(TaskCardViewModel viewModel)
         {
@@ -240,10 +239,10 @@ namespace Ui.Department
                         return;
                     }
 
-                    _selectedTask.TaskDataProvider.StartTask();
+                    viewModel.TaskDataProvider.StartTask();
                     break;
                 case TaskStatus.ReadyForCollection:
-                    _selectedTask.TaskDataProvider.CollectReward();
+                    viewModel.TaskDataProvider.CollectReward();
                     break;
             }
         }
