@@ -119,7 +119,7 @@ namespace Ui.EventCreate
 
     private void OnEventTypesCentralElementSelectionScrollViewSelectedElementChanged(RectTransform selectedElement)
     {
-      ViewModel.SelectedEventType = ViewModel.AvailableEventTypes[_eventTypesCentralElementSelectionScrollView.IndexOfSelectedElement];
+      ViewModel.SelectedEventType = ViewModel.AllEventTypes[_eventTypesCentralElementSelectionScrollView.IndexOfSelectedElement];
 
       // Changing the event type greys out the locations it cannot use, and a location change does
       // the same for event types, so the two pickers constrain each other.
@@ -138,7 +138,7 @@ namespace Ui.EventCreate
 
     private void OnLocationsCentralElementSelectionScrollViewSelectedElementChanged(RectTransform selectedElement)
     {
-      ViewModel.SelectedLocation = ViewModel.AvailableLocationTypes[_locationsCentralElementSelectionScrollView.IndexOfSelectedElement];
+      ViewModel.SelectedLocation = ViewModel.AllLocationTypes[_locationsCentralElementSelectionScrollView.IndexOfSelectedElement];
 
       _eventTypesCentralElementSelectionScrollView.HighlightAvailableElements(ViewModel.IndexesOfAvailableEventTypes);
       
