@@ -72,6 +72,7 @@ namespace Ui.LoadingScreen
 
         private void SplashScreenServiceOnShow(bool background)
         {
+            DetachMonitor();
             Background  = background;
             ProgressBar = false;
             Show(true);
@@ -79,6 +80,7 @@ namespace Ui.LoadingScreen
 
         private void SplashScreenServiceOnHide()
         {
+            DetachMonitor();
             ProgressBar = false;
             Show(false);
         }
@@ -133,9 +135,21 @@ namespace Ui.LoadingScreen
         /// </summary>
         private void OnCompleted(AProcessMonitor monitor)
         {
+            monitor.ProgressChanged -= OnProgressChanged;
+            monitor.Completed       -= OnCompleted;
+            if (monitor != _monitor)
+                return;
+            _monitor = null;
+            Show(false);
+        }
+
+        private void DetachMonitor()
+        {
+            if (_monitor == null)
+                return;
             _monitor.ProgressChanged -= OnProgressChanged;
             _monitor.Completed       -= OnCompleted;
-            Show(false);
+            _monitor = null;
         }
     }
 }
