@@ -240,10 +240,11 @@ namespace Ui.Mainscreen
         }
 
         /// <summary>
-        /// Detaches from the view model; button state handlers stay attached here.
+        /// Detaches from the view model, including the button state handlers.
         /// </summary>
         protected override void OnBeforeClose()
         {
+            ViewModel.LocationLoaded -= OnLocationLoaded;
             ViewModel.StatCountChanged -= OnStatCountChanged;
             ViewModel.StatCountChangedAnimationRequared -= OnStatCountChangedAnimationRequared;
             ViewModel.ShopNotificationsCountChanged -= OnShopNotificationsCountChanged;
@@ -254,6 +255,9 @@ namespace Ui.Mainscreen
             ViewModel.CurrentEventStarted -= OnCurrentEventStarted;
             ViewModel.CurrentEventEnded -= OnCurrentEventEnded;
             ViewModel.EventLeft -= OnEventLeft;
+
+            foreach (var button in _staticButtons.Concat(_dynamicButtons))
+                ViewModel.ButtonStates[button.ButtonType].Changed -= button.Handler;
         }
 
         private void OnDestroy()
