@@ -200,6 +200,10 @@ namespace Ui.Mainscreen
                     resultItems.Add(new ItemViewModel(ItemName.Rating, _danceBattleResultData.BattleResultsData.Rating));
                 }
 
+                // Only the counters this screen shows fly in; a reward with no counter here, such as
+                // an item, is left out.
+                resultItems.RemoveAll(it => !_stats.ContainsKey(it.ItemName));
+
                 foreach (ItemViewModel itemViewModel in resultItems)
                 {
                     // Experience is skipped both here and in the completion callback, so its shown
