@@ -92,7 +92,10 @@ namespace Ui.Mainscreen.RewardLimitTimer
         {
             CurrentLimit.Value--;
             if (_coroutine == null)
+            {
+                SecondsToNextUpdate = _period;
                 _coroutine = _defaultMonoBehaviour.StartCoroutine(Incrementor());
+            }
         }
     }
 }
