@@ -90,8 +90,8 @@ namespace Ui.Menu
             position.y += (topOffset + arrowImageOffset) * scaleFactor;
             gameObject.GetComponent<RectTransform>().position = position;
 
-            var botPosition = (gameObject.GetComponent<RectTransform>().position.y - gameObject.GetComponent<RectTransform>().GetHeight()) * scaleFactor;
-            var chatViewPortBotYBorder = ((ViewModel.ContainerRectTransform.position.y - ViewModel.ContainerRectTransform.GetHeight()) * scaleFactor);
+            var botPosition = gameObject.GetComponent<RectTransform>().position.y - gameObject.GetComponent<RectTransform>().GetHeight() * scaleFactor;
+            var chatViewPortBotYBorder = ViewModel.ContainerRectTransform.position.y - ViewModel.ContainerRectTransform.GetHeight() * scaleFactor;
             var bordersYCorrection = chatViewPortBotYBorder - botPosition;
 
             // Only when the menu's bottom falls below the container's bottom is it raised, and the
