@@ -180,7 +180,7 @@ namespace Ui.MetaMap
             {
                 _contextMessageManager.ShowNeutral(_locker.Notice, _locker.NoticeObjects);
             }
-            else if (_locationType == _locationService.CurrentLocationSpecifier.Type)
+            else if (_locationType == _locationService.CurrentLocationSpecifier?.Type)
             {
                 _uiManager.ToggleCityMap();
             }
