@@ -58,8 +58,8 @@ namespace Ui.Notificators
         [Inject]
         private void OnPostInject()
         {
-            // These subscriptions are never removed here; the view's OnDestroy calls the virtual
-            // OnDestroy, which is empty.
+            // These subscriptions are removed in the virtual OnDestroy, which the view's OnDestroy
+            // calls.
             _chatService.Local.MessageAdded += LocalOnMessageAdded;
             _characterMenuOpenedSignal += CharacterMenuOpenedSignal;
             _characterMenuClosedSignal += CharacterMenuClosedSignal;
@@ -83,6 +83,9 @@ namespace Ui.Notificators
 
         public virtual void OnDestroy()
         {
+            _chatService.Local.MessageAdded -= LocalOnMessageAdded;
+            _characterMenuOpenedSignal -= CharacterMenuOpenedSignal;
+            _characterMenuClosedSignal -= CharacterMenuClosedSignal;
         }
 
         private void CharacterMenuOpenedSignal(PlayerCharacterViewModel playerCharacterViewModel)
