@@ -84,7 +84,7 @@ namespace Ui.Quotes
     }
 
     /// <summary>
-    /// SetParent is called without worldPositionStays false, so the world position is kept when
+    /// SetParent is called with worldPositionStays false, so the local transform is kept when
     /// parenting into the layout.
     /// </summary>
     private void Instantiate(Quote viewModel)
@@ -92,7 +92,7 @@ namespace Ui.Quotes
       var quoteView = Instantiate(_quoteViewPrefab);
       quoteView.Clicked += OnQuoteSelected;
       quoteView.SetViewModel(viewModel);
-      quoteView.transform.SetParent(_popularQuotesContainer.transform);
+      quoteView.transform.SetParent(_popularQuotesContainer.transform, false);
       quoteViews.Add(quoteView);
     }
 
