@@ -151,6 +151,7 @@ namespace Ui.Reward
             if (!_rewardSubView.IsRewardItemsExist)
             {
                 Close();
+                return;
             }
 
             // Защита от повторных нажатий
