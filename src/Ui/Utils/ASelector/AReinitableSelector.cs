@@ -136,7 +136,10 @@ namespace Ui.Utils.ASelector
             // unchanged.
             if (Buttons.Count == 1)
             {
-                Value.Value = buttonValue;
+                if (EqualityComparer<TValue>.Default.Equals(Value.Value, buttonValue))
+                    OnValueChanged(buttonValue);
+                else
+                    Value.Value = buttonValue;
             }
             return newButton;
         }
@@ -264,11 +267,10 @@ namespace Ui.Utils.ASelector
                 return;
             }
 
-            // When nothing is selected the index is -1, so the previous button would be
-            // Buttons[-2], which throws.
+            // When nothing is selected the index is -1, which is handled like the first button.
             int currentIndex = Buttons.IndexOf(SelectedButton);
 
-            if (currentIndex == 0)
+            if (currentIndex <= 0)
             {
                 if (_cycle)
                 {
