@@ -38,7 +38,7 @@ namespace Ui.YesNoDialog
 						_titleBackgroundImage.sprite = _dialogBackgroundSprite;
 						_closeButton.gameObject.SetActive(true);
 						// Even in Dialog mode, the no button is hidden when no label key is given.
-						_noButton.gameObject.SetActive(!string.IsNullOrEmpty(ViewModel.NoButtonKey));
+						_noButton.gameObject.SetActive(!string.IsNullOrEmpty(_yesNoDialogViewModel.NoButtonKey));
 						break;
 					case YesNoDialogViewModel.WindowMode.Alert:
 						// Alert mode dims the background at half opacity and leaves only the yes
