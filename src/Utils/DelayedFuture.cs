@@ -22,6 +22,8 @@ namespace Utils
         public DelayedFuture(IFuture<T> future, int seconds, DefaultMonoBehaviour defaultMonoBehaviour)
         {
             _future = future;
+            _future.Completed += f => { if (_readyToComplete) Completed(this); };
+            _future.Cancelled += f => Cancelled(this);
             defaultMonoBehaviour.StartCoroutine(StartFuture(seconds));
         }
 
@@ -37,6 +39,7 @@ namespace Utils
         {
             yield return new WaitForSeconds(seconds);
             _readyToComplete = true;
+            if (_future.IsCompleted) Completed(this);
         }
     }
 }
