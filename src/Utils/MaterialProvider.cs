@@ -70,7 +70,8 @@ namespace Utils
             {
                 spriteFuture.Cancelled -= SpriteFutureOnCancelled;
                 spriteFuture.Completed -= SpriteFutureOnCompleted;
-                // The Material object is not destroyed here, only dropped from the cache.
+                // The Material object is destroyed and dropped from the cache.
+                UnityEngine.Object.Destroy(materialData.Material);
                 _materials.Remove(spriteFuture);
             }
         }
