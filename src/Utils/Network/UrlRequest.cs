@@ -85,9 +85,9 @@ namespace Utils.Network
                     builder.Append("?");
                     foreach (var pair in _parameters)
                     {
-                        // Values are appended without escaping, and every pair begins with &, so
+                        // Values are percent-escaped, and every pair begins with &, so
                         // two fields give url?&a=1&b=2.
-                        builder.Append(string.Format("&{0}={1}", pair.Key, pair.Value));
+                        builder.Append(string.Format("&{0}={1}", pair.Key, Uri.EscapeDataString(pair.Value ?? string.Empty)));
                     }
                 }
                 return new WWW(builder.ToString());
