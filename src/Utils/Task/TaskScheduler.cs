@@ -129,7 +129,10 @@ namespace Utils.Task
             {
                 if (_paused) { break; }
 
-                _nodes.Remove(_tasksToNodes[task]);
+                // A task cancelled by an earlier start in this update is no longer scheduled.
+                if (!_tasksToNodes.TryGetValue(task, out TaskNode taskNode)) { continue; }
+
+                _nodes.Remove(taskNode);
                 _tasksToNodes.Remove(task);
 
                 IAsyncTask aTask = task as IAsyncTask;
