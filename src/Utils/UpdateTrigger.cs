@@ -28,6 +28,7 @@ namespace Utils
             // gives a negative delay.
             var remainingTime = (endTime - DateTime.Now).TotalSeconds;
             
+            _watcher = _watcher ?? new DelayedCallback();
             _watcher.Start(OnTimerEnd, (float)remainingTime);
         }
 
@@ -39,7 +40,7 @@ namespace Utils
         private void OnTimerEnd()
         {
             // The watcher is set to null after it fires, so a later Stop does nothing and TryStart
-            // would throw NullReferenceException.
+            // creates a new one.
             _watcher = null;
             var loader = _triggerLoader.Invoke();
             loader.Completed += LoaderComolete;
