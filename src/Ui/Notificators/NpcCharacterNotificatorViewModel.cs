@@ -39,6 +39,7 @@ namespace Ui.Notificators
         /// </summary>
         public override void OnDestroy()
         {
+            base.OnDestroy();
             _questTargetMonitoringService.EventMapper.Unsubscribe(_questTargetId, Action);
         }
     }
