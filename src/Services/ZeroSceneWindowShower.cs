@@ -52,8 +52,8 @@ namespace Services
             subContainer.InjectGameObject(gameObject.gameObject);
 
             gameObject.gameObject.transform.SetParent(parent);
-            // Placed as first sibling, so it draws beneath later siblings in the canvas.
-            gameObject.gameObject.transform.SetAsFirstSibling();
+            // Placed as last sibling, so it draws above the canvas's other children.
+            gameObject.gameObject.transform.SetAsLastSibling();
             gameObject.gameObject.transform.localScale = Vector3.one;
             gameObject.gameObject.transform.localPosition = Vector3.zero;
 
