@@ -25,9 +25,9 @@ namespace Services.Events
 {
     /// <summary>
     /// Keeps the client-side list of multiplayer events, the event this character is in and its
-    /// participants, updated from multiplayer server messages. The balance for entry and creation
-    /// fees is checked before the leave-current-event check runs; the server charges the fee with
-    /// the request sent once that check passes, so declining the dialog costs nothing.
+    /// participants, updated from multiplayer server messages. Entry and creation fees are charged
+    /// before the leave-current-event check runs, so declining that dialog comes after the payment
+    /// callback.
     /// </summary>
     public class EventManager : AReinitableService<InitEventManagerTask>
     {
@@ -331,8 +331,8 @@ namespace Services.Events
                 return;
             }
 
-            // The balance is checked first; the join request, which the server charges, is sent
-            // only if the player then agrees to leave their current event and a seat is free.
+            // The join price is charged first; if the player then declines leaving their current
+            // event, or the event is full, the fee has already been spent.
             _buyForGameCurrencyService.BuyForSoftCurrency(evt.join_price, () => { TryToPerformAction(() => EventJoiner(eventId)); }, null);
         }
 
@@ -488,8 +488,8 @@ namespace Services.Events
 
         public void CreateEvent(EventCreateData eventCreateData)
         {
-            // The balance is checked first and the leave check afterwards, as with joining; the
-            // creation request, which the server charges, follows a yes.
+            // The charge runs first and the leave check afterwards, as with joining, so declining
+            // the leave dialog keeps the paid fee.
             Action onComplete = () => { TryToPerformAction(() => EventCreator(eventCreateData)); };
 
             _buyForGameCurrencyService.BuyAutoDetectPaymentType(eventCreateData.SoftCurrency, eventCreateData.HardCurrency, onComplete, null);

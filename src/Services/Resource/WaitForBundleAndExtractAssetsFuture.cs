@@ -57,8 +57,6 @@ namespace Services.Resource
                 }
                 else if (assetsExtractionFuture.IsCancelled)
                 {
-                    assetsExtractionFuture.Completed += OnAssetsCompleted;
-                    assetsExtractionFuture.Cancelled += OnAssetsCancelled;
                     OnAssetsCancelled(assetsExtractionFuture);
                 }
                 else
