@@ -103,8 +103,8 @@ namespace Ui.CollectionsList
         }
 
         /// <summary>
-        /// Order matters: the completion filter saves the state that the search and then the sort
-        /// read, and the sort rebuilds DataModel from the saved state.
+        /// Order matters: the completion filter saves the state that the sort orders in place, and
+        /// the search then builds DataModel from that sorted state.
         /// </summary>
         private void RebuildList()
         {
@@ -120,10 +120,9 @@ namespace Ui.CollectionsList
                     ViewModel.CreateDataModelUncompleted();
                     break;
             }
-            // The sort works on the saved state and rebuilds DataModel without the search, so it
-            // replaces the search result built here.
-            ViewModel.CreateDataModelSearch(_searchInputField.text);
+            // The sort rebuilds DataModel without the search, so the search comes after it.
             ViewModel.SortByCollectedItems(_sortIncrease);
+            ViewModel.CreateDataModelSearch(_searchInputField.text);
             _scrollerDelegate.ReloadData(ViewModel.DataModel);
         }
         
