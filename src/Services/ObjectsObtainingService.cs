@@ -278,13 +278,20 @@ namespace Services
 
 		private void OnStoreObjectLoaderOnCompleted(UrlLoader<OkResponse> loader)
 		{
+			// An error response goes through the failure path, which also detaches both handlers.
+			if (loader.Response.HasError)
+			{
+				OnStoreObjectLoaderOnFailed(loader, loader.Response.error.message);
+				return;
+			}
+
 			loader.Completed -= OnStoreObjectLoaderOnCompleted;
 			loader.Failed -= OnStoreObjectLoaderOnFailed;
 			PlaceObjectToStock(_storingStaticObjectModel);
 		}
 
 		/// <summary>
-		/// On failure the object stays on the map and the stock is unchanged.
+		/// On failure, or an error answer, the object stays on the map and the stock is unchanged.
 		/// </summary>
 		private void OnStoreObjectLoaderOnFailed(UrlLoader<OkResponse> loader, string error)
 		{
