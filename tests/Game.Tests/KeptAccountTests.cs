@@ -152,6 +152,7 @@ namespace Game.Tests
             var me = GameObject.Find("SceneContext").GetComponent<SceneContext>().Container.Resolve<Services.CharacterStateService>();
             TouchScreen.Tap(Display.Find("UiRoot/Screen Canvas/HudDefault/LeaderBoard"));
             Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(board + "/_requirementsView/_questName") == "First steps", 5), "the requirements did not show");
+            Assert.Null(FirstStart.Text(board + "/_spinner"));
             Assert.NotNull(FirstStart.Text(board + "/_requirementsView/_questButton"));
             TouchScreen.Tap(Display.Find(board + "/_closeButton"));
 
@@ -175,6 +176,15 @@ namespace Game.Tests
             // Both boards now list the player, the group's by its points' tiers.
             TouchScreen.Tap(Display.Find("UiRoot/Screen Canvas/HudDefault/LeaderBoard"));
             Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(board + "/_myPlayerView/_name") == me.CharacterStatsModel.Name, 5), "the global board did not list the player");
+            // The colour of the tier whose section lists the player, which the season's result shows by its place.
+            Color? tierColor = null, sectionColor = null;
+            foreach (Transform row in Display.Find(board + "/_content").transform)
+            {
+                var tier = row.GetComponents<Ui.Leaderboard.LeaderboardRewardView>();
+                if (tier.Length > 0) sectionColor = tier[0].BackgroundImage.color;
+                else if (row.Find("_name")?.GetComponents<TMPro.TMP_Text>().FirstOrDefault()?.text == me.CharacterStatsModel.Name) tierColor ??= sectionColor;
+            }
+            Assert.NotNull(tierColor);
             TouchScreen.Tap(Display.Find(board + "/OnGroupTabClick"));
             Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(board + "/_content/_rewardViewPrefab(Clone)/_points") == "100" && FirstStart.Text(board + "/_myPlayerView/_name") != null, 5), "the group board did not show");
             TouchScreen.Tap(Display.Find(board + "/_closeButton"));
@@ -183,6 +193,7 @@ namespace Game.Tests
             new StartTests.OtherPlayer().Call("api/top/end_season");
             TouchScreen.Tap(Display.Find("UiRoot/Screen Canvas/HudDefault/LeaderBoard"));
             Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(board + "/_leaderboardTotal/_getRewardButton") != null, 5), "the season's result did not show");
+            Assert.Equal(tierColor, Display.Find(board + "/_leaderboardTotal/_globaPlaceImage").GetComponents<UnityEngine.UI.Image>()[0].color);
             var paid = new[] { "_globalRewardSubView", "_groupRewardSubView" }
                 .Sum(view => int.Parse(FirstStart.Text(board + "/_leaderboardTotal/" + view + "/_itemsContainer/_itemViewPrefab(Clone)/_textMeshProText")));
             var soft = me.CharacterStatsModel.Coins;

@@ -40,8 +40,9 @@ namespace Ui.Leaderboard {
 
             if (globalPlayer != null) {
                 _globalPlace.text     = string.Format(_localizationService.Translate("leaderboards_caption_place"), globalPlayer.Rank);
-                // Rank is 1-based, so rank 1 uses colour index 0.
-                _globaPlaceImage.color = _sectionColor(globalPlayer.Rank - 1);
+                // The colour is the tier's, as in the table: its index is the number of tiers
+                // above the player's rank, e.g. tiers 1, 3, 10 with rank 3 give index 1.
+                _globaPlaceImage.color = _sectionColor(leaderBoardDataGlobal.LeaderBoardRewardsData.Count(x => x.Rank < globalPlayer.Rank));
 
                 // Picks the tier whose table section lists the player: the first Rank at or below the
                 // player's rank, e.g. tiers 1, 10, 50 with rank 12 give tier 50.

@@ -249,11 +249,12 @@ namespace Ui.Leaderboard
 			}
 
 			// A non-null requirements list means the player may not enter yet, so the requirements
-			// are shown and the table stays hidden.
+			// are shown and the table stays hidden. The table is hidden first, as its spinner would
+			// otherwise stay over the requirements.
 			if (leaderBoardData.Requirementses != null)
 			{
-				ShowRequirements();
 				HideTable();
+				ShowRequirements();
 				_requirementsView.SetData(leaderBoardData.Requirementses, ViewModel.CharacterStateService,
 					ViewModel.LocalizationService, ViewModel.QuestsManager, ViewModel.UiManager);
 			}
