@@ -119,6 +119,8 @@ namespace Player
                 if (toggle != null) shown.Append(toggle.isOn ? " [toggle, on]" : " [toggle, off]");
                 var slider = Get<Slider>(node);
                 if (slider != null) shown.Append(" [slider ").Append(slider.value.ToString("0.00", System.Globalization.CultureInfo.InvariantCulture)).Append(']');
+                var dropdown = Get<TMP_Dropdown>(node);
+                if (dropdown != null && dropdown.Options.Count > 0) shown.Append(" [dropdown ").Append(dropdown.Options[dropdown.value]).Append(']');
                 if (shown.Length > 0) output.Append(path).Append(shown).Append('\n');
             }
             // On the map, what takes a touch: the characters, the furniture, the map itself.

@@ -59,10 +59,33 @@ namespace TMPro
         }
     }
 
-    public class TMP_Dropdown : Selectable
+    public class TMP_Dropdown : Selectable, UnityEngine.EventSystems.IPointerClickHandler
     {
+        [Serializable]
+        public class DropdownEvent : UnityEvent<int> { }
+
+        private int _value;
+
         public List<string> Options { get; } = new List<string>();
-        public int value { get; set; }
+        public DropdownEvent onValueChanged { get; set; } = new DropdownEvent();
+
+        public int value
+        {
+            get => _value;
+            set
+            {
+                if (_value == value) return;
+                _value = value;
+                onValueChanged.Invoke(value);
+            }
+        }
+
+        // A tap picks the next option, as opening the list and touching the one below does.
+        public void OnPointerClick(UnityEngine.EventSystems.PointerEventData eventData)
+        {
+            if (IsInteractable() && Options.Count > 0) value = (value + 1) % Options.Count;
+        }
+
         public void AddOptions(List<string> options) => Options.AddRange(options);
         public void ClearOptions() => Options.Clear();
     }

@@ -159,7 +159,7 @@ namespace UnityEngine
                 release._method = method;
                 return;
             }
-            if (button.GetComponents<Component>().All(c => !(c is UI.Button || c is UI.InputField || c is UI.Toggle || c is UI.Slider))) button.AddComponent<UI.Button>();
+            if (button.GetComponents<Component>().All(c => !(c is UI.Button || c is UI.InputField || c is UI.Toggle || c is UI.Slider || c is TMPro.TMP_Dropdown))) button.AddComponent<UI.Button>();
             var call = button.AddComponent<InspectorCall>();
             call._target = component;
             call._method = method;
@@ -342,9 +342,11 @@ namespace UnityEngine
             var input = GetComponents<UI.InputField>().FirstOrDefault();
             var toggle = GetComponents<UI.Toggle>().FirstOrDefault();
             var slider = GetComponents<UI.Slider>().FirstOrDefault();
+            var dropdown = GetComponents<TMPro.TMP_Dropdown>().FirstOrDefault();
             if (input != null) input.onEndEdit.AddListener(text => Call(_target, _method, text));
             else if (toggle != null) toggle.onValueChanged.AddListener(on => Call(_target, _method, on));
             else if (slider != null) slider.onValueChanged.AddListener(_ => Call(_target, _method));
+            else if (dropdown != null) dropdown.onValueChanged.AddListener(_ => Call(_target, _method));
             else GetComponent<UI.Button>().onClick.AddListener(() => Call(_target, _method, _argument));
         }
     }

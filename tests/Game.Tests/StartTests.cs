@@ -318,6 +318,21 @@ namespace Game.Tests
             Assert.True(EngineLoop.RunUntil(() => Table() != null && Table().Id != moved.Id && FirstStart.Text(Menu(Table())) == null, 5), "the table was not placed");
             ReloadHome();
             Assert.NotNull(Table());
+
+            // A table that the server refuses to store (it has it no more) stays on the map and out of stock.
+            var placed = Table();
+            var owned = GameObject.Find("SceneContext").GetComponent<SceneContext>().Container.Resolve<Services.IStaticObjectOwnService>();
+            var stock = owned.GetCountOfExemplar(placed.Definition);
+            var network = ProjectContext.Instance.Container.Resolve<INetworkService>();
+            Assert.False(Wait(network.StoreObject(placed.Id)).HasError);
+            TouchScreen.Hold(Display.Find("MapView/MapObject View " + placed.Id + " (table)"), 1f);
+            Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(Menu(placed) + "#2/MenuButtonView/OnClick") != null, 5), "the table's menu did not show once more");
+            TouchScreen.Tap(Display.Find(Menu(placed) + "#2/MenuButtonView/OnClick"));
+            Assert.False(EngineLoop.RunUntil(() => Table() == null, 2), "the table refused by the server left the map");
+            Assert.Equal(stock, owned.GetCountOfExemplar(placed.Definition));
+            Assert.False(Wait(network.SetObject("table", placed.Pattern, placed.ObjectGrid.ObstacleGridPosition, placed.Rotation)).HasError);
+            ReloadHome();
+            Assert.NotNull(Table());
         }
 
         /// <summary>The player goes to the club and back home, which the game loads from the server.</summary>
@@ -950,7 +965,12 @@ namespace Game.Tests
             // The durations listed are the table's minutes, and the server charges the price the window works out from the table.
             Assert.Equal(new[] { "30", "60" }, Display.Find(create + "/_durationsCentralElementSelectionScrollView").GetComponentsInChildren<UnityEngine.UI.Text>()
                 .Select(text => text.text).Where(text => text.Length > 0 && text.All(char.IsDigit)));
-            var price = int.Parse(FirstStart.Text(create + "/_createEventButtonText").Substring("Create for ".Length));
+            // Members picked from the list change the price: colleagues cost less than everyone.
+            int Price() => int.Parse(FirstStart.Text(create + "/_createEventButtonText").Substring("Create for ".Length));
+            var forAll = Price();
+            TouchScreen.Tap(Display.Find(create + "/_membersDropdown"));
+            Assert.True(EngineLoop.RunUntil(() => Price() < forAll, 5), "the members picked did not change the price");
+            var price = Price();
             var stats = GameObject.Find("SceneContext").GetComponent<SceneContext>().Container.Resolve<Services.CharacterStateService>().CharacterStatsModel;
             var coins = stats.Coins;
             TouchScreen.Tap(Display.Find(create + "/OnCreateEventButtonClick"));
@@ -1081,10 +1101,13 @@ namespace Game.Tests
             Assert.True(EngineLoop.RunUntil(() => FirstStart.Text(first) == "Home set" && Listed().Length == 1, 5), "the search did not find the home collection alone");
 
             // A set is completed by its pieces: no set starts with all of them, and a set filled in play moves across.
+            // A filter keeps the search, until the search is cleared.
+            TouchScreen.Tap(Display.Find(list + "/_filterMenu/Uncompleted"));
+            Assert.False(EngineLoop.RunUntil(() => FirstStart.Text(first) != "Home set" || Listed().Length != 1, 2), "the uncompleted filter dropped the search");
+            Display.Type(list + "/_searchInputField");
+            Assert.True(EngineLoop.RunUntil(() => Clothes(Listed()) == Clothes(byName.Values.Where(c => c.ItemsCollected.Value < c.ItemsCount)), 5), "the uncompleted filter did not keep the sets short of a piece");
             TouchScreen.Tap(Display.Find(list + "/_filterMenu/Completed"));
             Assert.True(EngineLoop.RunUntil(() => Clothes(Listed()) == Clothes(byName.Values.Where(c => c.ItemsCollected.Value == c.ItemsCount)), 5), "the completed filter did not keep the sets with every piece");
-            TouchScreen.Tap(Display.Find(list + "/_filterMenu/Uncompleted"));
-            Assert.True(EngineLoop.RunUntil(() => Clothes(Listed()) == Clothes(byName.Values.Where(c => c.ItemsCollected.Value < c.ItemsCount)), 5), "the uncompleted filter did not keep the sets short of a piece");
             TouchScreen.Tap(Display.Find(list + "/_filterMenu/All"));
             Assert.True(EngineLoop.RunUntil(() => Clothes(Listed()) == Clothes(byName.Values), 5), "the list did not come back whole");
             TouchScreen.Tap(Display.Find(list + "/_filterMenu/Increase"));

@@ -86,7 +86,7 @@ namespace Ui.EventCreate
       ViewModel.SelectedEventName = _nameInputField.text;
     }
 
-    private void OnMembersTypesDropdownValueChanged()
+    public void OnMembersTypesDropdownValueChanged()
     {
       // The dropdown index is cast straight to the enum, so the order of EventMembersTypes must
       // match the enum's values.
