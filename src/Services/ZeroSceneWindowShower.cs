@@ -37,6 +37,19 @@ namespace Services
             var yesNoDialogView = InstantiateElement(_yesNoDialogViewPrefab, container, dialogOptions);
         }
 
+        /// <summary>
+        /// Shows the no-connection dialog; its only button closes it and calls retry.
+        /// </summary>
+        public void ShowNoConnectionWindow(System.Action retry)
+        {
+            var dialogOptions = new YesNoDialogViewOptions("alert_title_no_connection",
+                "alert_description_no_connection", "alert_button_no_connection_ok",
+                yesButtonPressed => retry(), null);
+
+            var yesNoDialogView = InstantiateElement(_yesNoDialogViewPrefab, GameObject.Find("OverLoadingConvas").transform, dialogOptions);
+            yesNoDialogView.Closed += view => Destroy(yesNoDialogView.gameObject);
+        }
+
         private YesNoDialogView InstantiateElement(
             YesNoDialogView prefab,
             Transform parent,

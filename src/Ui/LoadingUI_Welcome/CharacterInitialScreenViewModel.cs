@@ -52,12 +52,14 @@ namespace Ui.LoadingUI_Welcome
         private readonly CharacterInitialDataReadySignal _characterInitialDataReadySignal;
         private readonly InitialScreenAvatarController _initialScreenAvatarController;
         private readonly Services.GrafanaService _grafanaService;
+        private readonly Services.ZeroSceneWindowShower _zeroSceneWindowShower;
         
         [Inject]
         public CharacterInitialScreenViewModel(InitialScreenAvatarController initialScreenAvatarController, CharacterInitialDataReadySignal characterInitialDataReadySignal, NetworkService networkService, 
-            ISplashScreenService splashScreenService, Services.GrafanaService grafanaService)
+            ISplashScreenService splashScreenService, Services.GrafanaService grafanaService, Services.ZeroSceneWindowShower zeroSceneWindowShower)
         {
             _grafanaService = grafanaService;
+            _zeroSceneWindowShower = zeroSceneWindowShower;
             _characterInitialDataReadySignal = characterInitialDataReadySignal;
             _networkService = networkService;
             _splashScreenService = splashScreenService;
@@ -111,6 +113,8 @@ namespace Ui.LoadingUI_Welcome
             loader.Completed -= OnPresetsDefinitionsLoaderCompleted;
             loader.Failed -= OnPresetsDefinitionsLoadingFailed;
             Debug.LogErrorFormat("Failed to load presets difinitions: {0}", error);
+            // The input stays blocked until the presets come; the dialog's button asks again.
+            _zeroSceneWindowShower.ShowNoConnectionWindow(GetPresetsDefinitions);
         }
 
         /// <summary>
