@@ -152,8 +152,10 @@ namespace Map
             
            var characterState = response.result[0];
 
+            // A character already on the map ends its loading too, so a later leave removes it.
             if (_map.GetCharacterById(characterState.cid) != null)
             {
+                _charactersLoading.Remove(characterState.cid);
                 return;
             }
             

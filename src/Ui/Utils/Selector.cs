@@ -46,13 +46,6 @@ namespace Ui.Utils
         public void OnPostInject()
         {
             _sequence = DOTween.Sequence();
-            
-            // Runs before the buttons below are subscribed, so Selector does not hear this click.
-            // HighlightFirstActiveButton then selects the first button anyway.
-            if (_defaultSelectableButton != null)
-            {
-                _defaultSelectableButton.OnClick();
-            }
 
             _dirtyFlag = DirtyFlag.DoNothing;
             _upperImagetransform = (RectTransform)_upperImage.transform;
@@ -65,6 +58,13 @@ namespace Ui.Utils
             }
 
             HighlightFirstActiveButton();
+
+            // Runs after the buttons are subscribed and the first one is highlighted, so the
+            // default button is the one selected.
+            if (_defaultSelectableButton != null)
+            {
+                _defaultSelectableButton.OnClick();
+            }
         }
 
         public void ActivateButtons(Func<SelectableButton, bool> predicate = null)

@@ -114,14 +114,14 @@ namespace Ui.ActionMenu.ObjectMovementMenu
 
         private void OnApplyButtonClick()
         {
-            // The flag is cleared even if the limit check below fails and the menu stays open, so
-            // a later close would not cancel the move.
-            _isClosingByCanceling = false;
+            // The flag is cleared only once the limit check passes, so a menu left open by it still
+            // cancels the move when it closes another way.
             if (_staticObjectOwnService.IsPassCountLimitation(_handlingStaticObjectModel) == false)
             {
                 _contextMessageManager.ShowNeutral("notice_interior_limit_reached");
                 return;
             }
+            _isClosingByCanceling = false;
 
             // A virtual object is one placed from stock, so applying it also takes it out of
             // stock.
