@@ -107,12 +107,10 @@ namespace Ui.EventCreate
       if (this._isContentDraggedRightNow)
         return;
       // Killing and recreating the sequence stops a running snap so two moves never fight; before
-      // Start the sequence is null.
+      // Start there is none to kill, and the sequence is made here.
       if (this._sequence != null)
-      {
         this._sequence.Kill(false);
-        this._sequence = DOTween.Sequence();
-      }
+      this._sequence = DOTween.Sequence();
       if (element == null)
         return;
       float x = element.anchoredPosition.x;
